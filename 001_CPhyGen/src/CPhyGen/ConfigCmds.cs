@@ -1,0 +1,9 @@
+namespace CPhyGen
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class ConfigCmds
+	{
+	}
+}
