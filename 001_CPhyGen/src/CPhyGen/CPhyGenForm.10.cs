@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.Win32;
 using BelriTia;
-using MATISWdm;
 using CPhyGenCtlRPC;
 
 namespace CPhyGen {

@@ -14,24 +14,6 @@ namespace CPhyGen
 {
     partial class CPhyGenForm : System.Windows.Forms.Form
     {
-        public const int BUTTON_COUNT = 30;
-
-        internal CPhyGenInst m_inst;
-
-        public int m_standard;
-        public bool m_isCSI;
-        public double m_wmPartInterval;
-        public int m_wmRGBBitOrder;
-        public bool m_sortFrameTimings = false;
-        private System.Windows.Forms.ComboBox DTModeComboBox;
-        private System.Windows.Forms.ComboBox LaneCntComboBox;
-        private System.Windows.Forms.ComboBox SubLinkCntComboBox;
-        public bool m_definingRPCMacro;
-        public const int TOKEN_TYPE_3D_MODE = 0x020;
-        public const int TOKEN_TYPE_DPHY_PARAMETER_TYPE = 0x1000;
-        public const int TOKEN_TYPE_RPC_CMD = 0x100000;
-        private bool m_RPCInProgress;
-        private ConfigDlg m_RPCConfigDlg;
 
         public delegate int UICmdDelegate(int cmd, byte[] args, out byte[] resp);
         public class ArgsAll
@@ -45,12 +27,6 @@ namespace CPhyGen
             public string argStr2 = "";
         }
 
-        public bool m_isDSI;
-        public int m_wmVideoFormat;
-        public int m_wmPartLen;
-        public int m_laneCnt;
-        FrameTiming m_frameTiming;
-        List<FrameTiming> m_definedFrameTimings;
 
         #region Timing Control
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using BelriTia;
-using CSvcPortalInterface;
 using System.Threading;
 using CyUSB;
 

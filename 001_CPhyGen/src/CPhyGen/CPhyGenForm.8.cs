@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using BelriTia;
-using ControlDlgs;
 using CustomControls;
-using LogArchDlgs;
 
 namespace CPhyGen
 {
