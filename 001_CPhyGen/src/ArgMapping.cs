@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using BelriTia;
-using MessageBoxExLib;
 
     /********************
     ARG MAP CLASSES

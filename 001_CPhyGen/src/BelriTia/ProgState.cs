@@ -8,6 +8,8 @@ namespace BelriTia
         public const int PROG_RUNNING = 1;
         public const int PROG_ABORTED = 2;
         public const int PROG_COMPLETED = 3;
+        public const int PROGSTATUS_INIT = PROG_STARTING, PROGSTATUS_ABORTED = PROG_ABORTED, PROGSTATUS_COMPLETED = PROG_COMPLETED;
+        public const int PS_DONE_SUCCESS = PROGSTATUS_COMPLETED, PS_DONE_ERROR = PROGSTATUS_ABORTED;
 
         public int task;
         public String taskString;

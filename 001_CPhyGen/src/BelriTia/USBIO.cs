@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using MessageBoxExLib;
 using Microsoft.Win32;
 using CPhyGen;
 using CyUSB;

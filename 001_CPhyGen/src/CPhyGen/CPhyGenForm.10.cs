@@ -16,7 +16,7 @@ namespace CPhyGen {
                 return ERR.OK;
 
             // Writes the section header.
-            int ret = ScriptWriteLine("// DSC CONFIGURATION", true);
+            int ret = ScriptWriteLine("// DSC CONFIGURATION", true, false);
 
             string cmd = "# SET_DSC_SLICE_WIDTH " + m_DSCConfig.sliceWidth.ToString();
             ret = ScriptWriteLine(cmd);
@@ -52,7 +52,7 @@ namespace CPhyGen {
             if (!ScriptRecording)
                 return ERR.OK;
 
-            int ret = ScriptWriteLine("// TIMING CONFIGURATION", true);
+            int ret = ScriptWriteLine("// TIMING CONFIGURATION", true, false);
             // HTOTAL and VTOTAL are written as '//' comments only, so a replay ignores them. The
             // totals are expected to follow from the sync, active and porch values that are set.
             string cmt = "// HTOTAL " + m_frameTiming.HTotalPix.ToString();

@@ -185,7 +185,7 @@ namespace CPhyGen
                     {
                         return ERR.m_BAD_RPC_ARGS;
                     }
-                    SetStandard(argInt);
+                    SetStandard(argInt, true, false);
                     break;
                 case NativeMethods.RPC_CMD_SET_BOOLEANS:
                     ret = UIGetRPCArgs(args, ref argInt, ref argBool);
@@ -301,7 +301,7 @@ namespace CPhyGen
                     ret = UIGetRPCArgs(args, ref argStr);
                     if (ret < 0)
                         return ret;
-                    DelCmd(argStr);
+                    DelCmd(argStr, false, false);
                     break;
                 case NativeMethods.RPC_CMD_CmdSort:
                     ret = UIGetRPCArgs(args, ref argInt);
@@ -312,7 +312,7 @@ namespace CPhyGen
                         m_curCmdList.Sort(Util.CompareByName<Cmd>);
                     break;
                 case NativeMethods.RPC_CMD_CmdDelAll:
-                    DelAllCmds();
+                    DelAllCmds(false, false);
                     break;
 
                 case NativeMethods.RPC_CMD_SaveRpcMacroMeasurement:
@@ -799,7 +799,7 @@ namespace CPhyGen
             switch (cmdCode)
             {
                 case NativeMethods.RPC_CMD_LoadCfgFile:
-                    if (!G.mainFrm.ReadCfgFile(argsAll.argStr))
+                    if (!G.mainFrm.ReadCfgFile(argsAll.argStr, false))
                         ret = ERR.m_EXCEPTION_CAUGHT;
                     break;
                 case NativeMethods.RPC_CMD_SaveCfgFile:
@@ -811,7 +811,7 @@ namespace CPhyGen
                     break;
 
                 case NativeMethods.RPC_CMD_RpcMacroDefine:
-                    ret = RPCMacroDefine(argsAll.argStr);
+                    ret = RPCMacroDefine(argsAll.argStr, true);
                     break;
 
                 case NativeMethods.RPC_CMD_SET_BAYER_TYPE:

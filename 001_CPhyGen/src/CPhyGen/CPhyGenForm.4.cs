@@ -534,49 +534,49 @@ namespace CPhyGen
 		/********************************************************/
 		public bool GetOption(int option)
 		{
-			if (OPT_LOOP == option)
+			if (RPCDefs.OPT_LOOP_COMMANDS == option)
 				return m_loop;
 
-			else if (OPT_HOLD_LAST_SYMBOL == option)
+			else if (RPCDefs.OPT_ENABLE_HOLD_LAST_SYMBOL_TEST_MODE == option)
 				return m_enableHoldLastSymbolTestMode;
 
-			else if (OPT_RUN_ON_EXT_EVT == option)
+			else if (RPCDefs.OPT_WAIT_ON_EXT_EVENT_TO_START == option)
 				return m_runPGOnExtEvt;
 
-			else if (OPT_DISABLE_ALG_EVT_TIMEOUT == option)
+			else if (RPCDefs.OPT_DISABLE_EVENT_TIMEOUT == option)
 				return m_disableEventTimeout;
 
-			else if (OPT_INSERT_OK == option)
+			else if (RPCDefs.OPT_ENABLE_CMD_INSERTION == option)
 				return m_insertOK;
 
-			else if (OPT_ENABLE_VIDEO == option)
+			else if (RPCDefs.OPT_ENABLE_VIDEO_MODE_IN_MACROS == option)
 				return m_enableVideoModeInMacro;
 
-			else if (OPT_ENABLE_SINGLE_PACKET_PER_HS_BURST == option)
+			else if (RPCDefs.OPT_SEND_SINGLE_PKT_PER_HS_BURST == option)
 				return m_singlePktPerHSBurst;
 
-			else if (OPT_ALLOW_IMAGE_RESCALING == option)
+			else if (RPCDefs.OPT_ALLOW_IMAGE_RESCALING == option)
 				return m_allowImageRescaling;
 
-			else if (OPT_AUTO_SEND_PPS == option)
+			else if (RPCDefs.OPT_SEND_PPS_WITH_COMPRESSED_VIDEO == option)
 				return m_autoSendPPS;
 
-			else if (OPT_SCRAMBLE == option)
+			else if (RPCDefs.OPT_ENABLE_DSI_SCRAMBLING == option)
 				return m_scramble;
 
-			else if (OPT_ENABLE_EOTP == option)
+			else if (RPCDefs.OPT_ENABLE_EOT_PKTS == option)
 				return m_enableEoTp;
 
-			else if (OPT_COMPRESS_EXCEPTION_USE_PRED1 == option)
+			else if (RPCDefs.OPT_ALWAYS_USE_PREDICTOR1_FOR_COMPRESSION == option)
 				return m_compressExceptionUsePred1;
 
-			else if (OPT_RAW_IS_BAYER == option)
+			else if (RPCDefs.OPT_ENCODE_RAW_FORMAT_AS_BAYER == option)
 				return m_rawIsBayer;
 
-			else if (OPT_WM_PARTITION_ENABLE == option)
+			else if (RPCDefs.OPT_ENABLE_WM_PARTITIONING == option)
 				return m_wmPartEnable;
 
-			else if (OPT_WM_QUANT_TO_LINE_LEN_MULT == option)
+			else if (RPCDefs.OPT_WM_QUANTIZE_TO_LINE_LENGTH_MULTIPLE == option)
 				return m_wmQuantToLineLenMultiple;
 
 			else if (OPT_ONE_CHUNK_PER_PACKET == option)
@@ -1064,7 +1064,7 @@ namespace CPhyGen
 
 				}//canceled
 
-				DisplayCmd(cmd, restarting: false, leave: true, wait: false);
+				DisplayCmd(cmd, false, true, false);
 
 				if (!m_macro)
 				{
@@ -1205,7 +1205,7 @@ namespace CPhyGen
 			cmd.BTA = ((cmd.cmdDef.cmdCode == 4 || cmd.cmdDef.cmdCode == 6
 				|| cmd.cmdDef.nonPktCmd == 2) ? true : false);
 
-			DisplayCmd(cmd, restarting: true, leave: true, wait: false);
+			DisplayCmd(cmd, true, true, false);
 
 		}//END CommonSelectedIndexChanged()
 		/*********************************************************/
@@ -1241,8 +1241,8 @@ namespace CPhyGen
 			if (BelriTia.FileIO.BrowseOpenFile(FileNameTextBox.Text, true, ref browsedFile, null))
 			{
 				FileNameTextBox.Text = browsedFile;
-				ExtractCmd(ref m_saveCmd, restarting: false, leave: true);
-				DisplayCmd(m_saveCmd, restarting: true, leave: true, wait: false);
+				ExtractCmd(ref m_saveCmd, false, true);
+				DisplayCmd(m_saveCmd, true, true, false);
 			}
 
 		}//END: BrowseButton_Click()

@@ -206,7 +206,7 @@ namespace CPhyGen
             String sendCmd = "# SEND_VALTAVIK_CMD ";
 
             cmdCode = cmd.cmdDef.cmdCode;
-            String cmdToken;
+            String cmdToken = "";
             // Non-packet commands are moved into a separate code range before the token lookup.
             // Most codes become 256 + nonPktCmd (9 → 265), but 12, 22 to 24 and 28 do not follow
             // that pattern. Unlisted values become -1.
@@ -380,7 +380,7 @@ namespace CPhyGen
                 // DSI.
                 cmdCode = cmdCode + (m_isDSI ? 1024 : 1280);
             }
-            rc = GetRPCScriptString(cmdCode, TOKEN_TYPE_SEND_VALTAVIK_CMD, out cmdToken);
+            rc = GetRPCScriptString(cmdCode, TOKEN_TYPE_SEND_VALTAVIK_CMD, ref cmdToken);
             if (rc < 0)
                 return ScriptError(rc, " mapping cmdCode " + cmd.cmdDef.cmdCode.ToString() + " to name");
             sendCmd += cmdToken + " ";
@@ -397,7 +397,7 @@ namespace CPhyGen
                     cmdToken = "0";
                 else
                 {
-                    rc = GetRPCScriptString(cmd.dcsCmdDef.DCSCmd, TOKEN_TYPE_SEND_VALTAVIK_CMD, out cmdToken);
+                    rc = GetRPCScriptString(cmd.dcsCmdDef.DCSCmd, TOKEN_TYPE_SEND_VALTAVIK_CMD, ref cmdToken);
                     if (rc < 0)
                         return ScriptError(rc, " mapping dcsCmdCode " + cmd.dcsCmdDef.DCSCmd.ToString() + " to name");
                 }
@@ -447,7 +447,7 @@ namespace CPhyGen
                     (cmdCode == 276))
                 {
                     double v = 0;
-                    BelriTia.Util.ParseDouble(cmd.argVals[0],  out v);
+                    BelriTia.Util.ParseDouble(cmd.argVals[0],  ref v);
                     cmd.argVals[0] = "" + (int)(v * 1000.0);
                 }
                 // Exactly three argument slots are always written. A VC argument is skipped
@@ -566,7 +566,7 @@ namespace CPhyGen
         {
             const int TOKEN_TYPE_SET_WM_IMAGE_DECODE_FORMAT = 256;
             const int SCRIPT_PARAM_MASK_RGB_BIT_ORDER = 0x40000;
-            string token;
+            string token = "";
 
             if (!ScriptRecording)
                 return 0;
@@ -596,12 +596,12 @@ namespace CPhyGen
 
             // The return codes of these token lookups are not checked, so the line is written
             // whatever token comes back.
-            GetRPCScriptString(m_wmVideoFormat, TOKEN_TYPE_SET_WM_IMAGE_DECODE_FORMAT, out token);
+            GetRPCScriptString(m_wmVideoFormat, TOKEN_TYPE_SET_WM_IMAGE_DECODE_FORMAT, ref token);
             cmd = "# SET_WM_IMAGE_DECODE_FORMAT " + token;
             rc = ScriptWriteLine(cmd);
             if (rc < 0) return rc;
 
-            GetRPCScriptString(m_wmRGBBitOrder, SCRIPT_PARAM_MASK_RGB_BIT_ORDER, out token);
+            GetRPCScriptString(m_wmRGBBitOrder, SCRIPT_PARAM_MASK_RGB_BIT_ORDER, ref token);
             cmd = "# SET_RGB_RGB_BIT_ORDER " + token;
             rc = ScriptWriteLine(cmd);
             if (rc < 0) return rc;

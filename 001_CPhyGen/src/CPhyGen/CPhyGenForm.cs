@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections.Generic;
 using BelriTia;
-using MessageBoxExLib;
 using System.Collections;
 using System.Reflection;
 using System.Runtime.Remoting;

@@ -209,10 +209,10 @@ namespace CPhyGen
             // This may be "<custom>"; callers that keep a name set it afterwards.
             config.name = ConfigComboBox.Text;
 
-            bool success = Util.ParseInt(SliceWidthTextBox.Text, config.sliceWidth, out config.sliceWidth);
+            bool success = Util.ParseInt(SliceWidthTextBox.Text, config.sliceWidth, ref config.sliceWidth);
             CheckParseErr(success, ref printErr, "Slice Width");
 
-            success = Util.ParseInt(SliceHeightTextBox.Text, config.sliceHeight, out config.sliceHeight);
+            success = Util.ParseInt(SliceHeightTextBox.Text, config.sliceHeight, ref config.sliceHeight);
             CheckParseErr(success, ref printErr, "Slice Height");
 
             config.useYUVInput = UseYUVInputCheckBox.Checked;
@@ -446,7 +446,7 @@ namespace CPhyGen
 
             string[] fileExtFilters = new string[] { "cfg"};
 
-            bool success = FileIO.BrowseOpenFile(ConfigFileTextBox.Text, true, out newFn, fileExtFilters);
+            bool success = FileIO.BrowseOpenFile(ConfigFileTextBox.Text, true, ref newFn, fileExtFilters);
 
             if (success)
             {

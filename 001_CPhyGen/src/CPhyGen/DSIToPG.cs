@@ -444,7 +444,7 @@ namespace CPhyGen
 
             // THIRD BLANK is after the active area
             bool useHFrntPorchBlank = timing.HFPBlankMode != 2;
-            if (fd.HActivePix * fd.bitsPerPixel % 8 != 0)
+            if (timing.HActivePix * fd.bitsPerPixel % 8 != 0)
             {
                 return ERR.RErr(-1, "Error: HActive must be an integral number of bytes");
             }

@@ -1,5 +1,4 @@
 using CyUSB;
-using MessageBoxExLib;
 using System;
 using System.Media;
 using System.Windows.Forms;

@@ -1,0 +1,9 @@
+using System;
+
+namespace CPhyGen
+{
+    public static class STD
+    {
+        public const int DSI = RPCDefs.STD_DSI;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CPhyGen
+{
+    public enum VideoFormat
+    {
+        DSCCompression = RPCDefs.FMT_DSC_COMPRESSED
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace DravoRa
+{
+    public class ColorChangedEventArgs : EventArgs
+    {
+    }
+}
