@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 using Xunit;
 
@@ -9,9 +8,9 @@ namespace CPhyGen.Tests
         [Fact]
         public void DesignerCreatesNamedArgControls()
         {
-            // CPhyGenForm is internal, so it is built by name the way MainForm builds it (new CPhyGenForm()).
-            Type formType = Type.GetType("CPhyGen.CPhyGenForm, CPhyGen", true);
-            using (Form form = (Form)Activator.CreateInstance(formType, true))
+            // MainForm builds the form and reads its AutoScaleDimensions for the DPI.
+            CPhyGenForm form = App.Form;
+            App.Ui(() =>
             {
                 for (int i = 1; i <= 10; i++)
                 {
@@ -20,12 +19,9 @@ namespace CPhyGen.Tests
                     Assert.IsType<Label>(Assert.Single(form.Controls.Find("ArgLabel" + i, true)));
                 }
                 for (int p = 1; p <= 4; p++)
-                {
                     Assert.IsType<TabPage>(Assert.Single(form.Controls.Find("CmdPage" + p, true)));
-                }
-                form.AutoScaleMode = AutoScaleMode.Dpi;
                 Assert.Equal(96F, form.AutoScaleDimensions.Width);
-            }
+            });
         }
     }
 }
