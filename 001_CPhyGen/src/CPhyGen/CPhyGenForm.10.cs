@@ -646,6 +646,7 @@ namespace CPhyGen {
                 break;
 
             // arguments INT
+            case 1280:
             case 260:
             case 273:
             case 11:
@@ -713,7 +714,6 @@ namespace CPhyGen {
                 break;
 
             // arguments STRING
-            case 1280:
             case 1286:
             case 1285:
             case 1024:

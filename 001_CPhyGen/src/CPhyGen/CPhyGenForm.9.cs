@@ -602,7 +602,7 @@ namespace CPhyGen
             if (rc < 0) return rc;
 
             GetRPCScriptString(m_wmRGBBitOrder, SCRIPT_PARAM_MASK_RGB_BIT_ORDER, ref token);
-            cmd = "# SET_RGB_RGB_BIT_ORDER " + token;
+            cmd = "# SET_WM_RGB_BIT_ORDER " + token;
             rc = ScriptWriteLine(cmd);
             if (rc < 0) return rc;
             return 0;
