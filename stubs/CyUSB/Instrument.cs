@@ -279,8 +279,9 @@ namespace CyUSB
                     }
                     break;
                 case REG_FMC_PERIPH_IRQ:
-                    // bit 1: algorithmic pattern write over the range set through the DDR port
-                    if ((rise & 2) != 0)
+                    // bit 1 (test enable): each write with it set starts the algorithmic pattern
+                    // write over the range set through the DDR port; the program never clears it
+                    if ((v & 2) != 0)
                     {
                         m_patAddr = m_ddrWrAddr;
                         m_patLen = m_ddrWrLeft;

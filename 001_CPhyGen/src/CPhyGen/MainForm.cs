@@ -1287,15 +1287,15 @@ public partial class MainForm : Form
         m_debugDlg.Init(G.m_comm, this);
 
       if (!m_debugDlg.Visible)
-        m_debugDlg.Show(this);
+        m_debugDlg.Show();
 
       if (m_debugDlg.WindowState == FormWindowState.Minimized)
         m_debugDlg.WindowState = FormWindowState.Normal;
 
       m_debugDlg.BringToFront();
       m_debugDlg.Activate();
-      // The owner is cleared after Show(this), so the dialog is no longer tied to the main form's
-      // window.
+      // Shown without an owner and the owner cleared, so the dialog is not tied to the main form's
+      // window (Mono hides a form whose owner is cleared after Show(this)).
       m_debugDlg.Owner = null;
       G.m_pgForm.EnableStatusUpdate(false);
       b = true;

@@ -1,0 +1,100 @@
+using System.Reflection;
+using System.Windows.Forms;
+using BelriTia;
+using Xunit;
+
+namespace CPhyGen.Tests
+{
+    /// <summary>
+    /// Jobs that need the attached instrument (serial 1234 of the CyUSB stand-in). Each test
+    /// connects as the UI does and disconnects at the end, so later tests run offline.
+    /// </summary>
+    public class DeviceTests
+    {
+        [Fact]
+        public void ConnectSendAndDisconnect()
+        {
+            App.Ui(() =>
+            {
+                try
+                {
+                    Assert.Equal(0, App.Main.Connect(1234));
+                    Assert.Equal(1234, G.m_serNum);
+                    Assert.Equal("Ready.", App.Main.GetStatus());
+                    var devLabel = (ToolStripStatusLabel)typeof(MainForm).GetField("devLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.Main);
+                    Assert.Equal("1234 -- v2.10", devLabel.Text);
+
+                    // the Send button with the form's current packet command
+                    ((Button)App.Form.Controls.Find("SendButton", true)[0]).PerformClick();
+                    Assert.StartsWith("Command sent", App.Main.GetStatus());
+                    Assert.True(G.m_inst.IsPGRunning());
+                    // the processor's go bit is set in the instrument, and it is not yet at its end
+                    int ldrCtl = 0;
+                    Assert.Equal(0, G.m_comm.GetReg(30, ref ldrCtl));
+                    Assert.Equal(1, ldrCtl & 1);
+                    Assert.False(G.m_inst.IsWaitingAtEnd());
+                }
+                finally
+                {
+                    App.Main.Disconnect();
+                }
+                Assert.Equal(0, G.m_serNum);
+                Assert.False(G.m_inst.IsPGRunning());
+            });
+        }
+
+        [Fact]
+        public void FlashProgramAndVerify()
+        {
+            byte[] image = new byte[0x3000];
+            for (int i = 0; i < image.Length; i++)
+                image[i] = (byte)(i * 7 + (i >> 8));
+            App.Ui(() =>
+            {
+                try
+                {
+                    Assert.Equal(0, App.Main.Connect(1234));
+                    PELNOFENComm comm = G.m_commSupport.m_pelnofenComm;
+                    ProgState state = new ProgState();
+                    // the firmware dialog's program and verify calls
+                    Assert.Equal(0, comm.ProgramPLDFlash(3, image, image.Length, state));
+                    Assert.Equal(ProgState.PS_DONE_SUCCESS, state.statusCode);
+                    Assert.Equal(0, comm.VerifyPLDFlash(3, 3, image, image.Length, false, state, true));
+                    Assert.Equal("Verify successful.", state.statusString);
+
+                    image[0x1234] ^= 0x10;
+                    Assert.Equal(1, comm.VerifyPLDFlash(3, 3, image, image.Length, false, state, true));
+                    Assert.StartsWith("Verify completed with 1 errors (first address = 0x1237)", state.statusString);
+                }
+                finally
+                {
+                    App.Main.Disconnect();
+                }
+            });
+        }
+
+        [Fact]
+        public void LicensedFeaturesRefusedWhileConnected()
+        {
+            App.Ui(() =>
+            {
+                try
+                {
+                    Assert.Equal(0, App.Main.Connect(1234));
+                    Assert.False(DSCCodec.IsLicensed());
+                    Assert.Equal(-6, DSCCodec.CheckLicense());
+                    Assert.Equal("Error: instrument is not licensed for DSC compression support", ERR.m_errorMsg);
+                    Assert.Equal(-6, G.m_dsiToPG.CheckLicense(true));
+                    Assert.Equal("Error: instrument is not licensed for CSI compression", ERR.m_errorMsg);
+                    Assert.Equal(0, G.m_dsiToPG.CheckLicense(false));
+                }
+                finally
+                {
+                    App.Main.Disconnect();
+                }
+                // offline (serial 0) the licence passes; sending stays blocked there
+                Assert.Equal(0, DSCCodec.CheckLicense());
+            });
+        }
+    }
+}

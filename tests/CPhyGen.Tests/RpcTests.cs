@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using CPhyGen;
+using CPhyGenCtlRPC;
+using Xunit;
+
+namespace CPhyGen.Tests
+{
+    public class RpcTests
+    {
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void ClientDrivesTheProgramThroughEachArgumentKind()
+        {
+            CPhyGenForm form = App.Form;
+            int port = FreePort();
+            int std = App.Ui(() => form.GetStandard());
+            CPhyTiming timing = Field<CPhyTiming>(form, "m_CPhyTiming");
+            double interval = form.m_wmPartInterval, skew = timing.m_maxSkewDelay;
+            bool lane2 = timing.m_default[2];
+            List<Cmd> list = null, saved = null;
+            Action update = () => form.GetType().GetMethod("UpdateCmdNameCombo", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(form, null);
+            RPCClient client = new RPCClient();
+            try
+            {
+                Assert.Equal(0, App.Ui(() => form.SetRPCEnable(true, port)));
+                Assert.True(form.GetRPCEnable());
+                Assert.Equal(0, client.Connect(IPAddress.Loopback.ToString(), port));
+                RPCScript rpc = new RPCScript(client.RPCCommand);
+                string err = "", status = "";
+
+                // int: the standard (a set command through UIGetRPCArgs returns the bytes parsed)
+                Assert.True(0 <= rpc.RPCCmd(RPCCmds.SET_VALTAVIK_STANDARD, RPCDefs.STD_DSI, ref err, ref status));
+                Assert.Equal(RPCDefs.STD_DSI, App.Ui(() => form.GetStandard()));
+                list = Field<List<Cmd>>(form, "m_curCmdList");
+                saved = new List<Cmd>(list);
+                App.Ui(() => { list.AddRange(form.CmdListDefaultCallback()); update(); });
+                // none: the named-command count
+                Assert.Equal(list.Count, rpc.RPCCmd(RPCCmds.GET_NAMED_CMD_COUNT, ref err, ref status));
+                // string: select a named command; an unknown one reports its error text
+                string name = list[1].name;
+                Assert.True(0 <= rpc.RPCCmd(RPCCmds.SELECT_NAMED_CMD, name, ref err, ref status));
+                Assert.Equal(1, App.Ui(() => Field<System.Windows.Forms.ComboBox>(form, "CmdNameCombo").SelectedIndex));
+                Assert.Equal(ERR.m_BAD_RPC_ARGS, rpc.RPCCmd(RPCCmds.SELECT_NAMED_CMD, "no such cmd", ref err, ref status));
+                Assert.Contains("no such cmd", err);
+                // float: partition interval
+                Assert.Equal(0, rpc.RPCCmd(RPCCmds.SET_WM_PARTITION_INTERVAL, 2.5f, ref err, ref status));
+                Assert.Equal(2.5, form.m_wmPartInterval);
+                // bool: lane delays on
+                Assert.Equal(0, rpc.RPCCmd(RPCCmds.SET_ENABLE_LANE_DELAYS, true, ref err, ref status));
+                Assert.Equal(1.5e-8, timing.m_maxSkewDelay);
+                // two ints: lane 2 uses the lane-0 default
+                Assert.Equal(0, rpc.RPCCmd(RPCCmds.SET_CPHY_LANE_DEFAULT, 2, 1, ref err, ref status));
+                Assert.True(timing.m_default[2]);
+                // two strings: the second is checked (the DSC file's extension)
+                Assert.Equal(-1, rpc.RPCCmd(RPCCmds.DSC_COMPRESS_FILE, "in.bmp", "out.txt", ref err, ref status));
+                Assert.Contains(".DSC", err);
+
+                // argument errors as the server maps them
+                Assert.Equal(ERR.m_UNDERFLOW_ERROR, rpc.RPCCmd(RPCCmds.DSC_COMPRESS_FILE, "in.bmp", ref err, ref status));
+                Assert.Equal(ERR.CMDFMTERR, rpc.RPCCmd(RPCCmds.SELECT_NAMED_CMD, 5, ref err, ref status));
+                Assert.Equal(ERR.m_BAD_RPC_CMD, rpc.RPCCmd(99999, ref err, ref status));
+
+                client.Disconnect();
+                Assert.Equal(0, App.Ui(() => form.SetRPCEnable(false)));
+                Assert.False(form.GetRPCEnable());
+                Assert.True(client.Connect(IPAddress.Loopback.ToString(), port) < 0);
+                // The port was freed: RPC can be enabled on it again.
+                Assert.Equal(0, App.Ui(() => form.SetRPCEnable(true, port)));
+            }
+            finally
+            {
+                client.Disconnect();
+                App.Ui(() => form.SetRPCEnable(false));
+                if (list != null)
+                    App.Ui(() => { list.Clear(); list.AddRange(saved); update(); });
+                App.Ui(() => form.SetStandard(std, true, false));
+                form.m_wmPartInterval = interval;
+                timing.SetMaxSkewDelay(skew);
+                timing.m_default[2] = lane2;
+            }
+        }
+
+        [Fact]
+        public void MarshalErrorPaths()
+        {
+            byte[] buf;
+            int a = 0, b = 0;
+            string s = "";
+            Assert.True(MyMarshal.MarshalArgs(out buf, 7) > 0);
+            Assert.Equal(-8, MyMarshal.ParseArgs(buf, ref a, ref b));      // too few
+            Assert.Equal(0, a);                                             // nothing set
+            Assert.Equal(-7, MyMarshal.ParseArgs(buf, ref s));             // wrong type
+            bool flag = false;
+            Assert.Equal(buf.Length, MyMarshal.ParseArgs(buf, ref flag));  // an int serves as a bool
+            Assert.True(flag);
+
+            MyMarshal.MarshalArgs(out buf, "abc");
+            byte[] cut = new byte[buf.Length - 1];
+            Array.Copy(buf, cut, cut.Length);
+            Assert.True(MyMarshal.ParseArgs(cut, ref s) < 0);              // string runs past the end
+            buf[0] = 99;
+            Assert.True(MyMarshal.ParseArgs(buf, ref s) < 0);              // unknown type code
+            Assert.Equal("", s);
+        }
+    }
+}
