@@ -484,7 +484,7 @@ namespace BelriTia
             codecThread.Start(args);
             // Busy-waits until the thread has started. Without this, the IsAlive check in the
             // polling loop could be false before the thread ran, and the loop would end at once.
-            do { } while (codecThread.IsAlive == false);
+            do { } while (codecThread.IsAlive == false && !codecThread.Join(0));
             // Poll progress
             do
             {
