@@ -713,14 +713,14 @@ namespace CPhyGen
             this.ButtonTabControl.Location = new System.Drawing.Point(400, 8);
             this.ButtonTabControl.Name = "ButtonTabControl";
             this.ButtonTabControl.SelectedIndex = 0;
-            this.ButtonTabControl.Size = new System.Drawing.Size(382, 420);
+            this.ButtonTabControl.Size = new System.Drawing.Size(382, 478);
             this.ButtonTabControl.TabIndex = 49;
             // 
             // CmdPage1
             // 
             this.CmdPage1.Location = new System.Drawing.Point(4, 24);
             this.CmdPage1.Name = "CmdPage1";
-            this.CmdPage1.Size = new System.Drawing.Size(374, 392);
+            this.CmdPage1.Size = new System.Drawing.Size(374, 450);
             this.CmdPage1.TabIndex = 50;
             this.CmdPage1.Text = "Page 1";
             // 
@@ -728,7 +728,7 @@ namespace CPhyGen
             // 
             this.CmdPage2.Location = new System.Drawing.Point(4, 24);
             this.CmdPage2.Name = "CmdPage2";
-            this.CmdPage2.Size = new System.Drawing.Size(374, 392);
+            this.CmdPage2.Size = new System.Drawing.Size(374, 450);
             this.CmdPage2.TabIndex = 51;
             this.CmdPage2.Text = "Page 2";
             // 
@@ -736,7 +736,7 @@ namespace CPhyGen
             // 
             this.CmdPage3.Location = new System.Drawing.Point(4, 24);
             this.CmdPage3.Name = "CmdPage3";
-            this.CmdPage3.Size = new System.Drawing.Size(374, 392);
+            this.CmdPage3.Size = new System.Drawing.Size(374, 450);
             this.CmdPage3.TabIndex = 52;
             this.CmdPage3.Text = "Page 3";
             // 
@@ -744,14 +744,14 @@ namespace CPhyGen
             // 
             this.CmdPage4.Location = new System.Drawing.Point(4, 24);
             this.CmdPage4.Name = "CmdPage4";
-            this.CmdPage4.Size = new System.Drawing.Size(374, 392);
+            this.CmdPage4.Size = new System.Drawing.Size(374, 450);
             this.CmdPage4.TabIndex = 53;
             this.CmdPage4.Text = "Page 4";
             // 
             // PGRunningLabel
             // 
             this.PGRunningLabel.AutoSize = true;
-            this.PGRunningLabel.Location = new System.Drawing.Point(400, 436);
+            this.PGRunningLabel.Location = new System.Drawing.Point(400, 494);
             this.PGRunningLabel.Name = "PGRunningLabel";
             this.PGRunningLabel.Size = new System.Drawing.Size(50, 13);
             this.PGRunningLabel.Text = "PG: ---";
@@ -759,7 +759,7 @@ namespace CPhyGen
             // HSBitRateLabel
             // 
             this.HSBitRateLabel.AutoSize = true;
-            this.HSBitRateLabel.Location = new System.Drawing.Point(600, 436);
+            this.HSBitRateLabel.Location = new System.Drawing.Point(600, 494);
             this.HSBitRateLabel.Name = "HSBitRateLabel";
             this.HSBitRateLabel.Size = new System.Drawing.Size(90, 13);
             this.HSBitRateLabel.Text = "HS Sym Rate: ---";
@@ -767,7 +767,7 @@ namespace CPhyGen
             // DataLabel
             // 
             this.DataLabel.AutoSize = true;
-            this.DataLabel.Location = new System.Drawing.Point(400, 456);
+            this.DataLabel.Location = new System.Drawing.Point(400, 514);
             this.DataLabel.Name = "DataLabel";
             this.DataLabel.Size = new System.Drawing.Size(50, 13);
             this.DataLabel.Text = "Data: --";
@@ -775,7 +775,7 @@ namespace CPhyGen
             // ContentionLabel
             // 
             this.ContentionLabel.AutoSize = true;
-            this.ContentionLabel.Location = new System.Drawing.Point(600, 456);
+            this.ContentionLabel.Location = new System.Drawing.Point(600, 514);
             this.ContentionLabel.Name = "ContentionLabel";
             this.ContentionLabel.Size = new System.Drawing.Size(90, 13);
             this.ContentionLabel.Text = "Contention: ---";
@@ -783,14 +783,14 @@ namespace CPhyGen
             // DUTRespLabel
             // 
             this.DUTRespLabel.AutoSize = true;
-            this.DUTRespLabel.Location = new System.Drawing.Point(400, 476);
+            this.DUTRespLabel.Location = new System.Drawing.Point(400, 534);
             this.DUTRespLabel.Name = "DUTRespLabel";
             this.DUTRespLabel.Size = new System.Drawing.Size(80, 13);
             this.DUTRespLabel.Text = "DUT Resp: ---";
             // 
             // ViewDUTResponseButton
             // 
-            this.ViewDUTResponseButton.Location = new System.Drawing.Point(482, 472);
+            this.ViewDUTResponseButton.Location = new System.Drawing.Point(482, 530);
             this.ViewDUTResponseButton.Name = "ViewDUTResponseButton";
             this.ViewDUTResponseButton.Size = new System.Drawing.Size(30, 20);
             this.ViewDUTResponseButton.TabIndex = 54;
@@ -801,14 +801,14 @@ namespace CPhyGen
             // DUTResp2Label
             // 
             this.DUTResp2Label.AutoSize = true;
-            this.DUTResp2Label.Location = new System.Drawing.Point(400, 494);
+            this.DUTResp2Label.Location = new System.Drawing.Point(400, 552);
             this.DUTResp2Label.Name = "DUTResp2Label";
             this.DUTResp2Label.Size = new System.Drawing.Size(0, 13);
             this.DUTResp2Label.Text = "";
             // 
             // ResetStatusButton
             // 
-            this.ResetStatusButton.Location = new System.Drawing.Point(400, 522);
+            this.ResetStatusButton.Location = new System.Drawing.Point(400, 580);
             this.ResetStatusButton.Name = "ResetStatusButton";
             this.ResetStatusButton.Size = new System.Drawing.Size(92, 30);
             this.ResetStatusButton.TabIndex = 55;
@@ -817,7 +817,7 @@ namespace CPhyGen
             // 
             // GetDUTRespButton
             // 
-            this.GetDUTRespButton.Location = new System.Drawing.Point(496, 522);
+            this.GetDUTRespButton.Location = new System.Drawing.Point(496, 580);
             this.GetDUTRespButton.Name = "GetDUTRespButton";
             this.GetDUTRespButton.Size = new System.Drawing.Size(92, 30);
             this.GetDUTRespButton.TabIndex = 56;
@@ -826,7 +826,7 @@ namespace CPhyGen
             // 
             // TrigEvtButton
             // 
-            this.TrigEvtButton.Location = new System.Drawing.Point(592, 522);
+            this.TrigEvtButton.Location = new System.Drawing.Point(592, 580);
             this.TrigEvtButton.Name = "TrigEvtButton";
             this.TrigEvtButton.Size = new System.Drawing.Size(92, 30);
             this.TrigEvtButton.TabIndex = 57;
@@ -835,7 +835,7 @@ namespace CPhyGen
             // 
             // HostEvtButton
             // 
-            this.HostEvtButton.Location = new System.Drawing.Point(688, 522);
+            this.HostEvtButton.Location = new System.Drawing.Point(688, 580);
             this.HostEvtButton.Name = "HostEvtButton";
             this.HostEvtButton.Size = new System.Drawing.Size(92, 30);
             this.HostEvtButton.TabIndex = 58;
@@ -846,7 +846,7 @@ namespace CPhyGen
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
-            this.ClientSize = new System.Drawing.Size(790, 586);
+            this.ClientSize = new System.Drawing.Size(790, 644);
             this.ControlBox = false;
             this.Controls.Add(this.HostEvtButton);
             this.Controls.Add(this.TrigEvtButton);
