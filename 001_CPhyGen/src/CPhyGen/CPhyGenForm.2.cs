@@ -472,6 +472,7 @@ namespace CPhyGen
             // Rebinding clears the selection; m_lock keeps the handlers from seeing the rebinding
             // as a user change.
             m_lock = true;
+            ((CurrencyManager)BindingContext[m_curCmdList]).Refresh();     // the list may have shrunk since it was last bound
             CmdNameCombo.DataSource = null;
             CmdNameCombo.DataSource = m_curCmdList;
             CmdNameCombo.SelectedIndex = -1;
