@@ -1,5 +1,5 @@
 using System;
-using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -32,8 +32,23 @@ namespace CPhyGen.Tests
             }
         }
 
+        [DllImport("libX11.so.6")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+
+        static IntPtr s_display;
+
         static void Start()
         {
+            // xvfb-run starts Xvfb without -noreset, so the server resets when its last client
+            // leaves; Mono's WinForms opens the display, closes it and opens it again, and that
+            // second open now and then fails or crashes during the reset. A connection held for
+            // the whole run keeps the server from resetting.
+            for (int i = 0; i < 50 && s_display == IntPtr.Zero; i++)
+            {
+                s_display = XOpenDisplay(IntPtr.Zero);
+                if (s_display == IntPtr.Zero)
+                    Thread.Sleep(100);
+            }
             MsgBox.m_autoResponseEnable = true;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread t = new Thread(() =>
@@ -41,7 +56,7 @@ namespace CPhyGen.Tests
                 MainForm f = new MainForm();
                 f.Load += (o, e) =>
                 {
-                    ((System.Windows.Forms.Timer)typeof(MainForm).GetField("m_schedTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).Stop();
+                    UiDrive.Field<System.Windows.Forms.Timer>(f, "m_schedTimer").Stop();
                     s_main = f;
                     ready.Set();
                 };
@@ -51,12 +66,26 @@ namespace CPhyGen.Tests
             t.IsBackground = true;
             t.Start();
             ready.WaitOne();
+            // Mono raises Load before it records the form's thread; until then Invoke would run
+            // the delegate on the calling (test) thread.
+            while (!s_main.InvokeRequired)
+                Thread.Sleep(10);
         }
 
         /// <summary>Runs a on the UI thread, as a menu click or button would.</summary>
-        public static void Ui(Action a) { Main.Invoke(a); }
+        public static void Ui(Action a) { Ui(() => { a(); return 0; }); }
 
-        public static T Ui<T>(Func<T> f) { return (T)Main.Invoke(f); }
+        /// <summary>Runs f on the UI thread; the dialogs it opens are worked by UiDrive.WhenOpen.</summary>
+        public static T Ui<T>(Func<T> f)
+        {
+            if (!Main.InvokeRequired)
+                return f();
+            return (T)Main.Invoke((Func<T>)(() =>
+            {
+                try { return f(); }
+                finally { UiDrive.EndUiCall(); }
+            }));
+        }
 
         public static CPhyGenForm Form { get { Main.GetType(); return G.m_pgForm; } }
     }

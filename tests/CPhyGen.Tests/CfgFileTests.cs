@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
     public class CfgFileTests
     {
-        const BindingFlags ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static T Field<T>(object o, string name) { return CmdEditTests.Field<T>(o, name); }
-
         static List<Cmd> CurList() { return Field<List<Cmd>>(App.Form, "m_curCmdList"); }
 
         static Button Btn(int i) { return Field<Button[]>(App.Form, "m_cmdButtonsAllPages")[i]; }
@@ -35,7 +31,7 @@ namespace CPhyGen.Tests
                     for (int i = 0; i < CPhyGenForm.BUTTON_TOTAL_COUNT; i++) Btn(i).Text = CPhyGenForm.UNASSIGNED;
                     form.ExchangeButtonCmds(false);
                     form.UpdateCmdButtonLabels();
-                    typeof(MainForm).GetField("m_configFileName", ALL).SetValue(App.Main, cfgName);
+                    Set(App.Main, "m_configFileName", cfgName);
                 });
             }
         }
@@ -154,8 +150,7 @@ namespace CPhyGen.Tests
         [Fact]
         public void AppSettingsWrittenAtExitAreReadAtNextStart()
         {
-            MethodInfo xfer = typeof(MainForm).GetMethod("XferAppSettings", ALL);
-            Func<string, bool, bool> Xfer = (fn, write) => App.Ui(() => (bool)xfer.Invoke(App.Main, new object[] { fn, write }));
+            Func<string, bool, bool> Xfer = (fn, write) => App.Ui(() => (bool)Call(App.Main, "XferAppSettings", fn, write));
             CPhyGenForm form = App.Form;
             string fn1 = Path.Combine(Path.GetTempPath(), "jobsA_App.Config");
             double rate = form.m_hsBitRate;

@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using CustomControls;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
     public class CmdEditTests
     {
-        const BindingFlags ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
-        internal static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, ALL).GetValue(o); }
-
         internal static T Ctl<T>(string name) where T : Control { return (T)App.Form.Controls.Find(name, true)[0]; }
 
         /// <summary>Sets the form's current command list and rebinds its name combo, as the form does after each change.</summary>
@@ -24,7 +19,7 @@ namespace CPhyGen.Tests
             List<Cmd> items = cmds.ToList();
             l.Clear();
             l.AddRange(items);
-            typeof(CPhyGenForm).GetMethod("UpdateCmdNameCombo", ALL, null, Type.EmptyTypes, null).Invoke(App.Form, null);
+            Call(App.Form, "UpdateCmdNameCombo");
             App.Form.UpdateCmdButtonLabels();
         }
 
@@ -33,23 +28,12 @@ namespace CPhyGen.Tests
         /// <summary>Presses Save and answers its name dialog with name (null: Cancel), as a user does.</summary>
         static void SaveAs(string name)
         {
-            bool done = false;
-            App.Main.BeginInvoke((Action)(() => { Ctl<Button>("SaveButton").PerformClick(); done = true; }));
-            TextFieldEntry dlg = null;
-            for (int i = 0; i < 200 && dlg == null; i++)
-            {
-                Thread.Sleep(50);
-                dlg = App.Ui(() => Application.OpenForms.OfType<TextFieldEntry>().FirstOrDefault(f => f.Visible));
-            }
-            Assert.NotNull(dlg);
             App.Ui(() =>
             {
-                Field<TextBox>(dlg, "ValueTextBox").Text = name ?? "";
-                if (name == null) dlg.DialogResult = DialogResult.Cancel;
-                else Field<Button>(dlg, "OKButton").PerformClick();
+                if (name == null) WhenOpen<TextFieldEntry>(d => { });
+                else Enter(name);
+                Ctl<Button>("SaveButton").PerformClick();
             });
-            for (int i = 0; i < 200 && !App.Ui(() => done); i++)
-                Thread.Sleep(50);
         }
 
         /// <summary>Picks pktType, types args, presses Save and names the command, as a user does.</summary>
@@ -173,7 +157,7 @@ namespace CPhyGen.Tests
             {
                 SetList(App.Form.CmdListDefaultCallback());
                 Ctl<ComboBox>("CmdNameCombo").SelectedIndex = 4;
-                typeof(CPhyGenForm).GetMethod("DelCmd", ALL).Invoke(App.Form, new object[] { "Turn On Periph", false, false });
+                Call(App.Form, "DelCmd", "Turn On Periph", false, false);
                 Assert.Equal("ULPS", Ctl<ComboBox>("CmdNameCombo").Text);
                 Assert.Equal(4, Ctl<ComboBox>("CmdNameCombo").Items.Count);
             }));

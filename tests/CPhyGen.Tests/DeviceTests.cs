@@ -1,7 +1,7 @@
-using System.Reflection;
 using System.Windows.Forms;
 using BelriTia;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
@@ -21,7 +21,7 @@ namespace CPhyGen.Tests
                     Assert.Equal(0, App.Main.Connect(1234));
                     Assert.Equal(1234, G.m_serNum);
                     Assert.Equal("Ready.", App.Main.GetStatus());
-                    var devLabel = (ToolStripStatusLabel)typeof(MainForm).GetField("devLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.Main);
+                    var devLabel = Field<ToolStripStatusLabel>(App.Main, "devLabel");
                     Assert.Equal("1234 -- v2.10", devLabel.Text);
 
                     // the Send button with the form's current packet command

@@ -1,58 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using BelriTia;
 using CPhyGen;
 using CustomControls;
 using Microsoft.Win32;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
     public class DialogTests
     {
-        const BindingFlags ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, ALL).GetValue(o); }
-
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethods(ALL).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(o, args);
-        }
-
-        static void Click(object dlg, string button) { Field<Button>(dlg, button).PerformClick(); }
-
-        static Exception s_error;
-
-        /// <summary>
-        /// Queues act for the modal dialog of type T that the next UI call opens, as a user would
-        /// work it; a dialog that act leaves open is cancelled, and an exception is kept in s_error.
-        /// </summary>
-        static void WhenOpen<T>(Action<T> act) where T : Form
-        {
-            List<T> before = Application.OpenForms.OfType<T>().ToList();
-            Action run = null;
-            run = () =>
-            {
-                T dlg = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !before.Contains(f));
-                if (dlg == null)
-                {
-                    App.Main.BeginInvoke(run);
-                    return;
-                }
-                try { act(dlg); }
-                catch (Exception e) { s_error = s_error ?? e; }
-                finally
-                {
-                    if (dlg.Visible && dlg.DialogResult == DialogResult.None)
-                        dlg.DialogResult = DialogResult.Cancel;
-                }
-            };
-            App.Main.BeginInvoke(run);
-        }
-
         static void Rename(ListDlg<Cmd> dlg, int inx, string name)
         {
             Field<ListBox>(dlg, "ItemListBox").SelectedIndex = inx;
@@ -78,11 +38,10 @@ namespace CPhyGen.Tests
                     list.Clear();
                     list.AddRange(form.CmdListDefaultCallback());
                     defs = list.Select(c => c.name).ToList();
-                    form.GetType().GetField("m_sortCmdList", ALL).SetValue(form, false);
+                    Set(form, "m_sortCmdList", false);
                     Call(form, "UpdateCmdNameCombo");
                     WhenOpen(act);
                     Call(form, "EditCmdListButton_Click", null, EventArgs.Empty);
-                    Assert.Null(s_error);
                     result = Field<List<Cmd>>(form, "m_curCmdList").Select(c => c.name).ToList();
                     Assert.Same(list, Field<List<Cmd>>(form, "m_curCmdList"));
                     Assert.Equal(result, Field<ComboBox>(form, "CmdNameCombo").Items.Cast<Cmd>().Select(c => c.name));
@@ -91,7 +50,7 @@ namespace CPhyGen.Tests
                 {
                     list.Clear();
                     list.AddRange(saved);
-                    form.GetType().GetField("m_sortCmdList", ALL).SetValue(form, sort);
+                    Set(form, "m_sortCmdList", sort);
                     Call(form, "UpdateCmdNameCombo");
                 }
             });
@@ -157,38 +116,41 @@ namespace CPhyGen.Tests
             Func<ToolStripMenuItem, ToolStripMenuItem, List<string>> shown = (file, recent) =>
                 file.DropDownItems.Cast<ToolStripItem>().Skip(file.DropDownItems.IndexOf(recent) + 1).TakeWhile(i => i.Text != "Exit")
                     .Select(i => i.Text.Substring(i.Text.IndexOf("  ") + 2)).ToList();
-            try
+            App.Ui(() =>
             {
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\CPhyGenTests34", false);
-                ToolStripMenuItem recent1 = new ToolStripMenuItem("Recent"), file1 = menu(recent1);
-                List<string> clicked = new List<string>();
-                MruStripMenuInline mru = new MruStripMenuInline(file1, recent1, (n, f) => clicked.Add(n + " " + f), key, 16);
-                Assert.True(recent1.Available);
-                for (int i = 1; i <= 18; i++)
-                    mru.AddFile("f" + i);
-                mru.SaveToRegistry(key);
-                mru.AddFile("f10");             // moves to the top
-                mru.RemoveFile(1);              // f18
-                mru.SetFirstFile(2);            // f16
-                List<string> expected = new[] { 16, 10, 17, 15, 14, 13, 12, 11, 9, 8, 7, 6, 5, 4, 3 }.Select(i => "f" + i).ToList();
-                Assert.Equal(expected, shown(file1, recent1));
-                Assert.False(recent1.Available);
-                file1.DropDownItems[file1.DropDownItems.IndexOf(recent1) + 2].PerformClick();
-                Assert.Equal(new[] { "1 f10" }, clicked);
+                try
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(@"Software\CPhyGenTests34", false);
+                    ToolStripMenuItem recent1 = new ToolStripMenuItem("Recent"), file1 = menu(recent1);
+                    List<string> clicked = new List<string>();
+                    MruStripMenuInline mru = new MruStripMenuInline(file1, recent1, (n, f) => clicked.Add(n + " " + f), key, 16);
+                    Assert.True(recent1.Available);
+                    for (int i = 1; i <= 18; i++)
+                        mru.AddFile("f" + i);
+                    mru.SaveToRegistry(key);
+                    mru.AddFile("f10");             // moves to the top
+                    mru.RemoveFile(1);              // f18
+                    mru.SetFirstFile(2);            // f16
+                    List<string> expected = new[] { 16, 10, 17, 15, 14, 13, 12, 11, 9, 8, 7, 6, 5, 4, 3 }.Select(i => "f" + i).ToList();
+                    Assert.Equal(expected, shown(file1, recent1));
+                    Assert.False(recent1.Available);
+                    file1.DropDownItems[file1.DropDownItems.IndexOf(recent1) + 2].PerformClick();
+                    Assert.Equal(new[] { "1 f10" }, clicked);
 
-                // Saved over the longer list: no stale sixteenth entry comes back.
-                mru.SaveToRegistry(key);
-                ToolStripMenuItem recent2 = new ToolStripMenuItem("Recent"), file2 = menu(recent2);
-                new MruStripMenuInline(file2, recent2, (n, f) => { }, key, 16);
-                Assert.Equal(expected, shown(file2, recent2));
+                    // Saved over the longer list: no stale sixteenth entry comes back.
+                    mru.SaveToRegistry(key);
+                    ToolStripMenuItem recent2 = new ToolStripMenuItem("Recent"), file2 = menu(recent2);
+                    new MruStripMenuInline(file2, recent2, (n, f) => { }, key, 16);
+                    Assert.Equal(expected, shown(file2, recent2));
 
-                mru.RemoveAll();
-                mru.SaveToRegistry(key);
-                ToolStripMenuItem recent3 = new ToolStripMenuItem("Recent"), file3 = menu(recent3);
-                new MruStripMenuInline(file3, recent3, (n, f) => { }, key, 16);
-                Assert.Empty(shown(file3, recent3));
-            }
-            finally { Registry.CurrentUser.DeleteSubKeyTree(@"Software\CPhyGenTests34", false); }
+                    mru.RemoveAll();
+                    mru.SaveToRegistry(key);
+                    ToolStripMenuItem recent3 = new ToolStripMenuItem("Recent"), file3 = menu(recent3);
+                    new MruStripMenuInline(file3, recent3, (n, f) => { }, key, 16);
+                    Assert.Empty(shown(file3, recent3));
+                }
+                finally { Registry.CurrentUser.DeleteSubKeyTree(@"Software\CPhyGenTests34", false); }
+            });
         }
 
         [Fact]
@@ -199,7 +161,6 @@ namespace CPhyGen.Tests
             {
                 // Connect from the menu: the dialog lists the stand-in's instrument and Connect picks it.
                 int rc = App.Ui(() => { WhenOpen<ConnectDlg>(d => Click(d, "ConnectButton")); return main.Connect(0); });
-                Assert.Null(s_error);
                 Assert.Equal(0, rc);
                 Assert.Equal(1234, G.m_commSupport.GetCurDevList()[0]);
                 Assert.Equal(1234, G.m_serNum);

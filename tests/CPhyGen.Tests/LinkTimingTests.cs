@@ -6,6 +6,7 @@ using BelriTia;
 using CPhyGen;
 using CustomControls;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
@@ -17,18 +18,18 @@ namespace CPhyGen.Tests
         static void KeepingLink(Action<CPhyGenForm, ComboBox, ComboBox, TextBox, TextBox> a)
         {
             CPhyGenForm f = App.Form;
-            object[] old = LinkFields.Select(n => (object)f.GetType().GetField(n).GetValue(f)).ToArray();
+            object[] old = LinkFields.Select(n => Field<object>(f, n)).ToArray();
             App.Ui(() =>
             {
-                ComboBox lanes = UiDrive.F<ComboBox>(f, "LaneCntComboBox"), subs = UiDrive.F<ComboBox>(f, "SubLinkCntComboBox");
-                TextBox hs = UiDrive.F<TextBox>(f, "HSBitRateTextBox"), lp = UiDrive.F<TextBox>(f, "LPFreqTextBox");
+                ComboBox lanes = Field<ComboBox>(f, "LaneCntComboBox"), subs = Field<ComboBox>(f, "SubLinkCntComboBox");
+                TextBox hs = Field<TextBox>(f, "HSBitRateTextBox"), lp = Field<TextBox>(f, "LPFreqTextBox");
                 try { a(f, lanes, subs, hs, lp); }
                 finally
                 {
                     App.Main.Disconnect();
                     for (int i = 0; i < old.Length; i++)
-                        f.GetType().GetField(LinkFields[i]).SetValue(f, old[i]);
-                    UiDrive.Call(f, "InitOtherFormState");
+                        Set(f, LinkFields[i], old[i]);
+                    Call(f, "InitOtherFormState");
                 }
             });
         }
@@ -36,7 +37,7 @@ namespace CPhyGen.Tests
         [Fact]
         public void LinkSettingsReachTheInstrumentOnTheNextSend()
         {
-            Cmd c = UiDrive.AddCmd("lnk", "Reset Trigger");
+            Cmd c = AddCmd("lnk", "Reset Trigger");
             try
             {
                 KeepingLink((f, lanes, subs, hs, lp) =>
@@ -45,24 +46,24 @@ namespace CPhyGen.Tests
                     lanes.SelectedIndex = 1;
                     Assert.Equal(new object[] { 1, 2 }, subs.Items.Cast<object>());
                     subs.SelectedIndex = 1;
-                    UiDrive.F<ComboBox>(f, "DTModeComboBox").SelectedIndex = 0;
+                    Field<ComboBox>(f, "DTModeComboBox").SelectedIndex = 0;
                     hs.Text = "1500";
-                    UiDrive.Call(f, "HSBitRateTextBox_Leave", hs, EventArgs.Empty);
+                    Call(f, "HSBitRateTextBox_Leave", hs, EventArgs.Empty);
                     lp.Text = "20";
-                    UiDrive.Call(f, "LPFreqTextBox_Leave", lp, EventArgs.Empty);
-                    Assert.Equal(new object[] { 2, 2, 0, 1.5e9, 20e6 }, LinkFields.Select(n => f.GetType().GetField(n).GetValue(f)));
-                    Assert.True(UiDrive.F<bool>(f, "m_needSetupPG"));
+                    Call(f, "LPFreqTextBox_Leave", lp, EventArgs.Empty);
+                    Assert.Equal(new object[] { 2, 2, 0, 1.5e9, 20e6 }, LinkFields.Select(n => Field<object>(f, n)));
+                    Assert.True(Field<bool>(f, "m_needSetupPG"));
 
-                    UiDrive.Call(f, "SendCommand", c);
+                    Call(f, "SendCommand", c);
                     Assert.Equal("Command sent (lnk).", App.Main.GetStatus());
                     double rate = 0;
                     Assert.Equal(0, G.m_inst.MeasHSBitRate(ref rate));
                     Assert.Equal(1500, rate, 0);
                     Assert.Equal(4, G.m_inst.m_activeLaneCnt);  // 2 lanes on each of 2 sub-links
-                    Assert.False(UiDrive.F<bool>(f, "m_needSetupPG"));
+                    Assert.False(Field<bool>(f, "m_needSetupPG"));
                 });
             }
-            finally { UiDrive.RemoveCmds("lnk"); }
+            finally { RemoveCmds("lnk"); }
         }
 
         [Fact]
@@ -72,19 +73,19 @@ namespace CPhyGen.Tests
             {
                 // HS above the instrument maximum is clipped to it, with an error.
                 hs.Text = "5000";
-                UiDrive.Call(f, "HSBitRateTextBox_Leave", hs, EventArgs.Empty);
+                Call(f, "HSBitRateTextBox_Leave", hs, EventArgs.Empty);
                 Assert.StartsWith("Error: HS bit rate out-of-range", App.Main.GetStatus());
                 Assert.Equal(2.6e9, f.m_hsBitRate);
                 Assert.Equal("2600.00", hs.Text);
                 hs.Text = "fast";
-                UiDrive.Call(f, "HSBitRateTextBox_Leave", hs, EventArgs.Empty);
+                Call(f, "HSBitRateTextBox_Leave", hs, EventArgs.Empty);
                 Assert.Equal("Error: invalid HS symbol rate fast", App.Main.GetStatus());
                 Assert.Equal("2600.00", hs.Text);
 
                 // LP outside 0.2-30 MHz keeps the previous frequency.
                 double lpOld = f.m_lpClkFreq;
                 lp.Text = "50";
-                UiDrive.Call(f, "LPFreqTextBox_Leave", lp, EventArgs.Empty);
+                Call(f, "LPFreqTextBox_Leave", lp, EventArgs.Empty);
                 Assert.StartsWith("Error: LP frequency out of range", App.Main.GetStatus());
                 Assert.Equal(lpOld, f.m_lpClkFreq);
                 Assert.Equal((lpOld / 1e6).ToString("F2"), lp.Text);
@@ -104,41 +105,41 @@ namespace CPhyGen.Tests
         public void TimingDialogSavesANamedTimingTheFormUses()
         {
             CPhyGenForm f = App.Form;
-            object oldTiming = UiDrive.F<object>(f, "m_frameTiming"), oldList = UiDrive.F<object>(f, "m_definedFrameTimings");
+            object oldTiming = Field<object>(f, "m_frameTiming"), oldList = Field<object>(f, "m_definedFrameTimings");
             string shown = null;
             try
             {
                 App.Ui(() =>
                 {
-                    UiDrive.WhenOpen<TimingConfigurationDlg>(d =>
+                    WhenOpen<TimingConfigurationDlg>(d =>
                     {
-                        UiDrive.WhenOpen<ListDlg<FrameTiming>>(l => { UiDrive.Click(l, "DefaultsButton"); UiDrive.Click(l, "OKButton"); });
-                        UiDrive.Click(d, "EditTimingListButton");
-                        ComboBox combo = UiDrive.F<ComboBox>(d, "ConfigComboBox");
+                        WhenOpen<ListDlg<FrameTiming>>(l => { Click(l, "DefaultsButton"); Click(l, "OKButton"); });
+                        Click(d, "EditTimingListButton");
+                        ComboBox combo = Field<ComboBox>(d, "ConfigComboBox");
                         combo.SelectedIndex = combo.FindStringExact("1280x720p");
-                        TextBox rate = UiDrive.F<TextBox>(d, "FrameRateTextBox");
+                        TextBox rate = Field<TextBox>(d, "FrameRateTextBox");
                         rate.Text = "30";
-                        UiDrive.Call(d, "ArgTextBox_Leave", rate, EventArgs.Empty);
-                        UiDrive.Enter("720p30");
-                        UiDrive.Click(d, "SaveButton");
-                        UiDrive.Click(d, "OKButton");
+                        Call(d, "ArgTextBox_Leave", rate, EventArgs.Empty);
+                        Enter("720p30");
+                        Click(d, "SaveButton");
+                        Click(d, "OKButton");
                     });
-                    UiDrive.Call(f, "TimingConfigButton_Click", null, EventArgs.Empty);
+                    Call(f, "TimingConfigButton_Click", null, EventArgs.Empty);
                 });
-                FrameTiming t = UiDrive.F<FrameTiming>(f, "m_frameTiming");
+                FrameTiming t = Field<FrameTiming>(f, "m_frameTiming");
                 Assert.Equal(new object[] { "720p30", 1980, 750, 30.0 }, new object[] { t.name, t.HTotalPix, t.VTotalLines, t.frameRate });
                 Assert.Equal(44.55e6, t.pixClk, 0);
-                Assert.Contains(UiDrive.F<List<FrameTiming>>(f, "m_definedFrameTimings"), x => x.name == "720p30");
+                Assert.Contains(Field<List<FrameTiming>>(f, "m_definedFrameTimings"), x => x.name == "720p30");
 
                 // Opened again, the dialog shows the form's timing as that named entry.
                 App.Ui(() =>
                 {
-                    UiDrive.WhenOpen<TimingConfigurationDlg>(d => shown = UiDrive.F<ComboBox>(d, "ConfigComboBox").Text);
-                    UiDrive.Call(f, "TimingConfigButton_Click", null, EventArgs.Empty);
+                    WhenOpen<TimingConfigurationDlg>(d => shown = Field<ComboBox>(d, "ConfigComboBox").Text);
+                    Call(f, "TimingConfigButton_Click", null, EventArgs.Empty);
                 });
                 Assert.Equal("720p30", shown);
             }
-            finally { UiDrive.Set(f, "m_frameTiming", oldTiming); UiDrive.Set(f, "m_definedFrameTimings", oldList); }
+            finally { Set(f, "m_frameTiming", oldTiming); Set(f, "m_definedFrameTimings", oldList); }
         }
 
         [Fact]
@@ -153,18 +154,18 @@ namespace CPhyGen.Tests
             {
                 App.Ui(() =>
                 {
-                    UiDrive.WhenOpen<DSCConfigurationDlg>(d =>
+                    WhenOpen<DSCConfigurationDlg>(d =>
                     {
-                        UiDrive.WhenOpen<ListDlg<DSCConfig>>(l => { UiDrive.Click(l, "DefaultsButton"); UiDrive.Click(l, "OKButton"); });
-                        UiDrive.Click(d, "EditConfigListButton");
-                        ComboBox combo = UiDrive.F<ComboBox>(d, "ConfigComboBox");
+                        WhenOpen<ListDlg<DSCConfig>>(l => { Click(l, "DefaultsButton"); Click(l, "OKButton"); });
+                        Click(d, "EditConfigListButton");
+                        ComboBox combo = Field<ComboBox>(d, "ConfigComboBox");
                         combo.SelectedIndex = combo.FindStringExact("8bpc_10bpp");
-                        TextBox height = UiDrive.F<TextBox>(d, "SliceHeightTextBox");
+                        TextBox height = Field<TextBox>(d, "SliceHeightTextBox");
                         height.Text = "16";
-                        UiDrive.Call(d, "ArgTextBox_Leave", height, EventArgs.Empty);
-                        UiDrive.Enter("my_dsc");
-                        UiDrive.Click(d, "SaveButton");
-                        UiDrive.Click(d, "OKButton");
+                        Call(d, "ArgTextBox_Leave", height, EventArgs.Empty);
+                        Enter("my_dsc");
+                        Click(d, "SaveButton");
+                        Click(d, "OKButton");
                     });
                     ToolStripMenuItem item = App.Main.MainMenuStrip.Items.OfType<ToolStripMenuItem>()
                         .SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).First(m => m.Text.StartsWith("Configure DSC"));
@@ -177,7 +178,7 @@ namespace CPhyGen.Tests
 
                 App.Ui(() =>
                 {
-                    UiDrive.WhenOpen<DSCConfigurationDlg>(d => shown = UiDrive.F<ComboBox>(d, "ConfigComboBox").Text);
+                    WhenOpen<DSCConfigurationDlg>(d => shown = Field<ComboBox>(d, "ConfigComboBox").Text);
                     f.ConfigDSC();
                 });
                 Assert.Equal("my_dsc", shown);

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using CustomControls;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
@@ -16,31 +16,7 @@ namespace CPhyGen.Tests
     /// </summary>
     public class OptionsScriptTests
     {
-        const BindingFlags ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, ALL).GetValue(o); }
-
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethods(ALL).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(o, args);
-        }
-
         static Button Button(Form f, string text) { return f.Controls.OfType<Button>().First(b => b.Text == text); }
-
-        /// <summary>Works the next modal dialog of type T as a user would, then closes it.</summary>
-        static void WhenOpen<T>(Action<T> act) where T : Form
-        {
-            List<T> before = Application.OpenForms.OfType<T>().ToList();
-            Action run = null;
-            run = () =>
-            {
-                T dlg = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !before.Contains(f));
-                if (dlg == null) { App.Main.BeginInvoke(run); return; }
-                try { act(dlg); }
-                finally { if (dlg.Visible) dlg.Close(); }
-            };
-            App.Main.BeginInvoke(run);
-        }
 
         static string Temp(string ext) { return Path.Combine(Path.GetTempPath(), "optscript_" + Guid.NewGuid().ToString("N") + ext); }
 

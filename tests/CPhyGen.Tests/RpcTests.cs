@@ -2,20 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using CPhyGen;
 using CPhyGenCtlRPC;
 using Xunit;
+using static CPhyGen.Tests.UiDrive;
 
 namespace CPhyGen.Tests
 {
     public class RpcTests
     {
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
@@ -35,7 +30,7 @@ namespace CPhyGen.Tests
             double interval = form.m_wmPartInterval, skew = timing.m_maxSkewDelay;
             bool lane2 = timing.m_default[2];
             List<Cmd> list = null, saved = null;
-            Action update = () => form.GetType().GetMethod("UpdateCmdNameCombo", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(form, null);
+            Action update = () => Call(form, "UpdateCmdNameCombo");
             RPCClient client = new RPCClient();
             try
             {
