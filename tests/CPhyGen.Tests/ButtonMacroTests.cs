@@ -147,5 +147,29 @@ namespace CPhyGen.Tests
             }
             finally { App.Main.Invoke((Action)(() => App.Main.Disconnect())); RemoveCmds("oA", "oB"); }
         }
+
+        [Fact]
+        public void MacroWithRecordedRpcSendsTwice()
+        {
+            // A config RPC recorded between START_MACRO and END_MACRO is played back on each send.
+            CPhyGenForm f = App.Form;
+            Cmd script = new Cmd { cmdDef = CmdDefs.FindCmdDef("RPC Script", f.m_standard) };
+            script.fileName = "# START_MACRO\n# SET_TIMING_HACTIVE 640\n# END_MACRO rpcMac\n";
+            try
+            {
+                App.Ui(() =>
+                {
+                    Call(f, "SendCommand", script);
+                    Cmd m = Field<List<Cmd>>(f, "m_curCmdList").Find(x => x.name == "rpcMac");
+                    Assert.Equal(0, App.Main.Connect(1234));
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Call(f, "SendCommand", m);
+                        Assert.Equal("Macro sent (rpcMac).", App.Main.GetStatus());
+                    }
+                });
+            }
+            finally { App.Main.Invoke((Action)(() => App.Main.Disconnect())); RemoveCmds("rpcMac"); }
+        }
     }
 }

@@ -76,20 +76,26 @@ namespace CPhyGen.Tests
         {
             CPhyGenForm form = App.Form;
             string fn = Temp(".txt");
+            FrameTiming timing = Field<FrameTiming>(form, "m_frameTiming");
             App.Ui(() =>
             {
-                bool loop = form.m_loop;
+                bool loop = form.m_loop, enable3D = timing.enable3D;
+                int format3D = timing.format3D;
                 try
                 {
+                    timing.enable3D = true;
+                    timing.format3D = RPCDefs.FORMAT_3D_PIXEL;
                     form.ScriptWriteCurrentState(fn);
                     Assert.False(form.ScriptRecording);
                     Assert.Contains("# SET_OPTION OPT_LOOP_COMMANDS " + (loop ? "1" : "0"), File.ReadAllText(fn));
 
-                    // the recorded file, sent as an RPC Script command, puts the option back
+                    // the recorded file, sent as an RPC Script command, puts the settings back
                     form.m_loop = !loop;
+                    timing.format3D = RPCDefs.FORMAT_3D_LINE;
                     Call(form, "SendCommand", ScriptCmd(fn));
                     Assert.Equal("Script complete.", App.Main.GetStatus());
                     Assert.Equal(loop, form.m_loop);
+                    Assert.Equal(RPCDefs.FORMAT_3D_PIXEL, timing.format3D);
 
                     // inline text (as ScriptEditDlg leaves it in the file box)
                     Call(form, "SendCommand", ScriptCmd("# SET_OPTION OPT_LOOP_COMMANDS " + (loop ? "0" : "1") + "\r\n// comment\r\n"));
@@ -99,6 +105,8 @@ namespace CPhyGen.Tests
                 finally
                 {
                     form.m_loop = loop;
+                    timing.enable3D = enable3D;
+                    timing.format3D = format3D;
                     File.Delete(fn);
                 }
             });

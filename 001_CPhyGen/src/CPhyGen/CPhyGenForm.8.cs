@@ -198,9 +198,9 @@ namespace CPhyGen
                         if (cmd.cmdDef.nonPktCmd.IsFlagSet(TOKEN_TYPE_DPHY_PARAMETER_TYPE))
                         {
                             byte[] noUse = null;
-                            // Clears flag bit 0x1000 so that only the parameter code is passed to
-                            // the RPC handler.
-                            int paramCmd = (cmd.cmdDef.nonPktCmd &= ~0x1000);
+                            // Masks off flag bit 0x1000 (the shared CmdDef keeps it) so that only the parameter
+                            // code is passed to the RPC handler.
+                            int paramCmd = cmd.cmdDef.nonPktCmd & ~0x1000;
                             rc = UIProcessRPCCmd(paramCmd, cmd.payload, out noUse);
 
                             if (rc == 0)

@@ -67,10 +67,7 @@ namespace CPhyGen
 
 		public const int	FORMAT_3D_LINE = 0;
 		public const int	FORMAT_3D_FRAME = 1;
-		/// <summary>
-		/// The name is spelled FORAMT, and callers use it as spelled.
-		/// </summary>
-		public const int	FORAMT_3D_PIXEL = 2;
+		public const int	FORMAT_3D_PIXEL = 2;
 
 
 		// OPTIONS
