@@ -7,29 +7,29 @@ using System.Drawing;
 /// </summary>
 static class Clr
 {
-    public static Color FormBgClr = Color.FromArgb(240, 240, 240);
-    public static Color FormFgClr = Color.Black;
-    public static Color ChildBgClr = Color.FromArgb(250, 250, 250);
-    public static Color ButtonBgClr = Color.FromArgb(225, 225, 225);
-    public static Color ButtonFgClr = Color.Black;
+    public static Color FormBgClr = Color.FromArgb(64, 64, 64);
+    public static Color FormFgClr = Color.White;
+    public static Color ChildBgClr = Color.FromArgb(80, 80, 80);
+    public static Color ButtonBgClr = Color.FromArgb(100, 100, 100);
+    public static Color ButtonFgClr = Color.White;
     public static Color ListBoxBgClr = Color.White;
     public static Color ListBoxFgClr = Color.Black;
 
-    public static Color MenuBgClr = Color.FromArgb(240, 240, 240);
-    public static Color MenuItemBgClr = Color.FromArgb(240, 240, 240);
-    public static Color MenuItemFgClr = Color.Black;
-    public static Color MenuItemHiliteBgClr = Color.FromArgb(204, 232, 255);
-    public static Color MenuItemHiliteFgClr = Color.Black;
-    public static Color ToolStripBorderClr = Color.FromArgb(200, 200, 200);
-    public static Color ToolStripSeparatorClr = Color.FromArgb(190, 190, 190);
+    public static Color MenuBgClr = Color.FromArgb(48, 48, 48);
+    public static Color MenuItemBgClr = Color.FromArgb(48, 48, 48);
+    public static Color MenuItemFgClr = Color.White;
+    public static Color MenuItemHiliteBgClr = Color.FromArgb(0, 90, 160);
+    public static Color MenuItemHiliteFgClr = Color.White;
+    public static Color ToolStripBorderClr = Color.FromArgb(80, 80, 80);
+    public static Color ToolStripSeparatorClr = Color.FromArgb(110, 110, 110);
 
-    public static Color TabBgClr = Color.FromArgb(225, 225, 225);
-    public static Color TabTextClr = Color.Black;
-    public static Color TabHiliteBgClr = Color.White;
-    public static Color TabHiliteTextClr = Color.Black;
+    public static Color TabBgClr = Color.FromArgb(80, 80, 80);
+    public static Color TabTextClr = Color.White;
+    public static Color TabHiliteBgClr = Color.FromArgb(110, 110, 110);
+    public static Color TabHiliteTextClr = Color.White;
 
-    public static Color GridHdrBgClr = Color.FromArgb(225, 225, 225);
-    public static Color GridHdrFgClr = Color.Black;
+    public static Color GridHdrBgClr = Color.FromArgb(80, 80, 80);
+    public static Color GridHdrFgClr = Color.White;
     public static Color GridHiliteClr = Color.FromArgb(0, 120, 215);
 
     /// <summary>

@@ -148,6 +148,35 @@ namespace CPhyGen.Tests
         }
 
         [Fact]
+        public void StartWithoutAppConfigReadsShippedDefaultWithValidTiming()
+        {
+            // What ReadAppSettings(true) reads beside the program when App.Config is missing.
+            string fn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultApp.Config");
+            string saved = Path.Combine(Path.GetTempPath(), "jobsA_saved.Config");
+            App.Ui(() =>
+            {
+                Assert.True((bool)Call(App.Main, "XferAppSettings", saved, true));
+                try
+                {
+                    Set(App.Form, "m_frameTiming", new FrameTiming());
+                    Assert.True((bool)Call(App.Main, "XferAppSettings", fn, false));
+                    FrameTiming t = Field<FrameTiming>(App.Form, "m_frameTiming");
+                    Assert.Equal("640x480p", t.name);
+                    Assert.Equal(800, t.HTotalPix);
+                    Assert.Equal(25.17, t.pixClk * 1e-6, 2);
+                    Assert.Equal(5, Field<List<FrameTiming>>(App.Form, "m_definedFrameTimings").Count);
+                    Assert.Equal(0, G.m_serNum);
+                }
+                finally
+                {
+                    Call(App.Main, "XferAppSettings", saved, false);
+                    App.Main.UpdateColors(false);
+                    File.Delete(saved);
+                }
+            });
+        }
+
+        [Fact]
         public void AppSettingsWrittenAtExitAreReadAtNextStart()
         {
             Func<string, bool, bool> Xfer = (fn, write) => App.Ui(() => (bool)Call(App.Main, "XferAppSettings", fn, write));
