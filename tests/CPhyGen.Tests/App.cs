@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -49,6 +50,10 @@ namespace CPhyGen.Tests
                 if (s_display == IntPtr.Zero)
                     Thread.Sleep(100);
             }
+            // Under the test host, the App.Config folder and the startup folder are the host's, not
+            // the program's: each run starts from the shipped DefaultApp.Config, as a fresh start does.
+            string appConfig = Path.Combine(Directory.GetParent(Application.CommonAppDataPath).FullName, "App.Config");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultApp.Config"), appConfig, true);
             MsgBox.m_autoResponseEnable = true;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread t = new Thread(() =>
