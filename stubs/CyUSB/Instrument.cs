@@ -1,9 +1,11 @@
 // Stand-in for the instrument behind the CyUSB library: a PLD with a flash behind its
 // registers, and an FPGA with a register file, on-chip RAMs, DDR, EEPROM and clock counters.
 // OUT transfers carry the 8-byte message headers of BelriTia/USBComm.cs; every read header
-// queues its reply, which the IN endpoint hands back in order.
+// queues its reply, which the IN endpoint hands back in order. A plain DSI peripheral (DUT) on
+// the lanes answers the bus turnarounds of the programs the PG runs.
 using System;
 using System.Collections.Generic;
+using System.Text;
 
 namespace CyUSB
 {
@@ -20,7 +22,7 @@ namespace CyUSB
 
         // FPGA register indices (src/FPGA.cs and BelriTia/RegEnum.cs)
         const int HOST_CTL = 4, ADDR = 28, LOADER_CTL = 30, DDRIO_CTL = 31, DDRBR_CTL = 35,
-            MEASCLK_CTL = 53, TX_RECONFIG2 = 61, PROCESS_CTL = 65, INSERT_BLK = 67, WDATA = 74,
+            MEASCLK_CTL = 53, TX_RECONFIG2 = 61, PROCESS_CTL = 65, INSERT_BLK = 67, DUT_RESP = 68, WDATA = 74,
             MAGIC = 128, VERSION = 129, STATUS = 134, RDATA = 140, ADC_DATA = 153, DUT_RESP_STATUS = 154;
         const int REG_DDR_TEST_DATA_PAT = 32, REG_FMC_PERIPH_IRQ = 33, REG_DDR_TEST_RD_DATA_PAT = 34,
             REG_MEMC_AXI_RD_ADDR = 36, REG_MEMC_AXI_RD_COUNT = 37, REG_MEMB_STATUS = 160,
@@ -35,6 +37,11 @@ namespace CyUSB
         // counts of the 40 MHz measurement reference during one gate (CPhyGenInst.MeasClkFreqs)
         const uint REF_CNT = 999999;
         const int DDR_PAGE = 1 << 20;
+        // sequencer RAM (CPhyGenInst.WriteSeqBlk) and the serializer command of a BTA (FPGA.cs)
+        const int SEQ_RAM = 21, SERCMD_BTA = 1;
+        // DSI packet header ECC: the syndrome of each of the 24 header bits, first bit lowest
+        static readonly int[] ECC = { 0x07, 0x0B, 0x0D, 0x0E, 0x13, 0x15, 0x16, 0x19, 0x1A, 0x1C, 0x23, 0x25,
+            0x26, 0x29, 0x2A, 0x2C, 0x31, 0x32, 0x34, 0x38, 0x1F, 0x2F, 0x37, 0x3B };
 
         public static readonly Instrument Attached = new Instrument(1234);
 
@@ -56,7 +63,12 @@ namespace CyUSB
         long m_patAddr, m_patLen;
         uint m_pat, m_ddrRdStatus, m_ddrTestErrs;
         uint m_ftw, m_fineDlys;
-        bool m_sawHostEvt, m_forcedInsert;
+        bool m_sawHostEvt, m_forcedInsert, m_sawBTAAck;
+        int m_seqLen;
+        // the DUT: its response FIFO (9-bit words), its registers and the last packet it received
+        List<int> m_dutFifo = new List<int>();
+        byte[] m_dutRegs = new byte[256];
+        int[] m_dutPkt;
 
         Instrument(ushort serNum)
         {
@@ -231,6 +243,8 @@ namespace CyUSB
                     Array.Resize(ref ram, start + n);
                 Array.Copy(buf, off, ram, start, n);
                 m_ram[top] = ram;
+                if (top == SEQ_RAM)
+                    m_seqLen = start + n;
             }
         }
 
@@ -263,6 +277,11 @@ namespace CyUSB
             bool running = (m_reg[LOADER_CTL] & 1) != 0;
             switch (i)
             {
+                case LOADER_CTL:
+                    // bit 0 starts the program
+                    if ((rise & 1) != 0)
+                        RunDUT();
+                    break;
                 case HOST_CTL:
                     // bit 6 loads the clock divider from WDATA, bit 29 writes an EEPROM byte
                     if ((rise & 0x40) != 0)
@@ -309,7 +328,7 @@ namespace CyUSB
                     if ((rise & 0x40) != 0 && running)
                         m_sawHostEvt = true;
                     if ((rise & 0x80) != 0)
-                        m_sawHostEvt = false;
+                        m_sawHostEvt = m_sawBTAAck = false;
                     if ((rise & 0x4000) != 0)
                         m_fineDlys = m_reg[WDATA];
                     break;
@@ -319,6 +338,13 @@ namespace CyUSB
                         m_forcedInsert = running;
                     if ((rise & 0x20) != 0)
                         m_forcedInsert = false;
+                    break;
+                case DUT_RESP:
+                    // bit 0 pops the DUT response FIFO, bit 2 clears it
+                    if ((rise & 1) != 0 && m_dutFifo.Count > 0)
+                        m_dutFifo.RemoveAt(0);
+                    if ((rise & 4) != 0)
+                        m_dutFifo.Clear();
                     break;
             }
         }
@@ -332,8 +358,8 @@ namespace CyUSB
                 // bits 0/1 TX/RX PLL locked once a clock divider is loaded, bit 3 PG running
                 case STATUS: return (m_ftw != 0 ? 3u : 0) | (m_reg[LOADER_CTL] & 1) << 3;
                 case ADC_DATA: return ADC_ZERO;
-                // bit 0: DUT response FIFO empty, bits 16+: words in it (no DUT answers)
-                case DUT_RESP_STATUS: return 1;
+                // bit 0: DUT response FIFO empty, bits 16+: words in it
+                case DUT_RESP_STATUS: return (uint)m_dutFifo.Count << 16 | (m_dutFifo.Count == 0 ? 1u : 0);
                 case REG_MEMB_STATUS: return MEMB_IDLE;
                 // bit 6 idle, bits 0-2 state (data still expected), bit 7 overflow, bit 8 test written
                 case REG_MEMC_AXI_WRITE_STATUS:
@@ -349,8 +375,8 @@ namespace CyUSB
         }
 
         // Read-data registers 140.. show what the control bit set at the time selects. The CTN
-        // flags (reg 4 bit 5), DUT FIFO (68 bit 1), branch masks (30 bit 6) and processor capture
-        // (71 bit 3) read 0: no contention, no DUT answers, no branch or capture events.
+        // flags (reg 4 bit 5), branch masks (30 bit 6) and processor capture (71 bit 3) read 0:
+        // no contention, no branch or capture events.
         uint RData(int k)
         {
             bool running = (m_reg[LOADER_CTL] & 1) != 0;
@@ -362,7 +388,7 @@ namespace CyUSB
             {
                 // 0x10 waiting at end: once host exit is set (LOADER_CTL bit 7) or when stopped
                 uint st = !running || (m_reg[LOADER_CTL] & 0x80) != 0 ? 0x10u : 0;
-                return k == 0 ? st | (m_sawHostEvt ? 0x800u : 0) : 0;
+                return k == 0 ? st | (m_sawHostEvt ? 0x800u : 0) | (m_sawBTAAck ? 0x100u : 0) : 0;
             }
             if ((m_reg[PROCESS_CTL] & 0x8000) != 0)
                 return k == 0 ? m_fineDlys : 0;
@@ -372,6 +398,8 @@ namespace CyUSB
                 bool did = (m_reg[INSERT_BLK] & 1) != 0 || m_forcedInsert;
                 return k == 0 && running ? 1u | (did ? 2u : 0) : 0;
             }
+            if ((m_reg[DUT_RESP] & 2) != 0)
+                return k == 0 && m_dutFifo.Count > 0 ? (uint)m_dutFifo[0] : 0;
             return 0;
         }
 
@@ -432,6 +460,143 @@ namespace CyUSB
                 off += k;
                 n -= k;
             }
+        }
+        #endregion
+
+        #region DUT
+        // The DUT follows the program as the PG runs it: each sequencer line (20 bytes: DDR
+        // address and count in 64-byte units, CPhyGenInst.WriteSeq) plays 32-byte DDR records
+        // (CPhyData.FinishRecord: byte 30 holds the serializer command in bits 0-2 and the record
+        // type in bits 3-4, byte 31 the symbol count). The DUT takes in the packets of HS bursts
+        // and LP escape bursts, and answers a BTA (CPhyData.AddBTA) once the bus is handed to it.
+        void RunDUT()
+        {
+            byte[] seq, rec = new byte[32];
+            m_ram.TryGetValue(SEQ_RAM, out seq);
+            int lanes = (int)(m_reg[PROCESS_CTL] & 3) + 1;
+            StringBuilder[] hs = new StringBuilder[lanes];
+            StringBuilder lp = new StringBuilder("7");
+            for (int l = 0; l + 20 <= m_seqLen; l += 20)
+            {
+                ulong line = BitConverter.ToUInt64(seq, l);
+                long a = (long)(line & 0xFFFFFFF) * 64, end = a + (long)(line >> 28 & 0xFFFFFFF) * 64;
+                for (; a < end; a += 32)
+                {
+                    DDR(a, rec, 0, 32, false);
+                    int type = rec[30] >> 3 & 3;
+                    if (type == 1)
+                    {
+                        // HS record: lane k's 3-bit symbols from byte 6k (12k with two lanes); the
+                        // start of a burst is enough for the packet header
+                        for (int k = 0; k < lanes; k++)
+                        {
+                            hs[k] = hs[k] ?? new StringBuilder();
+                            for (int n = 0, bit = 8 * (lanes == 2 ? 12 : 6) * k; n < rec[31] && hs[k].Length < 4096; n++, bit += 3)
+                                hs[k].Append((char)('0' + (Bits(rec, bit) & 7)));
+                        }
+                        continue;
+                    }
+                    if (hs[0] != null)
+                    {
+                        Receive(Packet(hs));
+                        hs = new StringBuilder[lanes];
+                    }
+                    // LP record: the states of lane 0, bits 0-2 of each 12-bit symbol (of each
+                    // 3-bit symbol when packed, type 2), each change kept
+                    for (int n = 0; n < rec[31]; n++)
+                    {
+                        char c = (char)('0' + (Bits(rec, (type == 2 ? 3 : 12) * n) & 7));
+                        if (lp[lp.Length - 1] != c)
+                            lp.Append(c);
+                    }
+                    if (lp.Length > 1 && lp[lp.Length - 2] == '4' && lp[lp.Length - 1] == '7')
+                    {
+                        // back to LP11 through LP10: the end of an escape burst (or of a BTA)
+                        string s = lp.ToString();
+                        if (s.Contains("74010"))
+                            Receive(Escape(s, s.IndexOf("74010") + 5));
+                        lp.Remove(0, lp.Length - 1);
+                    }
+                    if ((rec[30] & 7) == SERCMD_BTA)
+                        Answer();
+                }
+            }
+        }
+
+        static int Bits(byte[] rec, int bit)
+        {
+            return (rec[bit / 8] | rec[bit / 8 + 1] << 8) >> bit % 8;
+        }
+
+        // An HS burst: after the sync word 3444443 each lane carries 16-bit words as 7 C-PHY
+        // symbols, the word's base-5 digits lowest first (CPhyMap), dealt over the lanes in turn.
+        // The first packet's header (DSI over C-PHY, DPhyPkt.AddPktHdr): the data ID, then the
+        // two parameter bytes in the low nibbles of bytes 1 and 3 and in byte 2. Returns
+        // {data ID, parameter 1, parameter 2}, or null when the burst holds no packet.
+        static int[] Packet(StringBuilder[] hs)
+        {
+            int[] b = new int[4];
+            for (int w = 0; w < 2; w++)
+            {
+                string s = hs[w % hs.Length].ToString();
+                int sync = s.IndexOf("3444443"), p = sync + 7 * (1 + w / hs.Length), v = 0;
+                if (sync < 0 || p + 7 > s.Length)
+                    return null;
+                for (int j = 6; j >= 0; j--)
+                    v = 5 * v + s[p + j] - '0';
+                b[2 * w] = v & 0xFF;
+                b[2 * w + 1] = v >> 8 & 0xFF;
+            }
+            return new[] { b[0], b[1] & 15 | (b[2] & 15) << 4, b[2] >> 4 | (b[3] & 15) << 4 };
+        }
+
+        // An LP escape burst (CPhyData.AddEscBurst): after the entry LP11 LP10 LP00 LP01 LP00,
+        // each bit, first bit lowest, is LP10 LP00 (1) or LP01 LP00 (0). An LPDT (code 0x87)
+        // carries a packet: data ID, two parameters, ECC. Returns {data ID, parameter 1,
+        // parameter 2}, or null for another escape.
+        static int[] Escape(string lp, int p)
+        {
+            long v = 0;
+            int n = 0;
+            for (; p + 1 < lp.Length && lp[p + 1] == '0' && (lp[p] == '4' || lp[p] == '1'); p += 2)
+                v |= (lp[p] == '4' ? 1L : 0) << n++;
+            return (v & 0xFF) == 0x87 && n >= 40 ? new[] { (int)(v >> 8 & 0xFF), (int)(v >> 16 & 0xFF), (int)(v >> 24 & 0xFF) } : null;
+        }
+
+        // The DUT keeps the last packet; short writes (DCS with a parameter, generic with two)
+        // set the register that the first parameter names.
+        void Receive(int[] pkt)
+        {
+            m_dutPkt = pkt;
+            if (pkt != null && ((pkt[0] & 0x3F) == 0x15 || (pkt[0] & 0x3F) == 0x23))
+                m_dutRegs[pkt[1]] = (byte)pkt[2];
+        }
+
+        // After a BTA the DUT acknowledges the turnaround and answers in LP escape mode: a read
+        // request just before it (generic with 0-2 parameters, or DCS) gets a short read
+        // response (LPDT) on the same virtual channel with the register the first parameter
+        // names; anything else an acknowledge trigger. Escape codes are bytes as the program sends
+        // them (first bit lowest): 0x87 LPDT, 0x84 acknowledge. In the FIFO bit 8 marks the escape
+        // code that starts each answer (the DUT response view starts its lines there); the
+        // packet bytes follow.
+        void Answer()
+        {
+            int[] pkt = m_dutPkt;
+            int dt = pkt == null ? -1 : pkt[0] & 0x3F;
+            m_sawBTAAck = true;
+            m_dutPkt = null;
+            if ((m_reg[DUT_RESP] & 8) == 0)
+                return;
+            if (dt != 0x04 && dt != 0x14 && dt != 0x24 && dt != 0x06)
+            {
+                m_dutFifo.Add(0x184);
+                return;
+            }
+            int[] r = { pkt[0] & 0xC0 | (dt == 0x06 ? 0x21 : 0x11), m_dutRegs[pkt[1]], 0 };
+            int ecc = 0;
+            for (int i = 0; i < 24; i++)
+                ecc ^= (r[i / 8] >> i % 8 & 1) * ECC[i];
+            m_dutFifo.AddRange(new[] { 0x100 | 0x87, r[0], r[1], r[2], ecc });
         }
         #endregion
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using BelriTia;
 using Xunit;
@@ -41,6 +42,46 @@ namespace CPhyGen.Tests
                 Assert.Equal(0, G.m_serNum);
                 Assert.False(G.m_inst.IsPGRunning());
             });
+        }
+
+        [Fact]
+        public void DUTAnswersABTAAndAReadRequest()
+        {
+            CPhyGenForm f = App.Form;
+            Cmd bta = AddCmd("dBta", "Send BTA"), wr = AddCmd("dWr", "DCS Short Write"), rd = AddCmd("dRd", "DCS Read Request");
+            wr.dcsCmdDef = rd.dcsCmdDef = CmdDefs.m_DCSReadCmdDefList.Find(d => d.name == "Custom DCS Command");
+            wr.argVals[1] = rd.argVals[1] = "B0h";
+            wr.argVals[2] = "5Ah";
+            rd.BTA = true;
+            string ecc = VALTAVIKSupport.ComputeECC(new byte[] { 0x21, 0x5A, 0 }, 0).ToString("X2");
+            try
+            {
+                App.Ui(() =>
+                {
+                    try
+                    {
+                        Assert.Equal(0, App.Main.Connect(1234));
+                        Func<Cmd, string> reply = c =>
+                        {
+                            Call(f, "SendCommand", c);
+                            f.UpdateStatus();
+                            Click(f, "GetDUTRespButton");
+                            return Field<Label>(f, "DUTRespLabel").Text;
+                        };
+                        // a BTA alone: the DUT acknowledges (escape code 84h, marked by bit 8)
+                        Assert.Equal("DUT Resp: 184h ", reply(bta));
+                        Assert.True(G.m_inst.SawBTAAck());
+                        // a register written, then read with BTA: a DCS short read response (LPDT 87h)
+                        Call(f, "SendCommand", wr);
+                        Assert.Equal("DUT Resp: 187h 21h 5Ah 00h " + ecc + "h ", reply(rd));
+                    }
+                    finally
+                    {
+                        App.Main.Disconnect();
+                    }
+                });
+            }
+            finally { RemoveCmds("dBta", "dWr", "dRd"); }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using BelriTia;
@@ -71,6 +72,27 @@ namespace CPhyGen.Tests
             Assert.Equal(new[] { 64, 16, 32, 4, 2 }, new[] { img.picWidth, img.picHeight, img.sliceWidth, img.sliceHeight, img.chunksPerLine });
 
             foreach (string f in new[] { dpx, dsc, png, dsc2 })
+                File.Delete(f);
+        }
+
+        [Fact]
+        public void UncompressToPngKeepsColours()
+        {
+            // A DPX made by ImageMagick, red at top-left on blue, compressed as a DPX frame is and
+            // uncompressed to PNG (RPC 429); then that PNG compressed (through ImageMagickServer) and
+            // uncompressed again.
+            string dpx = Tmp(".dpx"), dsc = Tmp(".dsc"), png = Tmp(".png"), png2 = Tmp(".png");
+            Process.Start("convert", "-size 96x32 xc:blue -fill red -draw \"rectangle 0,0 47,15\" \"" + dpx + "\"").WaitForExit();
+            foreach (var (src, dst) in new[] { (dpx, png), (png, png2) })
+            {
+                FrameData fd = null;
+                Assert.Equal(0, App.Ui(() => DSCCodec.CompressFrame(null, "", src, Config(32, 8), false, ref fd)));
+                Assert.Equal(0, DSCCodec.WriteDSCFile(fd.dscImage, dsc));
+                Assert.Equal(0, App.Ui(() => App.Form.DSCUncompressFileVerbose(dsc, dst)));
+                using (Bitmap b = new Bitmap(dst))
+                    Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb() }, new[] { b.GetPixel(0, 0).ToArgb(), b.GetPixel(95, 31).ToArgb() });
+            }
+            foreach (string f in new[] { dpx, dsc, png, png2 })
                 File.Delete(f);
         }
 
