@@ -29,7 +29,7 @@ namespace CPhyGenCtlRPCExample
 
             ret = script.RPCCmd(SET_VALTAVIK_STANDARD, STD_DSI, ref err, ref status);
             Print("select the DSI standard", ret, err, status);
-            ret = script.AddVALTAVIKCmd("RPC example", GENERIC_SHORT_WRITE, 0, false, 0, 0, 0x11, 0x22, 0, "", null, ref err, ref status);
+            ret = script.AddVALTAVIKCmd("RPC example", GENERIC_SHORT_WRITE, 0, false, 0, 0, 2, 0x11, 0x22, "", null, ref err, ref status);
             Print("add command \"RPC example\"", ret, err, status);
             int count = script.RPCCmd(GET_NAMED_CMD_COUNT, ref err, ref status);
             Print("named command count", count, err, status);
