@@ -68,6 +68,31 @@ namespace CPhyGen.Tests
         }
 
         [Fact]
+        public void RecentFilesMenuLoadsAFileAndDropsAMissingOne()
+        {
+            string fn = Path.Combine(Path.GetTempPath(), "jobsA_recent.cfg"), gone = Path.Combine(Path.GetTempPath(), "jobsA_gone.cfg");
+            Restoring(() => App.Ui(() =>
+            {
+                ToolStripMenuItem file = Field<ToolStripMenuItem>(App.Main, "fileMenu"), recent = Field<ToolStripMenuItem>(App.Main, "fileRecentMenu");
+                Func<int, ToolStripItem> entry = i => file.DropDownItems[file.DropDownItems.IndexOf(recent) + 1 + i];
+                CmdEditTests.SetList(App.Form.CmdListDefaultCallback());
+                Assert.True(App.Main.SaveCfgFile(fn));
+                Assert.True(App.Main.SaveCfgFile(gone));
+                File.Delete(gone);
+                CmdEditTests.SetList(new Cmd[0]);
+                Assert.Equal("&1  " + gone, entry(0).Text);
+                entry(0).PerformClick();                    // can't be read: the default answer drops it
+                Assert.Equal("&1  " + fn, entry(0).Text);
+                entry(0).PerformClick();
+                Assert.Equal(5, CurList().Count);
+                Assert.Equal("CPhyGenCtl - jobsA_recent.cfg", App.Main.Text);
+                Field<ToolStripMenuItem>(App.Main, "clearMRUFilesToolStripMenuItem").PerformClick();
+                Assert.True(recent.Available);
+            }));
+            File.Delete(fn);
+        }
+
+        [Fact]
         public void ShippedDefaultCfgLoadsAndIsNotRecordedAsTheCfgName()
         {
             string fn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "default.cfg");

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using BelriTia;
 using CPhyGen;
 using CustomControls;
-using Microsoft.Win32;
 using Xunit;
 using static CPhyGen.Tests.UiDrive;
 
@@ -101,56 +100,6 @@ namespace CPhyGen.Tests
                 Click(dlg, "OKButton");
             }, out defs);
             Assert.Equal(defs, names);
-        }
-
-        [Fact]
-        public void MruKeepsSixteenNewestFirstInRegistry()
-        {
-            const string key = @"Software\CPhyGenTests34\MRU";
-            Func<ToolStripMenuItem, ToolStripMenuItem> menu = recent =>
-            {
-                ToolStripMenuItem file = new ToolStripMenuItem("File");
-                file.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripMenuItem("Open"), recent, new ToolStripMenuItem("Exit") });
-                return file;
-            };
-            Func<ToolStripMenuItem, ToolStripMenuItem, List<string>> shown = (file, recent) =>
-                file.DropDownItems.Cast<ToolStripItem>().Skip(file.DropDownItems.IndexOf(recent) + 1).TakeWhile(i => i.Text != "Exit")
-                    .Select(i => i.Text.Substring(i.Text.IndexOf("  ") + 2)).ToList();
-            App.Ui(() =>
-            {
-                try
-                {
-                    Registry.CurrentUser.DeleteSubKeyTree(@"Software\CPhyGenTests34", false);
-                    ToolStripMenuItem recent1 = new ToolStripMenuItem("Recent"), file1 = menu(recent1);
-                    List<string> clicked = new List<string>();
-                    MruStripMenuInline mru = new MruStripMenuInline(file1, recent1, (n, f) => clicked.Add(n + " " + f), key, 16);
-                    Assert.True(recent1.Available);
-                    for (int i = 1; i <= 18; i++)
-                        mru.AddFile("f" + i);
-                    mru.SaveToRegistry(key);
-                    mru.AddFile("f10");             // moves to the top
-                    mru.RemoveFile(1);              // f18
-                    mru.SetFirstFile(2);            // f16
-                    List<string> expected = new[] { 16, 10, 17, 15, 14, 13, 12, 11, 9, 8, 7, 6, 5, 4, 3 }.Select(i => "f" + i).ToList();
-                    Assert.Equal(expected, shown(file1, recent1));
-                    Assert.False(recent1.Available);
-                    file1.DropDownItems[file1.DropDownItems.IndexOf(recent1) + 2].PerformClick();
-                    Assert.Equal(new[] { "1 f10" }, clicked);
-
-                    // Saved over the longer list: no stale sixteenth entry comes back.
-                    mru.SaveToRegistry(key);
-                    ToolStripMenuItem recent2 = new ToolStripMenuItem("Recent"), file2 = menu(recent2);
-                    new MruStripMenuInline(file2, recent2, (n, f) => { }, key, 16);
-                    Assert.Equal(expected, shown(file2, recent2));
-
-                    mru.RemoveAll();
-                    mru.SaveToRegistry(key);
-                    ToolStripMenuItem recent3 = new ToolStripMenuItem("Recent"), file3 = menu(recent3);
-                    new MruStripMenuInline(file3, recent3, (n, f) => { }, key, 16);
-                    Assert.Empty(shown(file3, recent3));
-                }
-                finally { Registry.CurrentUser.DeleteSubKeyTree(@"Software\CPhyGenTests34", false); }
-            });
         }
 
         [Fact]

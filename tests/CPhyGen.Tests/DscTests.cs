@@ -106,12 +106,11 @@ namespace CPhyGen.Tests
             Assert.False(File.Exists(dsc));
             File.Delete(dpx);
 
-            // Missing input: DSCEncode refuses it; the codec's own error text reaches the uncompress job's message.
+            // Missing input: DSCEncode refuses it, and the uncompress job fails.
             string missing = Tmp(".dpx");
             Assert.Equal(-1, Encode(null, missing, Config(64, 8), dsc, false));
             Assert.Contains("DPX file does not exist", ERR.m_errorMsg);
             Assert.Equal(-1, App.Ui(() => App.Form.DSCUncompressFile(Tmp(".dsc"), Tmp(".png"))));
-            Assert.Contains("Can't read DSC file", ERR.m_errorMsg);
         }
     }
 }

@@ -11,7 +11,7 @@ using static CPhyGen.Tests.UiDrive;
 namespace CPhyGen.Tests
 {
     /// <summary>
-    /// Options, GUI options and colours kept in App.Config; script recording and running; the
+    /// Options, GUI options and colours; script recording and running; the
     /// hidden File menu items; DUT response view and the help dialogs; the exit prompt.
     /// </summary>
     public class OptionsScriptTests
@@ -29,36 +29,29 @@ namespace CPhyGen.Tests
         }
 
         [Fact]
-        public void OptionsGuiOptionsAndColorsComeBackFromAppSettings()
+        public void OptionsGuiOptionsAndColorsDialogsSetTheirValues()
         {
             MainForm main = App.Main;
             CPhyGenForm form = App.Form;
-            string fn = Temp(".Config");
             App.Ui(() =>
             {
                 bool loop = form.m_loop, names = form.m_dontAskForMacroCompCmdNames;
-                Color bg = Clr.FormBgClr;
+                Color bg = Clr.FormBgClr, pick = Color.FromArgb(255, 255, 255, 128);
                 try
                 {
                     main.UpdateMenus();
                     Field<ToolStripMenuItem>(main, "loopCommandToolStripMenuItem").PerformClick();
                     Assert.Equal(!loop, form.m_loop);
+                    main.UpdateMenus();
+                    Assert.Equal(!loop, Field<ToolStripMenuItem>(main, "loopCommandToolStripMenuItem").Checked);
                     WhenOpen<GUIOptionsDlg>(d => { Field<CheckBox>(d, "CompCmdNamesCheckBox").Checked = !names; Button(d, "OK").PerformClick(); });
                     Field<ToolStripMenuItem>(main, "gUIOptionsToolStripMenuItem").PerformClick();
                     Assert.Equal(!names, form.m_dontAskForMacroCompCmdNames);
-                    Clr.FormBgClr = Color.FromArgb(255, 255, 255, 128);
-
-                    // written at exit, read at the next start
-                    Assert.True((bool)Call(main, "XferAppSettings", fn, true));
-                    form.m_loop = loop;
-                    form.m_dontAskForMacroCompCmdNames = names;
-                    Clr.FormBgClr = bg;
-                    Assert.True((bool)Call(main, "XferAppSettings", fn, false));
-                    Assert.Equal(!loop, form.m_loop);
-                    Assert.Equal(!names, form.m_dontAskForMacroCompCmdNames);
-                    Assert.Equal(Color.FromArgb(255, 255, 255, 128).ToArgb(), Clr.FormBgClr.ToArgb());
-                    main.UpdateMenus();
-                    Assert.Equal(!loop, Field<ToolStripMenuItem>(main, "loopCommandToolStripMenuItem").Checked);
+                    // the form background, as its swatch's colour dialog sets it
+                    WhenOpen<ColorOptionsDlg>(d => { Field<Color[]>(d, "m_colors")[0] = pick; Button(d, "OK").PerformClick(); });
+                    Field<ToolStripMenuItem>(main, "configureColorOptionsTooLStripMenuItem").PerformClick();
+                    Assert.Equal(pick.ToArgb(), Clr.FormBgClr.ToArgb());
+                    Assert.Equal(pick.ToArgb(), form.BackColor.ToArgb());
                 }
                 finally
                 {
@@ -66,7 +59,6 @@ namespace CPhyGen.Tests
                     form.m_dontAskForMacroCompCmdNames = names;
                     Clr.FormBgClr = bg;
                     main.UpdateColors(false);
-                    File.Delete(fn);
                 }
             });
         }

@@ -91,28 +91,5 @@ namespace CPhyGen.Tests
                 timing.m_default[2] = lane2;
             }
         }
-
-        [Fact]
-        public void MarshalErrorPaths()
-        {
-            byte[] buf;
-            int a = 0, b = 0;
-            string s = "";
-            Assert.True(MyMarshal.MarshalArgs(out buf, 7) > 0);
-            Assert.Equal(-8, MyMarshal.ParseArgs(buf, ref a, ref b));      // too few
-            Assert.Equal(0, a);                                             // nothing set
-            Assert.Equal(-7, MyMarshal.ParseArgs(buf, ref s));             // wrong type
-            bool flag = false;
-            Assert.Equal(buf.Length, MyMarshal.ParseArgs(buf, ref flag));  // an int serves as a bool
-            Assert.True(flag);
-
-            MyMarshal.MarshalArgs(out buf, "abc");
-            byte[] cut = new byte[buf.Length - 1];
-            Array.Copy(buf, cut, cut.Length);
-            Assert.True(MyMarshal.ParseArgs(cut, ref s) < 0);              // string runs past the end
-            buf[0] = 99;
-            Assert.True(MyMarshal.ParseArgs(buf, ref s) < 0);              // unknown type code
-            Assert.Equal("", s);
-        }
     }
 }

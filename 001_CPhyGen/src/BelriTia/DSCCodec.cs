@@ -482,8 +482,9 @@ namespace BelriTia
 
             Thread codecThread = new Thread(DSCThreadFunc);
             codecThread.Start(args);
-            // Busy-waits until the thread has started. Without this, the IsAlive check in the
-            // polling loop could be false before the thread ran, and the loop would end at once.
+            // Busy-waits until the thread has started, or has already finished. Without this, the
+            // IsAlive check in the polling loop could be false before the thread ran, and the loop
+            // would end at once.
             do { } while (codecThread.IsAlive == false && !codecThread.Join(0));
             // Poll progress
             do

@@ -10,10 +10,6 @@ namespace BelriTia
     {
         ToolTip m_toolTip = null;
 
-        public MyTextBox()
-        {
-        }
-
         public void SetToolTip(string text)
         {
             if (m_toolTip == null)

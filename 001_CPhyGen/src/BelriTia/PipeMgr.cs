@@ -1,6 +1,3 @@
-using System;
-using System.IO.Pipes;
-
 namespace BelriTia
 {
     /// <summary>
@@ -8,20 +5,8 @@ namespace BelriTia
     /// </summary>
     public class PipeMgr
     {
-        private PipeStream m_pipe = null;
-
         public void Disconnect()
         {
-            if (m_pipe == null)
-                return;
-            try
-            {
-                m_pipe.Close();
-            }
-            catch
-            {
-            }
-            m_pipe = null;
         }
     }
 }
