@@ -445,6 +445,18 @@ using BelriTia;
                 if (curMap.m_loadEnable == false)
                     continue;
                 // ** compose the string with the value(s) to parse
+                if (tokens.Length < 3)
+                {
+                    // a boolean parameter with no value is implicitly true
+                    if (curMap.m_defaultValue is bool)
+                    {
+                        curMap.m_value = true;
+                        curMap.m_loaded = true;
+                    }
+                    else
+                        SetErr(-1, baseErr, "can't parse parameter value", lineLoc);
+                    continue;
+                }
                 int valPos = fileLines[lineNum].IndexOf(tokens[1]);
                 valPos += tokens[1].Length;
                 valPos = fileLines[lineNum].IndexOf(tokens[2], valPos);
