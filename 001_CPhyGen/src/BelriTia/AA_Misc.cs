@@ -434,7 +434,8 @@ namespace BelriTia
                     // Hover is judged from the cursor position at paint time, and disabled tabs
                     // never get the hover background.
                     Point mousePoint = this.PointToClient(Control.MousePosition);
-                    if (m_pageEnables[i])
+                    bool pageEnabled = (i >= m_pageEnables.Length) || m_pageEnables[i];
+                    if (pageEnabled)
                     {
                         if (GetTabRect(i).Contains(mousePoint))
                         {
@@ -509,7 +510,7 @@ namespace BelriTia
                     // text 13.5 high gives (int)6.5 / 2 = 3, so 5 px down.
                     r1.Offset(0, (int)(r.Height - e.Graphics.MeasureString(tbText, this.Font).Height) / 2);
                     // Disabled tabs always draw grey text, even under the cursor.
-                    if (!m_pageEnables[i])
+                    if (!pageEnabled)
                     {
                         tabBgClr = Color.Gray;
                     }
