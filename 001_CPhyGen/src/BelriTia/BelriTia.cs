@@ -180,8 +180,9 @@ namespace BelriTia
                 {
                     // see if it's a user-frame buffer          
                     string closedCaseFn = m_fileNameIn.ToUpper();
-                    // With no user frame array nothing is matched, and m_frameBufInx keeps its
-                    // default of 0.
+                    bool foundFrameBuf = false;
+                    // With no user frame array nothing is matched, and the reference is refused
+                    // below.
                     if (m_userFrames != null)
                     {
                         for (int i = 0; i < m_userFrames.Length; i++)
@@ -193,11 +194,12 @@ namespace BelriTia
                                 if (m_userFrames[i] == null)
                                     return ERR.RErr(-1, "Error: user frame " + m_fileNameIn + " has not been loaded.");
                                 m_frameBufInx = i;   // return to caller for use with stereo
+                                foundFrameBuf = true;
                                 break;
                             }
                         }
                     }
-                    if (!m_isFrameBuf)
+                    if (!foundFrameBuf)
                         return ERR.RErr(-1, "Invalid user frame reference " + m_fileNameIn);
                 }
                 else
@@ -367,7 +369,7 @@ namespace BelriTia
                 MatchCollection matches = null;
 
                 // require (1) match at end of file
-                matches = r.Matches(m_fileNameNoExt, m_fileNameNoExt.Length - 1);
+                matches = Regex.Matches(m_fileNameNoExt, @"0*[1-9][0-9]*$");
                 if (matches.Count <= 0)
                     return 0;
 
