@@ -235,9 +235,8 @@ namespace BelriTia
             // 10, offset 1, step 3 gives 3.
             int byteCnt = (dataLen-byteOff+byteStep-1)/byteStep;
             if (!CheckMemAvail(byteCnt)) return -103;
-            // The loop runs to data.Length, not dataLen, so the check above only holds when they
-            // match.
-            for (int i = byteOff; i < data.Length; i += byteStep)
+            // The loop runs to dataLen, so it adds exactly the bytes counted and checked above.
+            for (int i = byteOff; i < dataLen; i += byteStep)
             {
                 UnckAddDataByte(data[i]);
             }
