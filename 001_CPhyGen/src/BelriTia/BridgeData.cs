@@ -145,7 +145,7 @@ namespace BelriTia
                     {
                         // Included files are searched recursively; a file that includes itself
                         // would recurse without end.
-                        if ((tokens.Length > 1) && ParseConfigForSetting(tokens[1], settingName, setErr, ref intVal))
+                        if ((tokens.Length > 1) && ParseConfigForSetting(tokens[1], settingName, false, ref intVal))
                         {
                             // Later matches, in this file or in later includes, override earlier
                             // ones, so the last value wins.
@@ -163,8 +163,8 @@ namespace BelriTia
                     }
                 }
             }
-            // Only the top-level call reports the final miss per file; each included file also
-            // reports its own miss when setErr is set.
+            // Only the top-level call reports the final miss; included files are searched
+            // without reporting their own miss.
             if (!settingFound && setErr)
             {
                 ERR.RErr(-1, String.Format("Can't find setting ({0}) in DSC configuration file {1}", settingName, fn));
