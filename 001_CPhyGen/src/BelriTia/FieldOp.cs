@@ -58,7 +58,7 @@ namespace BelriTia
             Int64 fieldMask = BuildFieldMask(fieldShift, fieldLen);
 
             // Mask the parameter and shift it down
-            return (val & fieldMask) >> fieldShift;
+            return (Int64)((UInt64)(val & fieldMask) >> fieldShift);
         }
 
 
