@@ -80,7 +80,6 @@ namespace BelriTia
                 goto errorExit;									// StartSupport to update the array for us
             }
 
-            m_releaseSema = false;
             if (!m_commSupport.HaveSema(m_serNum))
             {
                 if (!m_commSupport.AcquireSema(m_serNum))
@@ -91,7 +90,6 @@ namespace BelriTia
                 m_releaseSema = true;
             }
 
-            m_releaseDev = false;
             // SerNum == 0 means the shared comm object has no device open yet.
             if (m_pelnofenComm.SerNum == 0)
             {
@@ -411,7 +409,13 @@ namespace BelriTia
             byte[] firmwareBuf = null;
             int firmwareBufLen = 0;
             
-            readFirmwareFile(this.firmwareFileName.Text, ref secEnabled, ref firmwareBuf, ref firmwareBufLen);
+            int ret = readFirmwareFile(this.firmwareFileName.Text, ref secEnabled, ref firmwareBuf, ref firmwareBufLen);
+            if (ret < 0)
+            {
+                m_threadState.statusString = string.Format("Error {0} reading firmware file", ret);
+                m_threadState.statusCode = ProgState.PS_DONE_ERROR;
+                return;
+            }
 
             // secEnabled is ignored here, since this is told to us by SOF, in reponse to Verify
             m_commSupport.m_pelnofenComm.VerifyPLDFlash(3, 3, firmwareBuf, firmwareBufLen, false, m_threadState, true);		// 4000 for produciton and 3 for development, leave out NUM_FPGA_SEGMENTS
@@ -427,7 +431,13 @@ namespace BelriTia
             int firmwareBufLen = 0;
             int ret = 0;
             
-            readFirmwareFile(this.firmwareFileName.Text, ref secEnabled, ref firmwareBuf, ref firmwareBufLen);
+            ret = readFirmwareFile(this.firmwareFileName.Text, ref secEnabled, ref firmwareBuf, ref firmwareBufLen);
+            if (ret < 0)
+            {
+                m_threadState.statusString = string.Format("Error {0} reading firmware file", ret);
+                m_threadState.statusCode = ProgState.PS_DONE_ERROR;
+                return;
+            }
 
             // can't enforce secEnabled here, because it doesn't cause startup to wait until PELNOFENServer is restarted
             // to go on programming firmware. Additionally this user can update firmware on other TMPCs 
@@ -573,7 +583,7 @@ namespace BelriTia
 
             // read rbf portion of file, skipping over the 132 byte
             // security section at 0x4000
-            ret = FileIO.FileReadBytes(firmwareFn, SEC_OFF + SEC_SEG_LEN, firmwareBuf, SEC_OFF, rbfCnt - SEC_OFF - SEC_SEG_LEN);
+            ret = FileIO.FileReadBytes(firmwareFn, SEC_OFF + SEC_SEG_LEN, firmwareBuf, SEC_OFF, rbfCnt - SEC_OFF);
             if (ret < 0)
                 return ret;
 
@@ -597,7 +607,7 @@ namespace BelriTia
                 return ret;     // error
 
 
-            firmwareBufLen = ret;
+            firmwareBufLen = ret - SEC_SEG_LEN;
             firmwareBuf = new byte[firmwareBufLen];
 
             // read and verify system portion of file
@@ -613,7 +623,7 @@ namespace BelriTia
 
             // read rbf portion of file, skipping over the 132 byte
             // security section at 0x4000
-            ret = FileIO.FileReadBytes(firmwareFn, SEC_OFF + SEC_SEG_LEN, firmwareBuf, SEC_OFF, firmwareBufLen - SEC_OFF - SEC_SEG_LEN);
+            ret = FileIO.FileReadBytes(firmwareFn, SEC_OFF + SEC_SEG_LEN, firmwareBuf, SEC_OFF, firmwareBufLen - SEC_OFF);
             if (ret < 0)
                 return ret;
 
