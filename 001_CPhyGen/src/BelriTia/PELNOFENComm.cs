@@ -161,12 +161,12 @@ namespace BelriTia
 		{
 			int retval;
 			uint val = 0;
-			// GetUpperBound(0) is Length-1, and the loop below stops before FPGAs' upper bound, so
-			// the last FPGA is not read.
+			// GetUpperBound(0) is Length-1, and the loop below runs up to and including FPGAs'
+			// upper bound, so every FPGA is read.
 			if (versions.GetUpperBound(0) < FPGAs.GetUpperBound(0))
 				return -108;
 
-			for (int i = 0; i < FPGAs.GetUpperBound(0); i++)
+			for (int i = 0; i <= FPGAs.GetUpperBound(0); i++)
 			{
 				retval = GetReg(RegEnum.REG_JTAG_ID, ref val);
 				if (retval < 0)
@@ -198,7 +198,7 @@ namespace BelriTia
 				retval = GetReg(RegEnum.REG_MAGIC_WORD, ref val);
 				if (retval < 0)
 					return retval;
-				if (val != 0xa3)
+				if (val != 0xc182b9a3)
 					return -110;
 			}
 			return 0;
@@ -364,7 +364,7 @@ namespace BelriTia
 			SetReg(streamRegInx, 0);
 			SetReg(RegEnum.REG_TEST_POINT_SEL, (uint)m_saveTPSel);
 			// Clear the arm bit.
-			AndNotReg(RegEnum.REG_STREAM_ACTL, (uint)(1 << captEnSelInx));
+			AndNotReg(RegEnum.REG_STREAM_ACTL, 0x001);
 			return 0;
 		}
 
@@ -603,6 +603,8 @@ namespace BelriTia
 			// Idle the external FPGA
 			QuietFPGA(FPGAInx, true);
 
+            try
+            {
             int retval;
             int cnt;
             long DDRAddr1 = DDRAddr;
@@ -612,8 +614,8 @@ namespace BelriTia
                 // total already done, DDRCnt - n.
                 cnt = (int)Math.Min(0x7F00000L, n);
 
-                SetReg(RegEnum.REG_MEMC_AXI_WR_ADDR, (uint)DDRAddr1);
-                SetReg(RegEnum.REG_MEMC_AXI_WR_COUNT, (uint)cnt);
+                SetReg(RegEnum.REG_MEMC_AXI_RD_ADDR, (uint)DDRAddr1);
+                SetReg(RegEnum.REG_MEMC_AXI_RD_COUNT, (uint)cnt);
                 // Start DDR read DMA
                 int regVal=0;
                 retval = GetReg(35, ref regVal);
@@ -650,6 +652,11 @@ namespace BelriTia
             }
 
 			return 0;
+            }
+            finally
+            {
+                QuietFPGA(FPGAInx, false);
+            }
 		}
 
         public void WriteIntToByteArray(int val, byte[] byteArray, int offset)

@@ -22,9 +22,6 @@ namespace BelriTia
         public const int REG_DDR_TEST_RD_DATA_PAT = FPGA.DDRBR_TEST_INX;
         public const int REG_MEMC_AXI_RD_ADDR = FPGA.DDRBR_ADDR_INX;
         public const int REG_MEMC_AXI_RD_COUNT = FPGA.DDRBR_LEN_INX;
-        // ReadDDR starts the reader (DDRBR_CTL bit 2), so its address and count go there too
-        public const int REG_MEMC_AXI_WR_ADDR = FPGA.DDRBR_ADDR_INX;
-        public const int REG_MEMC_AXI_WR_COUNT = FPGA.DDRBR_LEN_INX;
         public const int REG_MEMB_STATUS = FPGA.DDRIO_STATUS_INX;
         public const int REG_MEMC_AXI_STREAM_STATUS = FPGA.FIFO_ERR_INX;
         public const int REG_MEMC_AXI_WRITE_STATUS = FPGA.DDRBW_STATUS_INX;
