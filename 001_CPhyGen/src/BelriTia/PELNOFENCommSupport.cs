@@ -93,6 +93,8 @@ namespace BelriTia
 			m_curDevList.Clear();
 			foreach (int devID in devIDs)
 				m_curDevList.Add(devID);
+			if (m_curDevList.Count == 0)
+				m_curDevList.Add(0);
 			return true;
 		}
 	}
