@@ -62,13 +62,13 @@ namespace BelriTia
 
         public double ElapsedTime()
         {
-            if (stopTime > 0) //if the stop timer has been started, use that for the current time
+            if (stopTime != 0) //if the stop timer has been started, use that for the current time
             {
-                return stopTime - startTime;
+                return (int)(stopTime - startTime);
             }
             else
             {
-                return Environment.TickCount - startTime;
+                return (int)(Environment.TickCount - startTime);
             }
         }
 
