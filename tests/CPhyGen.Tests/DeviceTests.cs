@@ -106,6 +106,12 @@ namespace CPhyGen.Tests
                     image[0x1234] ^= 0x10;
                     Assert.Equal(1, comm.VerifyPLDFlash(3, 3, image, image.Length, false, state, true));
                     Assert.StartsWith("Verify completed with 1 errors (first address = 0x1237)", state.statusString);
+
+                    // programming up to a block boundary leaves the next block alone
+                    byte[] next = { 1, 2, 3, 4 };
+                    Assert.Equal(0, comm.ProgramPLDFlash(0x20000, next, next.Length, state));
+                    Assert.Equal(0, comm.ProgramPLDFlash(3, new byte[0x20000 - 3], 0x20000 - 3, state));
+                    Assert.Equal(0, comm.VerifyPLDFlash(0x20000, 0x20000, next, next.Length, false, state, true));
                 }
                 finally
                 {

@@ -697,8 +697,9 @@ namespace BelriTia
             if (fn.EndsWith(".rbx"))
             {
                 status = FirmwareDlg.readFirmwareFileNoSecurity(fn, ref msg);
-                fileLen = msg.Length;
+                fileLen = msg.Length + USB_MSG_HDR_SIZE;
                 Array.Resize(ref msg, len);
+                Array.Copy(msg, 0, msg, USB_MSG_HDR_SIZE, fileLen - USB_MSG_HDR_SIZE);
             }
             else  
             {
@@ -706,6 +707,7 @@ namespace BelriTia
                 // File data starts at offset 8, leaving room for the header that
                 // FillPLDHdrForSOFData writes later.
                 status = FileIO.FileReadUpToBytes(fn, 0, msg, 8, fileLen);
+                fileLen += USB_MSG_HDR_SIZE;
             }
 		    if (status < 0)
 		    {
@@ -713,7 +715,7 @@ namespace BelriTia
 		    }
     		
 		    // Pad to 6 MB by filling with FF's, 6 MB is the largest possible SOF size for FPGA's
-		    for (int i = fileLen; i < maxLen; i++)
+		    for (int i = fileLen; i < maxLen + USB_MSG_HDR_SIZE; i++)
 		    {
 			    msg[i] = 0xff;
 		    }
@@ -908,15 +910,15 @@ namespace BelriTia
 
 
 	    /// <summary>
-	    /// Each 8 bytes of wdata produces one register, but only its first 4 bytes (at offset 4 *
-	    /// i) are written. At most 8 registers, starting at 74, are written before the strobe
+	    /// Each 4 bytes of wdata (at offset 4 * i) produce one register. At most 8 registers,
+	    /// starting at 74, are written before the strobe
 	    /// toggle.
 	    /// </summary>
 	    public int SetWData(int inx, long fieldVal, byte[] wdata)
 	    {
 		    int status = 0;
 
-		    int len = wdata.Length / 8;
+		    int len = wdata.Length / sizeof(uint);
 		    if (len > FPGA_REG_CNT / 32)
 		    {
 			    len = FPGA_REG_CNT / 32;
@@ -1353,7 +1355,7 @@ namespace BelriTia
 				    return status;
 			    }
 
-			    for (int i = 0; i < cnt; i++)
+			    for (int i = 0; i < 32; i++)
 			    {
 				    status = ReadPLD(PLD_FRDATA_INX, INCR_1, ref respBuf[32 * j + i]);
 				    if (status < 0)
@@ -1710,10 +1712,9 @@ namespace BelriTia
 
 		    // Block erase 
 		    seg = startAddr;
-		    // The loop bound is inclusive, so when endAddr is block-aligned the block starting at
-		    // endAddr is erased too. Example: flashAddr 0, len 0x20000 gives endAddr 0x20000, so
-		    // blocks 0 and 0x20000 are both erased.
-		    while (seg <= endAddr)
+		    // The loop bound is exclusive, so the block starting at endAddr is not erased.
+		    // Example: flashAddr 0, len 0x20000 gives endAddr 0x20000, so only block 0 is erased.
+		    while (seg < endAddr)
 		    {
 			    status = WaitForPLDFlash(seg, ref state.abort);
 			    if (status < 0)
