@@ -302,6 +302,10 @@ namespace BelriTia
             // Get endpoints
             GetDevEP(out inEP, out outEP);
 
+            if (outEP == null || inEP == null) {
+                return (-101); // device not found
+            }
+
             // Set timeout
             inEP.TimeOut = (uint)p_nTimeOut;
 
