@@ -737,7 +737,7 @@ namespace CPhyGen
                 }
               else
                 {
-                retVal = AddComponentFileCmd(m_fileCmdCurCmd, m_fileCmdCurArg, 0,
+                retVal = AddComponentFileCmd(m_fileCmdCurCmd, m_fileCmdCurArg, m_fileCmdCurDur,
                         m_fileCmdCurStreamB, m_fileCmdCurStreamInx, m_fileCmdPad, m_fileCmdScramble);
                 }
               if (retVal < 0)
@@ -971,7 +971,7 @@ namespace CPhyGen
           }
         else
           {
-          retVal = AddComponentFileCmd(m_fileCmdCurCmd, m_fileCmdCurArg, 0,
+          retVal = AddComponentFileCmd(m_fileCmdCurCmd, m_fileCmdCurArg, m_fileCmdCurDur,
                   m_fileCmdCurStreamB, m_fileCmdCurStreamInx, m_fileCmdPad, m_fileCmdScramble);
           }
         if (retVal < 0)
@@ -1002,14 +1002,15 @@ namespace CPhyGen
 
       if (function == 0)
         {
-        seqBytes = new byte[parmCnt * m_activeLaneCnt];
+        int seqLen = ((parmCnt & 1) != 0) ? 2 * parmCnt : parmCnt;
+        seqBytes = new byte[seqLen * m_activeLaneCnt];
         seqInx = 0;
-        for (var i = 0; i < parmCnt; i += 2)
+        for (var i = 0; i < seqLen; i += 2)
           {
           for (var lane = 0; lane < m_activeLaneCnt; ++lane)
             {
-            seqBytes[seqInx++] = pkt[dataInx + i];
-            seqBytes[seqInx++] = pkt[dataInx + i + 1];
+            seqBytes[seqInx++] = pkt[dataInx + i % parmCnt];
+            seqBytes[seqInx++] = pkt[dataInx + (i + 1) % parmCnt];
             }
           }
 
@@ -1039,7 +1040,7 @@ namespace CPhyGen
             }
           }
 
-        for (var rep = 0; rep < loopCnt; ++rep)
+        for (var rep = 0; rep < loopCnt; rep += seqLen / parmCnt)
           {
           retVal = phySeg.AddHSData(seqBytes, null, seqBytes.Length, null);
           if (retVal < 0)
@@ -1538,6 +1539,10 @@ namespace CPhyGen
         }
 
       retVal = ParseBinaryGenFileHdr(args);
+      if (retVal < 0)
+        {
+        return retVal;
+        }
 
       args.recByteInx = args.hdrLen;
       // The record count assumes 32-byte records after the header, and any partial trailing record
@@ -1754,7 +1759,7 @@ namespace CPhyGen
       args.hdrSampCnts = new int[5];
 
       args.hdrSampCnts[0] = 1;
-      int hdrInx = 4;
+      int hdrInx = 8;
       for (var i = 1; i < 5; ++i)
         {
         args.hdrSampCnts[i] = BitConverter.ToInt32(recData, hdrInx);
@@ -1868,7 +1873,7 @@ namespace CPhyGen
         for (int sym = 0; sym < symCnt; ++sym)
           {
           // Symbols past 16 continue in the next 48-bit word, so k moves on every 16 symbols and
-          // once more at the end of each lane.
+          // once more at the end of each lane; in two-lane mode lane 1 starts at slot 2.
           args.decStr.Append(((laneSyms[k] >> 3 * (sym % 16)) & 7).ToString());
           if (sym < symCnt - 1)
             {
@@ -1880,7 +1885,7 @@ namespace CPhyGen
             args.decStr.AppendLine();
             }
           }
-        k++;
+        k = (args.activeLaneCnt == 2) ? 2 : k + 1;
         args.decStr.AppendLine();
         }
 
@@ -1907,6 +1912,7 @@ namespace CPhyGen
               args.decStr.AppendLine();
               }
             }
+          k = (args.activeLaneCnt == 2) ? 2 : k + 1;
           args.decStr.AppendLine();
           }
         k = 0;
@@ -1930,6 +1936,7 @@ namespace CPhyGen
               args.decStr.AppendLine();
               }
             }
+          k = (args.activeLaneCnt == 2) ? 2 : k + 1;
           args.decStr.AppendLine();
           }
         }
