@@ -895,9 +895,12 @@ namespace CPhyGen
                 }
             }
 
-            // Returns without clearing m_lock.
+            // Clears m_lock before returning.
             if (cmd.cmdDef == null)
+            {
+                m_lock = false;
                 return;
+            }
 
             for (int i = 0; i < PktTypeCombo.Items.Count; i++)
             {
