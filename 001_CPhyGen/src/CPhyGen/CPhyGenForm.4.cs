@@ -726,7 +726,7 @@ namespace CPhyGen
 
 					// Macros, video frames and write-memory commands build their packets later, so
 					// only the base argument list is needed here.
-					if (cmd.macroList != null || frameIndex > 0 || cmd.IsWriteMemCmd(m_standard))
+					if (cmd.macroList != null || frameIndex >= 0 || cmd.IsWriteMemCmd(m_standard))
 						argList = BuildBaseCmdArgList(cmd);
 
 					else
