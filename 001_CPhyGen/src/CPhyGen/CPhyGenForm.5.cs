@@ -453,6 +453,8 @@ namespace CPhyGen
         int GetHSSymRateForCmd(Cmd cmd, bool getCurrentCmd, ref double hsSymRate)
         {
             int videoFormat = 0;
+            if (getCurrentCmd)
+                cmd = GetCurrentCmd();
             G.m_dphyPkt.GetVideoFormat(cmd, m_standard, m_rawIsBayer, ref videoFormat);
 
             //default if non-video command is current command
