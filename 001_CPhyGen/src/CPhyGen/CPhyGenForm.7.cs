@@ -502,7 +502,7 @@ namespace CPhyGen {
             Thread thr = new Thread(threadFunc);
             thr.Start(tArgs);
                         // Wait for the thread to become alive:
-            do {} while (!thr.IsAlive) ;
+            do {} while ((thr.ThreadState & System.Threading.ThreadState.Unstarted) != 0) ;
             do {
                 if (m_dsiToPG.m_abort) {
                     G.mainFrm.Status("Aborting... ");
