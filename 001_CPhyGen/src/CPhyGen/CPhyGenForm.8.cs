@@ -10,7 +10,7 @@ namespace CPhyGen
 {
     partial class CPhyGenForm : Form
     {
-        public int BuildImagePayload(Cmd cmd, ref int byteOffset, ref int byteLen, ref int dstVideoFmt, ref int wmPartLen)
+        public int BuildImagePayload(Cmd cmd, ref int byteOffset, ref int byteLen, ref int dstVideoFmt, ref int wmPartLen, ref FrameData[] frames)
         {
             int rc = 0;
             byteOffset = 0;
@@ -54,7 +54,7 @@ namespace CPhyGen
             if (!wmCmd && m_enableVideoModeInMacro && dstVideoFmt >= 0)
                 return 0;
 
-            FrameData[] frames = null;
+            frames = null;
 
             rc = BuildFrameData(cmd, 1, dstVideoFmt, 0, false, false, 0, 0, 0,
                 true, m_allowImageRescaling, false, m_frameTiming, ref frames);
@@ -275,7 +275,7 @@ namespace CPhyGen
                     }
 
                     bool wmCmd = cmd.IsWriteMemCmd(m_standard);
-                    rc = BuildImagePayload(cmd, ref wmByteOffset, ref wmByteLen, ref videoFmt, ref wmPartLen);
+                    rc = BuildImagePayload(cmd, ref wmByteOffset, ref wmByteLen, ref videoFmt, ref wmPartLen, ref frames);
                     if (rc < 0)
                         return rc;
 
@@ -594,12 +594,13 @@ namespace CPhyGen
                 rc = FindMacroInfLoopSegment(macroCmd, ref loopStartInx, ref loopEndInx);
                 if (rc < 0)
                     goto FatalError;
+                bool infLoop = rc > 0;
 
                 // Each sublink gets its own program build. SaveSubLink stores it at lane offset i
                 // * m_laneCnt.
                 for (int i = 0; i < m_subLinkCnt; i++)
                 {
-                    if (rc == 0)
+                    if (!infLoop)
                     {
                         rc = m_dsiToPG.InitProgram(loop, false);
                         if (rc < 0)
