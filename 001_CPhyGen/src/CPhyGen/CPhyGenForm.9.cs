@@ -455,9 +455,10 @@ namespace CPhyGen
                 // written above. Empty, out-of-range and Params[] slots are written as "0".
                 for (j = 0; j < 3; j++)
                 {
-                    if ((cmd.argVals[argIndex] == "") ||
-                        ((cmd.dcsCmdDef == null) && (argIndex >= cmd.cmdDef.argCnt)) ||
-                        ((cmd.dcsCmdDef != null) && (argIndex >= cmd.dcsCmdDef.argCnt)))
+                    if (((cmd.dcsCmdDef == null) && (argIndex >= cmd.cmdDef.argCnt)) ||
+                        ((cmd.dcsCmdDef != null) && (argIndex >= cmd.dcsCmdDef.argCnt)) ||
+                        ((cmd.dcsCmdDef == null) && (cmd.argVals[argIndex] == "")) ||
+                        ((cmd.dcsCmdDef != null) && (cmd.argVals[cmd.cmdDef.argCnt + argIndex] == "")))
                         sendCmd += "0 ";
                     else if (cmd.dcsCmdDef == null)
                     {
@@ -538,7 +539,7 @@ namespace CPhyGen
                 // list, so it is counted in paramsCnt.
                 if (cmd.dcsCmdDef.DCSCmd == 0xFF)
                     paramsString += cmd.argVals[1].ToString() + " ";
-                for (j = 0; j < cmd.cmdDef.argCnt; j++)
+                for (j = 0; j < cmd.dcsCmdDef.argCnt; j++)
                 {
                     if (cmd.dcsCmdDef.argNames[j] == "Params[]")
                     {
