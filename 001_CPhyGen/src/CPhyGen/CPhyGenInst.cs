@@ -163,7 +163,7 @@ namespace CPhyGen
 
             // if all of the loop counts are defined, we can't clear any events
             if (line.m_flags.IsFlagSet(4) && line.m_flags.IsFlagSet(2) &&
-                    line.m_flags.IsFlagSet(512))
+                    line.m_flags.IsFlagSet(0x800))
                 return ERR.RErr(-1, "AddSeqLine: can't clear event when all loop starts are defined");
 
             // define start event loop
@@ -226,7 +226,7 @@ namespace CPhyGen
 
             // A clear event occupies the next free loop slot, so any loop start declared
             // afterwards would land in a slot that is already taken.
-            if (m_pendSeqLine.m_flags.IsFlagSet(512))
+            if (m_pendSeqLine.m_flags.IsFlagSet(0x800))
                 return ERR.RErr(-1, "StartLoop: clear event must be defined after loop starts");
 
             if (m_inLoop == -1)
@@ -356,7 +356,7 @@ namespace CPhyGen
 
         /// <summary>
         /// Puts the event mask in the first loop slot that no start loop has claimed and marks it
-        /// with flag 512. That slot cannot be claimed by a later start loop.
+        /// with flag 0x800. That slot cannot be claimed by a later start loop.
         /// </summary>
         public int CompileClearEvent(int eventMask)
         {
@@ -372,7 +372,7 @@ namespace CPhyGen
                 m_pendSeqLine.m_loopCnt[0] = eventMask;
             else
                 return ERR.RErr(-1, "ClearEvents: error can't clear event when all loop starts are defined");
-            m_pendSeqLine.m_flags |= 512;
+            m_pendSeqLine.m_flags |= 0x800;
 
             return 0;
         }
@@ -397,7 +397,7 @@ namespace CPhyGen
                     dataByteLen.ToString() + ")");
 
             // Uses >=, so a block that would end exactly at the top of memory is also refused.
-            if (m_DDRAddr + dataByteLen >= m_maxDDRAddr)
+            if ((long)m_DDRAddr + dataByteLen >= m_maxDDRAddr)
                 return ERR.RErr(-108, "AddBlock: error out of DDR memory");
 
             // When m_retain is false, the host copy of the data is not kept; RunToFile,
@@ -688,7 +688,7 @@ namespace CPhyGen
                 rec3 |= ((line.m_flags & 0xFF) << 4);
                 // Bit 12 of rec3 repeats the clear-event flag, since only flags 0..7 fit in bits
                 // 4..11.
-                if (line.m_flags.IsFlagSet(512))
+                if (line.m_flags.IsFlagSet(0x800))
                     rec3 |= 0x1000;
                 Array.Copy(BitConverter.GetBytes(rec1), 0, recs, recInx, sizeof(long));
                 Array.Copy(BitConverter.GetBytes(rec2), 0, recs, recInx + sizeof(long), sizeof(long));

@@ -22,11 +22,7 @@ namespace CPhyGen {
 		public const int FLAG_IN_L0 = (1 << (FLAG_HOST_EXIT_SHIFT + 2));
 		public const int FLAG_IN_L1 = (1 << (FLAG_HOST_EXIT_SHIFT + 3));
 		public const int FLAG_IN_L2 = (1 << (FLAG_HOST_EXIT_SHIFT + 4));
-		/// <summary>
-		/// This has the same value as FLAG_IN_L1 (bit 9, 512), so a test for either flag also
-		/// matches the other.
-		/// </summary>
-		public const int FLAG_CLR_EVT = (1 << (FLAG_HOST_EXIT_SHIFT + 3));
+		public const int FLAG_CLR_EVT = (1 << (FLAG_HOST_EXIT_SHIFT + 5));
 		public int m_flags;         // L0..L2 starts, ends and host exit
 		public int m_brCode;        // no-, (un)cond., cmp gt, lt
 		public string m_blockName = "";    // m_blockAddr does not conform to detail area...
