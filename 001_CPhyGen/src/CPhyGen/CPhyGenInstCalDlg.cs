@@ -189,10 +189,13 @@ namespace CPhyGen
             // Setting Checked raises CheckedChanged when the value changes, which runs
             // UpdateHostPattern and sends a pattern to the instrument while the dialog is still
             // being built.
-            HostPatternCheck.Checked = m_settings.force;
-            HSRadioButton.Checked = m_settings.isHS;
-            LPRadioButton.Checked = !m_settings.isHS;
-            RawHSCheck.Checked = m_settings.rawHS;
+            bool force = m_settings.force;
+            bool isHS = m_settings.isHS;
+            bool rawHS = m_settings.rawHS;
+            HostPatternCheck.Checked = force;
+            HSRadioButton.Checked = isHS;
+            LPRadioButton.Checked = !isHS;
+            RawHSCheck.Checked = rawHS;
         }
 
         // update host pattern
