@@ -1006,11 +1006,13 @@ namespace CPhyGen
                     }
                     else
                     {
-                        if (cmd.payloadSegOff + cmd.payloadSegLen > cmd.payload.Length)
+                        int     segOff  = cmd.payloadSegLen > 0 ? cmd.payloadSegOff : 0;
+                        int     segLen  = cmd.payloadSegLen > 0 ? cmd.payloadSegLen : cmd.payload.Length;
+                        if (segOff + segLen > cmd.payload.Length)
                             return ERR.RErr(-1, "Payload buffer index out-of-bounds for Cmd: " + cmd.name);
 
-                        payloadBuf  = new byte[cmd.payloadSegLen + embDCSCmdCnt];
-                        Array.Copy(cmd.payload, cmd.payloadSegOff, payloadBuf, embDCSCmdCnt, cmd.payloadSegLen);
+                        payloadBuf  = new byte[segLen + embDCSCmdCnt];
+                        Array.Copy(cmd.payload, segOff, payloadBuf, embDCSCmdCnt, segLen);
                     }
                 }
                 else
@@ -1359,18 +1361,21 @@ namespace CPhyGen
                 {
                     // In the CSI new format, byte 0 is reserved, so the data ID is at byte 1. The
                     // CRC sits after two header words repeated per lane, at 4 × lanes.
-                    dataID      = pkt[pktStart + 1];
+                    // A packet that is not first has sync1 in front of it, so the header starts
+                    // that many bytes later.
+                    int     hInx = pktStart + (isHSPkt && pktStart > 0 ? m_sync1SeqOvh : 0);
+                    dataID      = pkt[hInx + 1];
                     if ((cmd.hdrSetFlags & 0x4) != 0)
                     {
-                        pkt[pktStart + 4 * m_laneCnt + 1]      = (byte)((cmd.customPHCRC >> 8) & 0xFF);
-                        pkt[pktStart + 4 * m_laneCnt]          = (byte)(cmd.customPHCRC & 0xFF);
+                        pkt[hInx + 4 * m_laneCnt + 1]      = (byte)((cmd.customPHCRC >> 8) & 0xFF);
+                        pkt[hInx + 4 * m_laneCnt]          = (byte)(cmd.customPHCRC & 0xFF);
                     }
-                    PHCRCOrECC  = (pkt[pktStart + 4 * m_laneCnt + 1] << 8) + pkt[pktStart + 4 * m_laneCnt];
+                    PHCRCOrECC  = (pkt[hInx + 4 * m_laneCnt + 1] << 8) + pkt[hInx + 4 * m_laneCnt];
                     // A packet longer than the 14 × lanes header-plus-checksum size of a short
                     // packet is treated as long.
-                    longPkt     = (nextPktStart - pktStart) > 14 * m_laneCnt;
+                    longPkt     = (nextPktStart - hInx) > 14 * m_laneCnt;
                     if (longPkt)
-                        wordCount   = (pkt[pktStart + 2 * m_laneCnt + 1] << 8) + pkt[pktStart + 2 * m_laneCnt];
+                        wordCount   = (pkt[hInx + 2 * m_laneCnt + 1] << 8) + pkt[hInx + 2 * m_laneCnt];
                 }
             }
             else
