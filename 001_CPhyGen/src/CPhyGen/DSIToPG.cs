@@ -144,8 +144,8 @@ namespace CPhyGen
             {
                 // LP11 replacement
                 int hb = (veryFirstLine || firstActLine) ? vp.m_hblankSerUIWithFSFE : vp.m_hblankSerUI;
-                // This status is not checked, unlike the packet branch above it.
                 i = CSICompileHBlankLP11(vp, hb, 0 /* NOP */);
+                if (i < 0) return i;
             }
 
 
@@ -243,8 +243,8 @@ namespace CPhyGen
                         vp.m_pktBuf[G.m_dphyPkt.m_hsShortPktLen + byteInx] ^= (byte)(1 << bitPosInByte);
                 }
             }
-            // This status is overwritten by the line end branch and never checked.
             i = vp.m_phyData.AddHSBurst(vp.m_pktBuf, pktSSS, pktStart, true, true);
+            if (i < 0) return i;
 
             if (vp.m_frameTiming.useLSLE) // if LSLE is used, need to send LE and LS
             {
@@ -816,6 +816,7 @@ namespace CPhyGen
 
             if (pktStart > 0)
                 i = m_phyData.AddSync1(false);
+            if (i < 0) return i;
 
             return 0;
         }
@@ -899,7 +900,7 @@ namespace CPhyGen
             if (addToSeq) m_phyData.Init();
 
             // send the picture parameter set ahead of compressed video
-            if (vp.m_autoSendPPS && frameData[0].dataType == 11)
+            if (vp.m_autoSendPPS && frameData[0].dataType == 11 && frameData[0].dscImage != null)
             {
                 List<int> ppsSSS = new List<int>();
                 try
@@ -912,11 +913,14 @@ namespace CPhyGen
                     byte[] ppsPkt = null;
                     int ppsLen = 0;
                     G.m_pgForm.BuildArgList(ppsCmd, ref ppsPkt, ref ppsSSS, ref ppsLen);
-                    AddPktData(HS_PKT, vp.m_VC, false, ppsPkt, ppsSSS, ppsLen, false, false, true);
-                    m_phyData.AddSOT();
+                    i = AddPktData(HS_PKT, vp.m_VC, false, ppsPkt, ppsSSS, ppsLen, false, false, true);
+                    if (i < 0) return i;
+                    i = m_phyData.AddSOT();
+                    if (i < 0) return i;
                 }
-                catch
+                catch (Exception e)
                 {
+                    return ERR.RErr(-1, "Error: picture parameter set could not be sent (" + e.Message + ")");
                 }
             }
 
@@ -1089,6 +1093,7 @@ namespace CPhyGen
             if (status < 0) return status;
 
             status = m_inst.InitInsert(false, false, 0, recCount - 1, 1);
+            if (status < 0) return status;
 
             status = m_inst.ResetAllStatus();
             if (status < 0) return status;
@@ -1751,8 +1756,7 @@ namespace CPhyGen
         {
             if (init) m_phyData.Init();
             RecParseArgs args = new RecParseArgs();
-            m_phyData.ReadGenFile(fn, args);
-            return 0;
+            return m_phyData.ReadGenFile(fn, args);
         }
 
         public int AddMinLP11Block(bool init)
@@ -1868,8 +1872,8 @@ namespace CPhyGen
                 m_phyData.Init();
 
                 int symbol = 0x200;
-                // The status of AddHoldHSSymbol is not checked before the block compile below.
                 status = m_phyData.AddHoldHSSymbol(symbol);
+                if (status < 0) return status;
             }
             else if (!holdLastSymbolTestMode)
             {
@@ -1965,9 +1969,7 @@ namespace CPhyGen
                         status = m_inst.Download();
                         if (status < 0) return status;
 
-                        // The status of WriteSeq is not captured, so the check below tests the
-                        // Download status.
-                        m_inst.WriteSeq();
+                        status = m_inst.WriteSeq();
                         if (status < 0) return status;
 
                         m_inst.SetMaxSkewDelay(m_phyData.GetTiming().m_maxSkewDelay);
