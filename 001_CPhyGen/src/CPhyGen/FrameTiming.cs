@@ -131,8 +131,7 @@ namespace CPhyGen
 
 
         /// <summary>
-        /// Not saved, so after loading this list is null; the copy constructor falls back to "0"
-        /// for that case.
+        /// Not saved, so it is rebuilt with "0" values when a stream is loaded.
         /// </summary>
         [NonSerialized]
         public ArgList argList = new ArgList();
@@ -233,6 +232,8 @@ namespace CPhyGen
             this.autoMinLP11Blanking = src.autoMinLP11Blanking;
 
             this.frameDupCnt = src.frameDupCnt;
+            this.dupFrameCnt = src.dupFrameCnt;
+            this.discardDuringInsert = src.discardDuringInsert;
             this.baseParamInx = src.baseParamInx;
 
             this.enable3D = src.enable3D;
@@ -513,6 +514,29 @@ namespace CPhyGen
         public bool IsLRPixelMode() 
         { 
             return (format3D == 2); 
+        }
+
+        /// <summary>
+        /// Runs before the stored fields are set, so these defaults stay only for fields that an
+        /// older stream lacks. argList is not saved and is rebuilt here.
+        /// </summary>
+        [OnDeserializing()]
+        private void OnDeserializingMethod(StreamingContext context)
+        {
+            dupFrameCnt = 1;
+            discardDuringInsert = true;
+            frameDupCnt = 1;
+            continuous = true;
+
+            argList = new ArgList();
+            Arg a = new Arg();
+            a.m_name = "VC";
+            a.m_value = "0";
+            argList.Add(a);
+            a = new Arg();
+            a.m_name = "WordCount[15:0]";
+            a.m_value = "0";
+            argList.Add(a);
         }
 
         /// <summary>
