@@ -263,19 +263,30 @@ namespace CPhyGen
         }
         public int AddLaneCmd( int bytePos, int hsMask, int inhCode, int cmd, int cmdArg )
         {
-            // Only an exact position match is updated; otherwise a new entry is appended, so
-            // adding at a position before the last command breaks the order FindLaneCmd expects.
+            // Only an exact position match is updated; otherwise a new entry is inserted in order
+            // of position, as FindLaneCmd expects.
             LaneCmd c = GetLaneCmd( bytePos );
             if( c == null )     // new command required
             {
                 c = new LaneCmd( bytePos, hsMask, inhCode, cmd, cmdArg );
-                m_cmdList.Add( c );
+                InsertLaneCmd( c );
             }
             else                // update and replace existing command
             {
                 c.SetCmdFields( bytePos, hsMask, inhCode, cmd, cmdArg );
             }
             return 0;
+        }
+
+        // Inserts a command keeping the list in order of position.
+        private void InsertLaneCmd( LaneCmd c )
+        {
+            int inx = m_cmdList.Count;
+            while( inx > 0 && m_cmdList[inx-1].m_pos > c.m_pos )
+            {
+                inx--;
+            }
+            m_cmdList.Insert( inx, c );
         }
 
         // Get HSMask at current location
@@ -315,7 +326,7 @@ namespace CPhyGen
                 // The new command copies mode and inhibit code so the state in effect at bytePos
                 // stays the same.
                 laneCmd = new LaneCmd( bytePos, (int) laneCmd.m_hsMask , (int) laneCmd.m_inhCode , cmd, cmdArg);
-                m_cmdList.Add( laneCmd );
+                InsertLaneCmd( laneCmd );
             }
             return 0;
         }
@@ -545,9 +556,8 @@ namespace CPhyGen
             {
                 return LDAT_INSUFFICIENT_MEMORY;
             }
-            // The loop runs to data.Length, not dataLen, so it can add more bytes than were
-            // checked.
-            for( int i = byteOff; i < data.Length; i += byteStep )
+            // The loop runs to dataLen, adding exactly the bytes that were checked.
+            for( int i = byteOff; i < dataLen; i += byteStep )
             {
                 UnckAddDataByte( data[ i] );
             }
