@@ -250,7 +250,11 @@ namespace CPhyGen
         public void InitReadOut(int startReadInx)
         {
             for (int i = 0; i < 4; i++)
+            {
                 m_readInx[i] = startReadInx;
+                m_readStage[i] = 0;
+                m_readStageBitCnt[i] = 0;
+            }
         }
 
         /******************
@@ -362,9 +366,15 @@ namespace CPhyGen
             syms = new int[symCnt];
 
             InitReadOut(0);
-            // The first call advances by startSymInx symbols, so the reads that follow begin at
-            // that symbol offset.
-            ReadNextSevenSyms(laneInx, startSymInx, ref retVal);
+            // The first calls advance by startSymInx symbols in total, so the reads that follow
+            // begin at that symbol offset.
+            int skipSyms = startSymInx;
+            while (skipSyms > 7)
+            {
+                ReadNextSevenSyms(laneInx, 7, ref retVal);
+                skipSyms -= 7;
+            }
+            ReadNextSevenSyms(laneInx, skipSyms, ref retVal);
 
             for (int i = 0; i < symCnt; i++)
                 ReadNextSevenSyms(laneInx, ref syms[i]);
@@ -416,7 +426,10 @@ namespace CPhyGen
             int retVal = 0;
 
             if (m_hsHoldByteValid)
+            {
                 retVal = AddHSData16(m_hsHoldByte);
+                m_hsHoldByteValid = false;
+            }
 
             // for csi mode, just finish the symbol
             if (filled)
