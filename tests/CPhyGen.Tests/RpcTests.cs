@@ -66,6 +66,10 @@ namespace CPhyGen.Tests
                 // two strings: the second is checked (the DSC file's extension)
                 Assert.Equal(-1, rpc.RPCCmd(RPCCmds.DSC_COMPRESS_FILE, "in.bmp", "out.txt", ref err, ref status));
                 Assert.Contains(".DSC", err);
+                // a file name of 128 bytes or more is sent whole
+                string longFn = new string('f', 200) + ".bin";
+                Assert.Equal(0, rpc.AddVALTAVIKCmd("longFn", 0x0429, 0, false, 0, 0, 0, 0, 0, longFn, null, ref err, ref status));
+                Assert.Equal(longFn, list.Find(c => c.name == "longFn").fileName);
 
                 // argument errors as the server maps them
                 Assert.Equal(ERR.m_UNDERFLOW_ERROR, rpc.RPCCmd(RPCCmds.DSC_COMPRESS_FILE, "in.bmp", ref err, ref status));

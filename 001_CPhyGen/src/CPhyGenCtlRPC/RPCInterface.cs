@@ -27,6 +27,14 @@ namespace CPhyGenCtlRPC
             MyMarshal.ParseArgs(resp, ref errMsg, ref statusMsg);
         }
 
+        private static int StringFieldSize(string s)
+        {
+            int n = System.Text.Encoding.ASCII.GetByteCount(s);
+            int prefix = 1;
+            for (uint v = (uint)n; v >= 0x80; v >>= 7) prefix++;
+            return prefix + n;
+        }
+
         private void ParseResponse<T>(byte[] resp, out T respVal, out string errMsg, out string statusMsg)
         {
             errMsg = "";
@@ -151,10 +159,10 @@ namespace CPhyGenCtlRPC
                 // VC goes into bits 6 and 7 of the low byte. For example, VC 2 adds 0x80.
                 cmdCode = (cmdCode | ((VC & 0x03) << 6));
             }
-            // The arithmetic is 7 ints = 28 bytes, plus 1 length-prefix byte, plus the fn bytes.
-            // BinaryWriter uses a one-byte prefix only for strings shorter than 128 bytes. A
-            // longer fn overruns the fixed buffer and throws, which returns -1.
-            int len = 4 * sizeof(int) + sizeof(int) + sizeof(int) + sizeof(int) + (1 + System.Text.Encoding.ASCII.GetByteCount(fn));
+            // The arithmetic is 7 ints = 28 bytes, plus the length prefix, plus the fn bytes.
+            // BinaryWriter uses a one-byte prefix only for strings shorter than 128 bytes; a
+            // longer fn takes more prefix bytes.
+            int len = 4 * sizeof(int) + sizeof(int) + sizeof(int) + sizeof(int) + StringFieldSize(fn);
             if (data != null) len += data.Length;
             try
             {
@@ -201,7 +209,7 @@ namespace CPhyGenCtlRPC
                 }
                 cmdCode = (cmdCode | ((VC & 0x03) << 6));
             }
-            int len = 4 * sizeof(int) + sizeof(int) + sizeof(int) + sizeof(int) + (1 + System.Text.Encoding.ASCII.GetByteCount(fn)) + (1 + System.Text.Encoding.ASCII.GetByteCount(cmdName));
+            int len = 4 * sizeof(int) + sizeof(int) + sizeof(int) + sizeof(int) + StringFieldSize(fn) + StringFieldSize(cmdName);
             if (data != null) len += data.Length;
             try
             {
@@ -246,7 +254,7 @@ namespace CPhyGenCtlRPC
             }
             // The arithmetic is 11 ints = 44 bytes, matching the eleven int writes below. The four
             // impairment fields come after arg3 and before fn.
-            int len = 8*sizeof(int) + sizeof(int) + sizeof(int) + sizeof(int) + (1 + System.Text.Encoding.ASCII.GetByteCount(fn));
+            int len = 8*sizeof(int) + sizeof(int) + sizeof(int) + sizeof(int) + StringFieldSize(fn);
             if (data != null) len += data.Length;
             try
             {
