@@ -83,8 +83,8 @@ public partial class FrameConvert
     public static bool IsGridTestPatName(string patName, ref int hw1, ref int hw2, ref int thk1, ref int thk2)
     {
         int ix = 1;
-        // Defaults for a bare GRID; each given value then also becomes the default for the ones
-        // after it, so GRID_4 gives 4,4,4,4.
+        // Defaults for a bare GRID; GRID_a gives a,a,a,a, GRID_a_b the h/v symmetric a,b,a,b and
+        // GRID_a_b_c gives a,b,c,c.
         hw1 = 1;
         hw2 = 9;
         thk1 = 1;
@@ -100,6 +100,8 @@ public partial class FrameConvert
             if (!Util.ParseIntRadix(words[ix++], ref hw1))
                 return false;
             hw2 = hw1;
+            thk1 = hw1;
+            thk2 = hw1;
             if (words.Length == 2)
                 return true;
             if (!Util.ParseIntRadix(words[ix++], ref hw2))
@@ -110,6 +112,7 @@ public partial class FrameConvert
                 return true;
             if (!Util.ParseIntRadix(words[ix++], ref thk1))
                 return false;
+            thk2 = thk1;
             if (words.Length == 4)
                 return true;
             if (!Util.ParseIntRadix(words[ix++], ref thk2))
