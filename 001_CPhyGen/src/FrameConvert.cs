@@ -1010,9 +1010,9 @@ public partial class FrameConvert {
         ret = RGB888_24_To_YUVPlane_12(src, W, H, ref srcY, ref srcU, ref srcV);
         if (ret < 0) return ret;
 
-        // Despite its name, a true maskTo10Bits keeps all 12 bits (0xfff), while false clears the
-        // two low bits (0xffc).
-        ushort m = maskTo10Bits ? (ushort)0xfff : (ushort)0xffc;
+        // A true maskTo10Bits clears the two low bits (0xffc), while false keeps all 12 bits
+        // (0xfff).
+        ushort m = maskTo10Bits ? (ushort)0xffc : (ushort)0xfff;
         for (int iy = 0; iy < H; iy++)
         {
             for (int ix = 0; ix < W; ix += 2)
@@ -2613,9 +2613,8 @@ public partial class FrameConvert {
         // ResizeFrame is called with resizeX and resizeY possibly 0.
         if (degRotate > 0.0 || resizeX > 0 && resizeY > 0 && (resizeX != frameData.X || resizeY != frameData.Y))
         {
-            // The result of ResizeFrame is not checked, so a failed resize goes on with the
-            // unresized frame.
-            ResizeFrame(frameData, resizeX, resizeY, degRotate);
+            r = ResizeFrame(frameData, resizeX, resizeY, degRotate);
+            if (r < 0) return r;
         }
 
         if (overlapEnable)
@@ -2737,9 +2736,11 @@ public partial class FrameConvert {
                                       ImageLockMode.ReadWrite, bitmap.PixelFormat);
             IntPtr scan0 = bitmapData.Scan0;
 
-            // Rows are copied as one block, which matches the bitmap's stride only when 3*X is a
-            // multiple of 4; BuildBMPFromFrameData copies row by row for other widths.
-            Marshal.Copy(pixels, 0, scan0, frameData.X * frameData.Y * 3);
+            // Rows are copied one by one so the bitmap's stride padding is respected.
+            for (int y = 0; y < frameData.Y; y++)
+            {
+                Marshal.Copy(pixels, y * frameData.X * 3, new IntPtr(scan0.ToInt64() + y * bitmapData.Stride), frameData.X * 3);
+            }
             bitmap.UnlockBits(bitmapData);
 
             // The clone to 32 bit ARGB is what gets saved.
@@ -3005,9 +3006,8 @@ public partial class FrameConvert {
             Bitmap bmp = null;
             int ret = BuildBMPFromFrameData(srcFd, ref bmp);
             if (ret < 0) return ret;
-            // A rotation alone with an unchanged size is not applied, because ResizeImage is
-            // called only when the size changes.
-            if (srcFd.X != newWidth || srcFd.Y != newHeight)
+            // ResizeImage is called when the size changes or a rotation is asked.
+            if (srcFd.X != newWidth || srcFd.Y != newHeight || degRotate != 0.0)
             {
                 bmp = (Bitmap)ImageHandling.ResizeImage(bmp,
                     newWidth, newHeight, degRotate);
@@ -3485,12 +3485,19 @@ public partial class FrameConvert {
 
         try
         {
-            // All four 16 bit formats go through the 565 packers, so BGR444 and BGR555 frames are
-            // packed with 565 field widths.
+            // All four 16 bit formats are handled here; BGR444 and BGR555 use their own packers.
             if (format == FrameConvert.RGB565_16 || format == FrameConvert.BGR565_16
                 || format == FrameConvert.BGR444_16 || format == FrameConvert.BGR555_16)
             {
-                if (fd.RGBBitOrder == 1)        // Annex A
+                if (format == FrameConvert.BGR444_16)
+                {
+                    r = RGB888_24_To_RGB444_16(pixels, X, Y, ref fd.pixels);
+                }
+                else if (format == FrameConvert.BGR555_16)
+                {
+                    r = RGB888_24_To_RGB555_16(pixels, X, Y, ref fd.pixels);
+                }
+                else if (fd.RGBBitOrder == 1)        // Annex A
                 {
                     r = RGB888_24_To_RGB565_16_AnnexA(pixels, X, Y, ref fd.pixels);
                 }
@@ -3748,9 +3755,7 @@ public partial class FrameConvert {
             return ERR.RErr(-1, "DeinterleaveRGB888Frame: error inconsistent deinterleave arguments");
         }
         byte[] dst = new byte[src.Length];
-        // fd.pixels is replaced before the width and height checks, so an odd size returns an
-        // error with the frame left as an all zero buffer.
-        fd.pixels = dst;
+        // fd.pixels is replaced only after the width and height checks pass.
 
         if (pixDeinterleave)
         {
@@ -3801,6 +3806,7 @@ public partial class FrameConvert {
                 System.Array.Copy(src, iFL, dst, iFR, 3 * srcX);
             }
         }
+        fd.pixels = dst;
         return 0;
     }
 

@@ -628,7 +628,7 @@ namespace CPhyGen {
                                 // The resize also applies the per-frame rotation, so it runs even
                                 // when the size already matches, as long as the angle is not zero.
                                 if (nextFrameData.X != frameWidth || nextFrameData.Y != frameHeight || degPerFrame != 0) {
-                                    FrameConvert.ResizeFrame(nextFrameData, frameWidth, frameHeight, degPerFrame);
+                                    err = FrameConvert.ResizeFrame(nextFrameData, frameWidth, frameHeight, degPerFrame);
                                     if (err < 0)
                                         return PSError(ERR.m_errorCode, ERR.m_errorMsg);
                                 }
