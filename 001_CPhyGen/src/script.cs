@@ -176,7 +176,7 @@ public class Script
                         return -1;
                     }
                 }
-                // A length of -1 makes AddDataFile read the whole file.
+                // A length of -1 makes AddDataFile read the rest of the file from the offset.
                 segLen = -1;
                 if (fields.Length > 2)
                 {
@@ -199,7 +199,7 @@ public class Script
         NewCurrentCmd(MODE_UNINITIALIZED, ACTION_NONE, "");
         return 0;
     }
-    // len of -1 means whole file
+    // len of -1 means the rest of the file from fileOffset
     public int AddDataFile(string fn, int fileOffset, int len)
     {
         if (!System.IO.File.Exists(fn))
@@ -209,7 +209,7 @@ public class Script
         }
         if (len == -1)
         {
-            len = FileIO.FileLen(fn);
+            len = FileIO.FileLen(fn) - fileOffset;
         }
         if (m_curDataInx + len > m_curData.Length)
         {

@@ -153,6 +153,14 @@ namespace CPhyGen.Tests
                     Assert.Single(list, c => c.name == "scriptCmd");
                     Assert.Equal("New command saved (scriptCmd).", App.Main.GetStatus());
 
+                    // a file line with an offset and no length reads the rest of the file
+                    string data = Temp(".bin");
+                    File.WriteAllBytes(data, new byte[] { 1, 2, 3, 4, 5 });
+                    File.WriteAllText(fn, "# SEND_FILE_DATA\n" + data + " 2\n");
+                    Assert.Equal(0, script.ReadScript(fn));
+                    Assert.Equal(new byte[] { 3, 4, 5 }, script.m_dataList[0]);
+                    File.Delete(data);
+
                     // data before any directive, and a bad hex byte, are refused
                     File.WriteAllText(fn, "01 02\n");
                     Assert.Equal(-1, script.ReadScript(fn));
