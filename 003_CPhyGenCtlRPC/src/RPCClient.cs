@@ -102,7 +102,11 @@ namespace CPhyGenCtlRPC {
             try {
                 // tell server that client is leaving
                 if (detach) {
-                    m_server.RPCCmd(m_clientID, 100002);
+                    try {
+                        m_server.RPCCmd(m_clientID, 100002);
+                    } catch {
+                        // server may be unreachable; still release the channel below
+                    }
                 }
                 if (m_tcpChannel != null) {
                     // stop listening and unregister the channel
