@@ -502,7 +502,7 @@ namespace CPhyGen {
             Thread thr = new Thread(threadFunc);
             thr.Start(tArgs);
                         // Wait for the thread to become alive:
-            do {} while (!thr.IsAlive) ;
+            do {} while ((thr.ThreadState & System.Threading.ThreadState.Unstarted) != 0) ;
             do {
                 if (m_dsiToPG.m_abort) {
                     G.mainFrm.Status("Aborting... ");
@@ -628,7 +628,7 @@ namespace CPhyGen {
                                 // The resize also applies the per-frame rotation, so it runs even
                                 // when the size already matches, as long as the angle is not zero.
                                 if (nextFrameData.X != frameWidth || nextFrameData.Y != frameHeight || degPerFrame != 0) {
-                                    FrameConvert.ResizeFrame(nextFrameData, frameWidth, frameHeight, degPerFrame);
+                                    err = FrameConvert.ResizeFrame(nextFrameData, frameWidth, frameHeight, degPerFrame);
                                     if (err < 0)
                                         return PSError(ERR.m_errorCode, ERR.m_errorMsg);
                                 }
