@@ -24,13 +24,13 @@ namespace CPhyGen
             resp = null;
             switch (cmd)
             {
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_GUI_UP:
+                case RPCCmds.START_EDIT_CONFIG:
                     if (m_RPCConfigDlg != null)
                         m_RPCConfigDlg.Close();
                     m_RPCConfigDlg = new ConfigDlg(m_pgConfig, m_CPhyTiming.m_maxSkewDelay);
                     m_RPCConfigDlg.Show();
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_GUI_DOWN:
+                case RPCCmds.END_EDIT_CONFIG:
                     if (m_RPCConfigDlg != null)
                     {
                         // We need to update values if the user changed them in the GUI
@@ -41,129 +41,129 @@ namespace CPhyGen
                     }
                     break;
 
-                case NativeMethods.RPC_CMD_CLK_FREQ:
-                case NativeMethods.RPC_CMD_GPO_PERIOD:
-                case NativeMethods.RPC_CMD_GPO_POST_ACTIVE_PERIOD:
+                case RPCCmds.SET_DT_MODE:
+                case RPCCmds.SET_LANE_CNT:
+                case RPCCmds.FORCE_TRIG:
                     ret = UISetConfig(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_GP0_POST_ACTIVE_DELAY:
-                case NativeMethods.RPC_CMD_GPO_DELAY:
+                case RPCCmds.SET_LP_FREQ:
+                case RPCCmds.SET_HS_SYM_RATE:
                     ret = UISetConfig(cmd, args, 1);
                     break;
-                case NativeMethods.RPC_CMD_GP0_POST_ACTIVE_ENABLE:
-                case NativeMethods.RPC_CMD_GPO_ENABLE:
+                case RPCCmds.SET_FORCE_TEST_PATTERN:
+                case RPCCmds.SET_ALL_HS_VOLT_COMMON:
                     ret = UISetConfig(cmd, args, 2);
                     break;
-                case NativeMethods.RPC_CMD_GPI_PULLUP_ENABLE1:
-                case NativeMethods.RPC_CMD_GPI_PULLUP_ENABLE2:
-                case NativeMethods.RPC_CMD_GPO_STATIC_OUTPUT:
+                case RPCCmds.SET_HS_LOW_VOLT:
+                case RPCCmds.SET_HS_HIGH_VOLT:
+                case RPCCmds.SET_LANE_DELAY:
                     ret = UISetConfig(cmd, args, 0);
                     break;
-                case NativeMethods.RPC_CMD_GPI_RISING_SAMPLE_PERIOD:
-                case NativeMethods.RPC_CMD_GPI_FALLING_SAMPLE_PERIOD:
-                case NativeMethods.RPC_CMD_GPI_ENABLE1:
-                case NativeMethods.RPC_CMD_GPI_ENABLE2:
-                case NativeMethods.RPC_CMD_VSYNC_DEBOUNCE_PERIOD:
-                case NativeMethods.RPC_CMD_HSYNC_DEBOUNCE_PERIOD:
+                case RPCCmds.SET_LP_LOW_VOLT:
+                case RPCCmds.SET_LP_HIGH_VOLT:
+                case RPCCmds.SET_LP_LOW_CONT_THRESH:
+                case RPCCmds.SET_LP_HIGH_CONT_THRESH:
+                case RPCCmds.SET_BTA_WAIT_TIME:
+                case RPCCmds.SET_TRIG_PULSE_WIDTH:
                     ret = UISetConfig(cmd, args, 1);
                     break;
-                case NativeMethods.RPC_CMD_PHY_LANE_MAP:
+                case RPCCmds.SET_LANE_MAP:
                     ret = UISetLaneMap(args);
                     break;
-                case NativeMethods.RPC_CMD_SWAP_PKT_BYTE_ORDER:
+                case RPCCmds.SET_SUBLINK_COUNT:
                     ret = UISetConfig(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LANE_MAP:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_USE_HS_RT:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_USE_LP_RT:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_DESCRIBE:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_HSBRS:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPBRR:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPMIN:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_ACT_GAP:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LP_PKT_MIN_TA_GAP:
+                case RPCCmds.SET_TIMING_SUBLINK_IMAGE_MODE:
+                case RPCCmds.SET_TIMING_HSYNC:
+                case RPCCmds.SET_TIMING_HBPORCH:
+                case RPCCmds.SET_TIMING_HFPORCH:
+                case RPCCmds.SET_TIMING_HACTIVE:
+                case RPCCmds.SET_TIMING_VSYNC:
+                case RPCCmds.SET_TIMING_VBPORCH:
+                case RPCCmds.SET_TIMING_VFPORCH:
+                case RPCCmds.SET_TIMING_VACTIVE:
                     ret = UISetTiming(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LP_MIN_DGR:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_F3:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_F6:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_DGR:
+                case RPCCmds.SET_TIMING_LINE_TIME:
+                case RPCCmds.SET_TIMING_PIX_CLK:
+                case RPCCmds.SET_TIMING_FRAME_RATE:
+                case RPCCmds.SET_TIMING_HS_SYM_RATE:
                     ret = UISetTiming(cmd, args, 1);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_DG:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPBRI:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPAC_N1:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_F4:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_F5:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LP_TRIES:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_MIN_ACT_GAP_N:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LP_PKT_MIN_TA_GAP_N:
+                case RPCCmds.SET_TIMING_ENABLE_DSI_PULSE_MODE:
+                case RPCCmds.SET_TIMING_ENABLE_DSI_BURST_MODE:
+                case RPCCmds.SET_TIMING_ENABLE_CSI_LSLE_MODE:
+                case RPCCmds.SET_TIMING_ENABLE_CSI_FRAME_NUMBERING:
+                case RPCCmds.SET_TIMING_ENABLE_CSI_LINE_NUMBERING:
+                case RPCCmds.SET_TIMING_TOP_FIELD_FIRST:
+                case RPCCmds.SET_TIMING_ENABLE_CONTINUOUS_MODE:
+                case RPCCmds.SET_ADVANCE_FRAME_ON_EXTERNAL_EVENT:
                     ret = UISetTiming(cmd, args, 2);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPX:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPSTOUT:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPXC:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPMAX:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPAC_N:
+                case RPCCmds.SET_TIMING_HSYNC_BLANKING_MODE:
+                case RPCCmds.SET_TIMING_HBPORCH_BLANKING_MODE:
+                case RPCCmds.SET_TIMING_HFPORCH_BLANKING_MODE:
+                case RPCCmds.SET_TIMING_VERTICAL_BLANKING_MODE:
+                case RPCCmds.SET_SORT_TIMING_CONFIGS:
                     ret = UISetTiming(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPXM:
+                case RPCCmds.SET_3D_PARAMETER:
                     ret = UISetTiming(cmd, args, 5);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPAC_USE1:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPAC_USE2:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LP_TA:
+                case RPCCmds.SELECT_TIMING_CONFIG:
+                case RPCCmds.SAVE_TIMING_CONFIG:
+                case RPCCmds.DELETE_TIMING_CONFIG:
                     ret = UISetTiming(cmd, args, 4);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPTO1:
+                case RPCCmds.SET_TIMING_MASTER:
                     ret = UISetTiming(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_IDX:
+                case RPCCmds.DELETE_ALL_TIMING_CONFIGS:
                     ret = UISetTiming(cmd, args, -1);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_HSBR:
+                case RPCCmds.SET_WM_PARTITION_LENGTH:
                     ret = UISetTiming(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPFREQ:
+                case RPCCmds.SET_WM_PARTITION_INTERVAL:
                     ret = UISetTiming(cmd, args, 1);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_HSBR_ONLY:
-                case NativeMethods.RPC_CMD_CPHY_TIMINGS_SET_LPFREQ_ONLY:
+                case RPCCmds.SET_WM_IMAGE_DECODE_FORMAT:
+                case RPCCmds.SET_WM_RGB_BIT_ORDER:
                     ret = UISetTiming(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_USE:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_DSC_PATH_FN:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_DEL:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_RENAME:
+                case RPCCmds.SELECT_DSC_CONFIG:
+                case RPCCmds.SET_DSC_CONFIG_FILENAME:
+                case RPCCmds.DELETE_DSC_CONFIG:
+                case RPCCmds.SAVE_DSC_CONFIG:
                     ret = UISetDSCConfig(cmd, args, 4);
                     break;
-                case NativeMethods.RPC_CMD_DSC_COMPRESS_FILE:
-                case NativeMethods.RPC_CMD_DSC_UNCOMPRESS_FILE:
+                case RPCCmds.DSC_COMPRESS_FILE:
+                case RPCCmds.DSC_UNCOMPRESS_FILE:
                     ret = UISetDSCConfig(cmd, args, 6);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_NEW:
+                case RPCCmds.DELETE_ALL_DSC_CONFIGS:
                     ret = UISetDSCConfig(cmd, args, -1);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_SAVE:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_SLICE_WIDTH:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_SLICE_HEIGHT:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_ENABLE_422:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_USE_YUV_INPUT:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_USE_BLOCK_PREDICTION:
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_ONE_CHUNK_PER_PACKET:
+                case RPCCmds.SET_SORT_DSC_CONFIGS:
+                case RPCCmds.SET_DSC_SLICE_WIDTH:
+                case RPCCmds.SET_DSC_SLICE_HEIGHT:
+                case RPCCmds.SET_DSC_ENABLE_422:
+                case RPCCmds.SET_DSC_USE_YUV_INPUT:
+                case RPCCmds.SET_DSC_USE_BLOCK_PREDICTION:
+                case RPCCmds.SET_DSC_ONE_CHUNK_PER_PACKET:
                     ret = UISetDSCConfig(cmd, args, 3);
                     break;
 
-                case NativeMethods.RPC_CMD_ConnectPG:
+                case RPCCmds.INST_CONNECT:
                     ret = UIGetRPCArgs(args, ref argInt);
                     if (ret < 0)
                         return ret;
                     ret = G.mainFrm.Connect(argInt);
                     break;
-                case NativeMethods.RPC_CMD_DisconnectPG:
+                case RPCCmds.INST_DISCONNECT:
                     G.mainFrm.Disconnect();
                     break;
-                case NativeMethods.RPC_CMD_ShowMessage:
+                case RPCCmds.USER_WAIT:
                     ret = UIGetRPCArgs(args, ref argStr);
                     if (ret < 0)
                         return ret;
@@ -177,51 +177,51 @@ namespace CPhyGen
                     finally { MsgBox.m_autoResponseEnable = bRetVal; }
                     break;
 
-                case NativeMethods.RPC_CMD_SET_STANDARD:
+                case RPCCmds.SET_VALTAVIK_STANDARD:
                     ret = UIGetRPCArgs(args, ref argInt);
                     if (ret < 0)
                         return ret;
-                    if (argInt != NativeMethods.DPHYsetCPhy && argInt != NativeMethods.DPHYsetMIPIDSI2CSI2)
+                    if (argInt != RPCDefs.STD_DSI && argInt != RPCDefs.STD_CSI)
                     {
                         return ERR.m_BAD_RPC_ARGS;
                     }
                     SetStandard(argInt, true, false);
                     break;
-                case NativeMethods.RPC_CMD_SET_BOOLEANS:
+                case RPCCmds.SET_OPTION:
                     ret = UIGetRPCArgs(args, ref argInt, ref argBool);
                     if (ret < 0)
                         return ret;
-                    if (argInt == NativeMethods.OMBinsertPktLoop)
+                    if (argInt == RPCDefs.OPT_LOOP_COMMANDS)
                         m_loop = argBool;
-                    else if (argInt == NativeMethods.OMBholdLastSymbolTestMode)
+                    else if (argInt == RPCDefs.OPT_ENABLE_HOLD_LAST_SYMBOL_TEST_MODE)
                         m_enableHoldLastSymbolTestMode = argBool;
-                    else if (argInt == NativeMethods.OMBrunPGonExtEvt)
+                    else if (argInt == RPCDefs.OPT_WAIT_ON_EXT_EVENT_TO_START)
                         m_runPGOnExtEvt = argBool;
-                    else if (argInt == NativeMethods.OMBdisableEvtTOut)
+                    else if (argInt == RPCDefs.OPT_DISABLE_EVENT_TIMEOUT)
                         SetDisableEventTimeout(argBool);
-                    else if (argInt == NativeMethods.OMBinsertOK)
+                    else if (argInt == RPCDefs.OPT_ENABLE_CMD_INSERTION)
                         m_insertOK = argBool;
-                    else if (argInt == NativeMethods.OMBenableVideoModeInMacro)
+                    else if (argInt == RPCDefs.OPT_ENABLE_VIDEO_MODE_IN_MACROS)
                         m_enableVideoModeInMacro = argBool;
-                    else if (argInt == NativeMethods.OMBsinglePktPerHSBurst)
+                    else if (argInt == RPCDefs.OPT_SEND_SINGLE_PKT_PER_HS_BURST)
                         m_singlePktPerHSBurst = argBool;
-                    else if (argInt == NativeMethods.OMBallowImageRescaling)
+                    else if (argInt == RPCDefs.OPT_ALLOW_IMAGE_RESCALING)
                         m_allowImageRescaling = argBool;
-                    else if (argInt == NativeMethods.OMBenableEoTp)
+                    else if (argInt == RPCDefs.OPT_ENABLE_EOT_PKTS)
                         m_enableEoTp = argBool;
-                    else if (argInt == NativeMethods.OMBscramble)
+                    else if (argInt == RPCDefs.OPT_ENABLE_DSI_SCRAMBLING)
                         m_scramble = argBool;
-                    else if (argInt == NativeMethods.OMBautoSendPPS)
+                    else if (argInt == RPCDefs.OPT_SEND_PPS_WITH_COMPRESSED_VIDEO)
                         m_autoSendPPS = argBool;
-                    else if (argInt == NativeMethods.OMBcompressExceptionUsePred1)
+                    else if (argInt == RPCDefs.OPT_ALWAYS_USE_PREDICTOR1_FOR_COMPRESSION)
                         m_compressExceptionUsePred1 = argBool;
-                    else if (argInt == NativeMethods.OMBrawIsBayer)
+                    else if (argInt == RPCDefs.OPT_ENCODE_RAW_FORMAT_AS_BAYER)
                         m_rawIsBayer = argBool;
-                    else if (argInt == NativeMethods.OMBwmPartEnable)
+                    else if (argInt == RPCDefs.OPT_ENABLE_WM_PARTITIONING)
                         m_wmPartEnable = argBool;
-                    else if (argInt == NativeMethods.OMBwmQuantToLineLenMultiple)
+                    else if (argInt == RPCDefs.OPT_WM_QUANTIZE_TO_LINE_LENGTH_MULTIPLE)
                         m_wmQuantToLineLenMultiple = argBool;                        
-                    else if (argInt == NativeMethods.OMBcontinueCmdSendingOnInserterOverrun)
+                    else if (argInt == RPCDefs.OPT_DISCARD_DURING_INSERTION)
                         m_discardDuringInsert = argBool;
                     else 
                     {
@@ -229,42 +229,42 @@ namespace CPhyGen
                     }
                     break;
 
-                case NativeMethods.RPC_CMD_ABORT:
+                case RPCCmds.STOP_PG:
                     PGAbortButton_Click(null, null);
                     ret = ERR.m_errorCode;
                     break;
-                case NativeMethods.RPC_CMD_RESTART:
+                case RPCCmds.RESTART_PG:
                     RestartButton_Click(null, null);
                     ret = ERR.m_errorCode;
                     break;
 
-                case NativeMethods.RPC_CMD_IsPGConnected:
+                case RPCCmds.IS_INST_CONNECTED:
                     ret = G.m_serNum > 0 ? 1 : 0;
                     break;
-                case NativeMethods.RPC_CMD_IsPGRunning:
+                case RPCCmds.IS_PROGRAM_RUNNING:
                     ret = G.m_inst.IsPGRunning() ? 1 : 0;
                     break;
-                case NativeMethods.RPC_CMD_GetCtnMask:
+                case RPCCmds.GET_LP_CONTENTION:
                     ret = m_inst.GetCtnMask();
                     break;
-                case NativeMethods.RPC_CMD_ResetCtn:
+                case RPCCmds.RESET_LP_CONTENTION:
                     ret = m_inst.ResetCtn();
                     break;
 
-                case NativeMethods.RPC_CMD_RpcMacroStart:
+                case RPCCmds.START_MACRO:
                     RPCMacroStart();
                     break;
-                case NativeMethods.RPC_CMD_RpcMacroSend:
+                case RPCCmds.SEND_MACRO:
                     ret = RPCMacroSend();
                     break;
-                case NativeMethods.RPC_CMD_RpcMacroDefine:
-                case NativeMethods.RPC_CMD_SET_BAYER_TYPE:
-                case NativeMethods.RPC_CMD_LoadCfgFile:
-                case NativeMethods.RPC_CMD_SaveCfgFile:
-                case NativeMethods.RPC_CMD_ScriptWriteCurrent:
+                case RPCCmds.END_MACRO:
+                case RPCCmds.SET_BAYER_ENCODE_TYPE:
+                case RPCCmds.LOAD_CONFIG:
+                case RPCCmds.SAVE_CONFIG:
+                case RPCCmds.WRITE_CURRENT_STATE:
                     ret = UINamedCmds(cmd, args, 4, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_AssignButton:
+                case RPCCmds.ASSIGN_BUTTON:
                     {
                         int page = 0, button = 0;
 
@@ -274,9 +274,9 @@ namespace CPhyGen
                         if (ret < 0)
                             return ERR.m_CORRUPT_ARGS_ERROR;
 
-                        if (page < -1 || page >= NativeMethods.UI_BUTTON_PAGE_COUNT)
+                        if (page < -1 || page >= BUTTON_PAGES)
                             return ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: button page number ({0}) is out of valid range 0-{1} (or -1)",
-                                page, NativeMethods.UI_BUTTON_PAGE_COUNT));
+                                page, BUTTON_PAGES));
 
                         if (button < -1 || button >= BUTTON_COUNT)
                             return ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: button number ({0}) is out of valid range 0-{1} (or -1)",
@@ -286,7 +286,7 @@ namespace CPhyGen
                         UpdateCmdButtonLabels();
                     }
                     break;
-                case NativeMethods.RPC_CMD_CmdSelect:
+                case RPCCmds.SELECT_NAMED_CMD:
                     ret = UIGetRPCArgs(args, ref argStr);
                     if (ret < 0)
                         return ret;
@@ -297,13 +297,13 @@ namespace CPhyGen
                     CmdNameCombo.SelectedIndex = foundAt;
                     break;
 
-                case NativeMethods.RPC_CMD_CmdDel:
+                case RPCCmds.DELETE_NAMED_CMD:
                     ret = UIGetRPCArgs(args, ref argStr);
                     if (ret < 0)
                         return ret;
                     DelCmd(argStr, false, false);
                     break;
-                case NativeMethods.RPC_CMD_CmdSort:
+                case RPCCmds.SET_SORT_CMDS:
                     ret = UIGetRPCArgs(args, ref argInt);
                     if (ret < 0)
                         return ret;
@@ -311,79 +311,79 @@ namespace CPhyGen
                     if (m_sortCmdList)
                         m_curCmdList.Sort(Util.CompareByName<Cmd>);
                     break;
-                case NativeMethods.RPC_CMD_CmdDelAll:
+                case RPCCmds.DELETE_ALL_NAMED_CMDS:
                     DelAllCmds(false, false);
                     break;
 
-                case NativeMethods.RPC_CMD_SaveRpcMacroMeasurement:
+                case RPCCmds.MEASURE_MACRO:
                     ret = RPCMacroMeasure();
                     break;
-                case NativeMethods.RPC_CMD_RenameRpcMacroComponentCmd:
+                case RPCCmds.RENAME_MACRO_COMPONENT_COMMAND:
                     ret = UIGetRPCArgs(args, ref argInt, ref argStr);
                     if (ret < 0)
                         return ret;
                     ret = RenameRPCMacroComponentCmd(argInt, argStr);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_PHY_TYPE:
+                case RPCCmds.SET_CPHY_ALL_LANES_COMMON:
                     ret = UISetCPhyOption(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_TEST_MODE:
+                case RPCCmds.SET_CPHY_LANE_DEFAULT:
                     ret = UISetCPhyOption(cmd, args, 5);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_PRE_LENGTH:
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_SYNC_LENGTH:
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_TGR_USER_LENGTH:
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_TGR_END_LENGTH:
+                case RPCCmds.SET_TGR_PRE_LENGTH:
+                case RPCCmds.SET_TGR_POST_LENGTH:
+                case RPCCmds.SET_TGR_PRE_USER_LENGTH:
+                case RPCCmds.SET_TGR_PRE_END_LENGTH:
                     ret = UISetCPhyOption(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_PREAMBLE:
+                case RPCCmds.SET_ENABLE_LANE_DELAYS:
                     ret = UISetCPhyOption(cmd, args, 2);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE:
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SAVE:
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_DEL:
+                case RPCCmds.SELECT_CPHY_CONFIG:
+                case RPCCmds.SAVE_CPHY_CONFIG:
+                case RPCCmds.DELETE_CPHY_CONFIG:
                     ret = UISetCPhyOption(cmd, args, 4);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_NEW:
+                case RPCCmds.DELETE_ALL_CPHY_CONFIGS:
                     ret = UISetCPhyOption(cmd, args, -1);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_TGR_POST_LENGTH:
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SORT:
+                case RPCCmds.SET_APPLY_TO_NON_TGR_BURSTS:
+                case RPCCmds.SET_SORT_CPHY_CONFIGS:
                     ret = UISetCPhyOption(cmd, args, 3);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_SEQ:
+                case RPCCmds.SET_CPHY_SYMBOL_SEQUENCE:
                     ret = UISetCPhySeq(args);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_PARAM:
+                case RPCCmds.SET_CPHY_PARAMETER:
                     ret = UISetCPhyParam(args);
                     break;
-                case NativeMethods.RPC_CMD_CmdCount:
+                case RPCCmds.GET_NAMED_CMD_COUNT:
                     ret = UINamedCmds(cmd, args, -1, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_CmdDescribeIndexed:
+                case RPCCmds.GET_NAMED_CMD_NAME:
                     ret = UINamedCmds(cmd, args, 3, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_CmdDescribeNamed:
+                case RPCCmds.GET_RPC_CMD_STRING_FROM_NAME:
                     ret = UINamedCmds(cmd, args, 4, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_ListCmdByIndex:
+                case RPCCmds.GET_RPC_CMD_STRING_FROM_INDEX:
                     ret = UINamedCmds(cmd, args, 3, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_ListCmdNamed:
+                case RPCCmds.EXECUTE_RPC_CMD_STRING:
                     ret = UINamedCmds(cmd, args, 4, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_CmdSelectSend:
+                case RPCCmds.SEND_NAMED_CMD_FROM_NAME:
                     ret = UINamedCmds(cmd, args, 4, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_CmdSelectSendIndexed:
+                case RPCCmds.SEND_NAMED_CMD_FROM_INDEX:
                     ret = UINamedCmds(cmd, args, 3, ref resp);
                     break;
-                case NativeMethods.RPC_CMD_GP_INPUT:
+                case RPCCmds.GET_INST_GP_INPUT_STATE:
                     {
                         ret = G.m_inst.GetGPInput();
                         break;
                     }
-                case NativeMethods.RPC_CMD_WRITE_GP_SWITCHES:
+                case RPCCmds.SAVE_INST_GP_INPUT_STATE:
                     {
                         ret = MyMarshal.ParseArgs(args, ref argStr, ref argInt, ref argStr4);
                         if (ret == ERR.m_ERR_insufficient_args)
@@ -403,17 +403,17 @@ namespace CPhyGen
                         ret = FileIO.FileAppendString(argStr, argUInt.ToString("X2") + "h");
                         break;
                     }                    
-                case NativeMethods.RPC_CMD_ResetStatusBar:
+                case RPCCmds.STATUS_RESET:
                     StatusReset();
                     break;
 
-                case NativeMethods.RPC_CMD_GET_DSI_RESPONSE_WT:
+                case RPCCmds.GET_DUT_RESPONSE:
                     if (m_inst.IsPGRunning() || m_dsiToPG.IsDUTResponseData())
                         m_dsiToPG.ReadDUTResponse();
                     int[] respData = m_dsiToPG.m_DUTRespData;
                     MyMarshal.MarshalArgsWT(out resp, true, respData);
                     break;
-                case NativeMethods.RPC_CMD_SAVE_DSI_RESPONSE:
+                case RPCCmds.SAVE_DUT_RESPONSE:
                     ret = MyMarshal.ParseArgs(args, ref argStr, ref argInt, ref argStr4);
                     if (ret == ERR.m_ERR_insufficient_args)
                         return ERR.m_UNDERFLOW_ERROR;
@@ -433,10 +433,10 @@ namespace CPhyGen
                     ret = FileIO.FileAppendString(argStr, text);
 
                     break;
-                case NativeMethods.RPC_CMD_FrameCaptureCmd:
+                case RPCCmds.LOAD_FRAME:
                     ret = UIFrameCmd(cmd, args);
                     break;
-                case NativeMethods.RPC_CMD_FrameNoCaptureCmd:
+                case RPCCmds.DEALLOC_FRAME:
                     ret = UIFrameCmd(cmd, args);
                     break;
 
@@ -472,9 +472,9 @@ namespace CPhyGen
             int ret;
             argsAll = new ArgsAll();
 
-            if (argType == NativeMethods.CALLING_CONVENTION_NO_ARGS)
+            if (argType == NO_ARGS)
                 return 0;
-            else if (argType == NativeMethods.CALLING_CONVENTION_1_INT_ARG)
+            else if (argType == SINGLE_INT)
             {
                 ret = MyMarshal.ParseArgs(args, ref argsAll.argi);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -482,7 +482,7 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
             }
-            else if (argType == NativeMethods.CALLING_CONVENTION_1_STR_ARG)
+            else if (argType == SINGLE_STRING)
             {
                 ret = MyMarshal.ParseArgs(args, ref argsAll.argStr);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -490,7 +490,7 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
             }
-            else if (argType == NativeMethods.CALLING_CONVENTION_1_FLT_ARG)
+            else if (argType == SINGLE_FLOAT)
             {
                 ret = MyMarshal.ParseArgs(args, ref argsAll.argf);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -498,7 +498,7 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
             }
-            else if (argType == NativeMethods.CALLING_CONVENTION_1_BOOL_ARG)
+            else if (argType == SINGLE_BOOL)
             {
                 ret = MyMarshal.ParseArgs(args, ref argsAll.argb);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -511,7 +511,7 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
             }
-            else if (argType == NativeMethods.CALLING_CONVENTION_1_INT_1_INT_ARG)
+            else if (argType == DUAL_INT)
             {
                 ret = MyMarshal.ParseArgs(args, ref argsAll.argi, ref argsAll.argi2);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -519,7 +519,7 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
             }
-            else if (argType == NativeMethods.CALLING_CONVENTION_TWO_STR_ARGS)
+            else if (argType == DUAL_STRING)
             {
                 ret = MyMarshal.ParseArgs(args, ref argsAll.argStr, ref argsAll.argStr2);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -538,7 +538,7 @@ namespace CPhyGen
             int dataType = 0, bufNum = 0;
             string fileName = "";
             int ret;
-            if (rpcCmd == NativeMethods.RPC_CMD_FrameCaptureCmd)
+            if (rpcCmd == RPCCmds.LOAD_FRAME)
             {
                 ret = MyMarshal.ParseArgs(args, ref bufNum, ref dataType, ref fileName);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -546,8 +546,8 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
 
-                if (bufNum < 0 || bufNum >= NativeMethods.UI_FRAME_BUFFERS)
-                    return ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: buffer number ({0}) is out of valid range 0-{1}", bufNum, NativeMethods.UI_FRAME_BUFFERS - 1));
+                if (bufNum < 0 || bufNum >= USER_FRAME_CNT)
+                    return ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: buffer number ({0}) is out of valid range 0-{1}", bufNum, USER_FRAME_CNT - 1));
 
                 // Mask VC and CC bits:
                 dataType &= 0x3f;
@@ -571,7 +571,7 @@ namespace CPhyGen
                     
                 m_userFrames[bufNum] = frameData[0];
             }
-            else if (rpcCmd == NativeMethods.RPC_CMD_FrameNoCaptureCmd)
+            else if (rpcCmd == RPCCmds.DEALLOC_FRAME)
             {
                 ret = MyMarshal.ParseArgs(args, ref bufNum);
                 if (ret == ERR.m_ERR_insufficient_args)
@@ -579,8 +579,8 @@ namespace CPhyGen
                 if (ret < 0)
                     return ERR.m_CORRUPT_ARGS_ERROR;
 
-                if (bufNum < 0 || bufNum >= NativeMethods.UI_FRAME_BUFFERS)
-                    return ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: buffer number ({0}) is out of valid range 0-{1}", bufNum, NativeMethods.UI_FRAME_BUFFERS - 1));
+                if (bufNum < 0 || bufNum >= USER_FRAME_CNT)
+                    return ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: buffer number ({0}) is out of valid range 0-{1}", bufNum, USER_FRAME_CNT - 1));
 
                 m_userFrames[bufNum] = null;
             }
@@ -617,42 +617,42 @@ namespace CPhyGen
 
             switch (cmdCode)
             {
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_PHY_TYPE:
+                case RPCCmds.SET_CPHY_ALL_LANES_COMMON:
                     m_CPhyTiming.m_allLanesCommon = argsAll.argi != 0;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_TEST_MODE:
+                case RPCCmds.SET_CPHY_LANE_DEFAULT:
                     if (argsAll.argi < 0 || argsAll.argi >= m_CPhyTiming.m_preSyncPost.Length)
                         return ERR.m_BAD_RPC_ARGS;
                     m_CPhyTiming.m_default[argsAll.argi] = argsAll.argi2 != 0;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_PRE_LENGTH:
+                case RPCCmds.SET_TGR_PRE_LENGTH:
                     for (int i = 0; i < m_CPhyTiming.m_preSyncPost.Length; i++)
                         m_CPhyTiming.m_preSyncPost[i].m_tgrPreLength = argsAll.argi;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_TGR_USER_LENGTH:
+                case RPCCmds.SET_TGR_PRE_USER_LENGTH:
                     for (int i = 0; i < m_CPhyTiming.m_preSyncPost.Length; i++)
                         m_CPhyTiming.m_preSyncPost[i].m_tgrUserLength = argsAll.argi;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_TGR_END_LENGTH:
+                case RPCCmds.SET_TGR_PRE_END_LENGTH:
                     for (int i = 0; i < m_CPhyTiming.m_preSyncPost.Length; i++)
                         m_CPhyTiming.m_preSyncPost[i].m_tgrEndLength = argsAll.argi;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_SYNC_LENGTH:
+                case RPCCmds.SET_TGR_POST_LENGTH:
                     for (int i = 0; i < m_CPhyTiming.m_preSyncPost.Length; i++)
                         m_CPhyTiming.m_preSyncPost[i].m_tgrPostLength = argsAll.argi;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_PREAMBLE:
+                case RPCCmds.SET_ENABLE_LANE_DELAYS:
                     m_CPhyTiming.SetMaxSkewDelay(argsAll.argb ? 1.5e-8 : 0.0);
                     break;
 
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE:
+                case RPCCmds.SELECT_CPHY_CONFIG:
                     int index = m_definedCPhyTimings.FindIndex(delegate(CPhyTiming x) { return x.m_name == argsAll.argStr; });
                     if (index == -1)
                         return ERR.RErr(ERR.m_BAD_RPC_ARGS, "Error: can't select nonexistent CPhy configuration: " + argsAll.argStr);
                     SetCPhyTiming(m_definedCPhyTimings[index]);
                     break;
 
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SAVE:
+                case RPCCmds.SAVE_CPHY_CONFIG:
                     // We save a new configuration, which could already be defined
                     // We should overwrite
                     index = m_definedCPhyTimings.FindIndex(delegate (CPhyTiming x) { return x.m_name == argsAll.argStr; });
@@ -662,20 +662,20 @@ namespace CPhyGen
                     Util.AddItemToSortedList(new CPhyTiming(argsAll.argStr, m_CPhyTiming), m_definedCPhyTimings,
                                 "CPhy timing list", false, ref m_sortCPhyTimings);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_DEL:
+                case RPCCmds.DELETE_CPHY_CONFIG:
                     index = m_definedCPhyTimings.FindIndex(delegate (CPhyTiming x) { return x.m_name == argsAll.argStr; });
                     if (index >= 0)
                         m_definedCPhyTimings.RemoveAt(index);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_NEW:
+                case RPCCmds.DELETE_ALL_CPHY_CONFIGS:
                     m_definedCPhyTimings.Clear();
                     break;
 
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_USE_TGR_POST_LENGTH:
+                case RPCCmds.SET_APPLY_TO_NON_TGR_BURSTS:
                     for (int i = 0; i < m_CPhyTiming.m_preSyncPost.Length; i++)
                         m_CPhyTiming.m_preSyncPost[i].m_applyToNonTGRPkts = argsAll.argi != 0;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SORT:
+                case RPCCmds.SET_SORT_CPHY_CONFIGS:
                     m_sortCPhyTimings = argsAll.argi != 0;
                     if (m_sortCPhyTimings)
                         m_definedCPhyTimings.Sort(Util.CompareByName<CPhyTiming>);
@@ -708,28 +708,28 @@ namespace CPhyGen
 
             switch (argInt2)
             {
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_PREAMBLE:
+                case RPCDefs.CPHY_SEQ_START_PREAMBLE:
                     m_CPhyTiming.m_preSyncPost[index].SetPreambleSeg(0, intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_PREAMBLE_2:
+                case RPCDefs.CPHY_SEQ_USER_PREAMBLE:
                     m_CPhyTiming.m_preSyncPost[index].SetPreambleSeg(1, intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_PREAMBLE_3:
+                case RPCDefs.CPHY_SEQ_END_PREAMBLE:
                     m_CPhyTiming.m_preSyncPost[index].SetPreambleSeg(2, intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_POSTAMBLE:
+                case RPCDefs.CPHY_SEQ_POSTAMBLE:
                     m_CPhyTiming.m_preSyncPost[index].SetPostamble(intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_SYNC:
+                case RPCDefs.CPHY_SEQ_SYNC:
                     m_CPhyTiming.m_preSyncPost[index].SetSync(intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_SYNC_1:
+                case RPCDefs.CPHY_SEQ_SYNC1:
                     m_CPhyTiming.m_preSyncPost[index].SetSync1(intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_SYNC_2:
+                case RPCDefs.CPHY_SEQ_SYNC2:
                     m_CPhyTiming.m_preSyncPost[index].SetSync2(intArr, intArr.Length);
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_SYNC_3:
+                case RPCDefs.CPHY_SEQ_SYNC3:
                     m_CPhyTiming.m_preSyncPost[index].SetSync3(intArr, intArr.Length);
                     break;
                 default:
@@ -756,25 +756,25 @@ namespace CPhyGen
 
             switch (index)
             {
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_LPX_IDX:
-                    m_CPhyTiming.m_userSetInNs[CPhyTiming.idxLPX] = argInt2;
-                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.idxLPX] = argInt3;
+                case RPCDefs.CPHY_PARAM_HS_PREPARE:
+                    m_CPhyTiming.m_userSetInNs[CPhyTiming.HS_PREPARE_INX] = argInt2;
+                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.HS_PREPARE_INX] = argInt3;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_LPSTOUT_IDX:
-                    m_CPhyTiming.m_userSetInNs[CPhyTiming.idxLPSTOUT] = argInt2;
-                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.idxLPSTOUT] = argInt3;
+                case RPCDefs.CPHY_PARAM_HS_EXIT:
+                    m_CPhyTiming.m_userSetInNs[CPhyTiming.HS_EXIT_INX] = argInt2;
+                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.HS_EXIT_INX] = argInt3;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_LPXC_IDX:
-                    m_CPhyTiming.m_userSetInNs[CPhyTiming.idxLPXC] = argInt2;
-                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.idxLPXC] = argInt3;
+                case RPCDefs.CPHY_PARAM_TA_GO:
+                    m_CPhyTiming.m_userSetInNs[CPhyTiming.TA_GO_INX] = argInt2;
+                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.TA_GO_INX] = argInt3;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_LPXM_IDX:
-                    m_CPhyTiming.m_userSetInNs[CPhyTiming.idxLPMAX] = argInt2;
-                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.idxLPMAX] = argInt3;
+                case RPCDefs.CPHY_PARAM_TA_GET:
+                    m_CPhyTiming.m_userSetInNs[CPhyTiming.TA_GET_INX] = argInt2;
+                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.TA_GET_INX] = argInt3;
                     break;
-                case NativeMethods.RPC_CMD_CPHY_OPTIONS_SET_LPAC_N1_IDX:
-                    m_CPhyTiming.m_userSetInNs[CPhyTiming.idxLPAQMIN] = argInt2;
-                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.idxLPAQMIN] = argInt3;
+                case RPCDefs.CPHY_PARAM_WAKEUP:
+                    m_CPhyTiming.m_userSetInNs[CPhyTiming.WAKEUP_INX] = argInt2;
+                    m_CPhyTiming.m_userSetInLPUI[CPhyTiming.WAKEUP_INX] = argInt3;
                     break;
                 default:
                     return ERR.m_BAD_RPC_ARGS;
@@ -798,23 +798,23 @@ namespace CPhyGen
 
             switch (cmdCode)
             {
-                case NativeMethods.RPC_CMD_LoadCfgFile:
+                case RPCCmds.LOAD_CONFIG:
                     if (!G.mainFrm.ReadCfgFile(argsAll.argStr, false))
                         ret = ERR.m_EXCEPTION_CAUGHT;
                     break;
-                case NativeMethods.RPC_CMD_SaveCfgFile:
+                case RPCCmds.SAVE_CONFIG:
                     if (!G.mainFrm.SaveCfgFile(argsAll.argStr))
                         ret = ERR.m_EXCEPTION_CAUGHT;
                     break;
-                case NativeMethods.RPC_CMD_ScriptWriteCurrent:
+                case RPCCmds.WRITE_CURRENT_STATE:
                     ret = ScriptWriteCurrentState(argsAll.argStr);
                     break;
 
-                case NativeMethods.RPC_CMD_RpcMacroDefine:
+                case RPCCmds.END_MACRO:
                     ret = RPCMacroDefine(argsAll.argStr, true);
                     break;
 
-                case NativeMethods.RPC_CMD_SET_BAYER_TYPE:
+                case RPCCmds.SET_BAYER_ENCODE_TYPE:
                     for (int i = 0; i < FrameConvert.BAYER_TYPE_NAMES.Length; i++)
                     {
                         if (FrameConvert.BAYER_TYPE_NAMES[i] == argsAll.argStr.Trim())
@@ -826,41 +826,41 @@ namespace CPhyGen
                     ret = ERR.m_CORRUPT_ARGS_ERROR;
                     break;
 
-                case NativeMethods.RPC_CMD_CmdCount:
+                case RPCCmds.GET_NAMED_CMD_COUNT:
                     return m_curCmdList.Count;
-                case NativeMethods.RPC_CMD_CmdDescribeIndexed:
+                case RPCCmds.GET_NAMED_CMD_NAME:
                     ret = GetCmdFromIndex(argsAll.argi, ref cmd);
                     if (ret < 0)
                         return ret;
                     MyMarshal.MarshalArgsWT(out resp, true, cmd.name);
                     break;
-                case NativeMethods.RPC_CMD_CmdDescribeNamed:
+                case RPCCmds.GET_RPC_CMD_STRING_FROM_NAME:
                     ret = GetCmdFromName(argsAll.argStr, ref cmd);
                     if (ret < 0)
                         return ret;
                     ret = ScriptWriteCmd(cmd, false, ref str);
                     MyMarshal.MarshalArgsWT(out resp, true, str);
                     break;
-                case NativeMethods.RPC_CMD_ListCmdByIndex:
+                case RPCCmds.GET_RPC_CMD_STRING_FROM_INDEX:
                     ret = GetCmdFromIndex(argsAll.argi, ref cmd);
                     if (ret < 0)
                         return ret;
                     ret = ScriptWriteCmd(cmd, false, ref str);
                     MyMarshal.MarshalArgsWT(out resp, true, str);
                     break;
-                case NativeMethods.RPC_CMD_ListCmdNamed:
+                case RPCCmds.EXECUTE_RPC_CMD_STRING:
                     ret = ProcessRPCScript(argsAll.argStr, false);
                     break;
 
                 // Actually send the command (not the next iteration)
-                case NativeMethods.RPC_CMD_CmdSelectSend:
+                case RPCCmds.SEND_NAMED_CMD_FROM_NAME:
                     ret = GetCmdFromName(argsAll.argStr, ref cmd);
                     if (ret < 0)
                         return ret;
                     SendCommand(cmd, false, m_loop);
                     break;
                 // Actually send the command (not the next iteration)
-                case NativeMethods.RPC_CMD_CmdSelectSendIndexed:
+                case RPCCmds.SEND_NAMED_CMD_FROM_INDEX:
                     ret = GetCmdFromIndex(argsAll.argi, ref cmd);
                     if (ret < 0)
                         return ret;
@@ -881,57 +881,57 @@ namespace CPhyGen
                 return ret;
             switch (cmd)
             {
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_RENAME:
+                case RPCCmds.SAVE_DSC_CONFIG:
                     foundAt = m_definedDSCConfigs.FindIndex(delegate(DSCConfig x) { return x.name == argsAll.argStr; });
                     if (foundAt >= 0)
                         m_definedDSCConfigs.RemoveAt(foundAt);
                     m_DSCConfig.name = argsAll.argStr;
                     Util.AddItemToSortedList(new DSCConfig(m_DSCConfig), m_definedDSCConfigs, "DSC Config list", false, ref m_sortDSCConfigs);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_USE:
+                case RPCCmds.SELECT_DSC_CONFIG:
                     foundAt = m_definedDSCConfigs.FindIndex(delegate(DSCConfig x) { return x.name == argsAll.argStr; });
                     if (foundAt == -1)
                         return ERR.RErr(ERR.m_BAD_RPC_ARGS, "Error can't select non-existent DSC Config " + argsAll.argStr);
                     m_DSCConfig = new DSCConfig(m_definedDSCConfigs[foundAt]);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_DEL:
+                case RPCCmds.DELETE_DSC_CONFIG:
                     foundAt = m_definedDSCConfigs.FindIndex(delegate(DSCConfig x) { return x.name == argsAll.argStr; });
                     if (foundAt >= 0)
                         m_definedDSCConfigs.RemoveAt(foundAt);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_NEW:
+                case RPCCmds.DELETE_ALL_DSC_CONFIGS:
                     m_definedDSCConfigs.Clear();
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_SORT:
+                case RPCCmds.SET_SORT_DSC_CONFIGS:
                     m_sortDSCConfigs = argsAll.argi != 0;
                     if (m_sortDSCConfigs)
                         m_definedDSCConfigs.Sort(Util.CompareByName<DSCConfig>);
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_DSC_PATH_FN:
+                case RPCCmds.SET_DSC_CONFIG_FILENAME:
                     m_DSCConfig.configFn = argsAll.argStr;
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_SLICE_WIDTH:
+                case RPCCmds.SET_DSC_SLICE_WIDTH:
                     m_DSCConfig.sliceWidth = argsAll.argi;
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_SLICE_HEIGHT:
+                case RPCCmds.SET_DSC_SLICE_HEIGHT:
                     m_DSCConfig.sliceHeight = argsAll.argi;
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_ENABLE_422:
+                case RPCCmds.SET_DSC_ENABLE_422:
                     m_DSCConfig.enable422 = argsAll.argi != 0;
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_USE_YUV_INPUT:
+                case RPCCmds.SET_DSC_USE_YUV_INPUT:
                     m_DSCConfig.useYUVInput = argsAll.argi != 0;
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_USE_BLOCK_PREDICTION:
+                case RPCCmds.SET_DSC_USE_BLOCK_PREDICTION:
                     m_DSCConfig.useBlockPrediction = argsAll.argi != 0;
                     break;
-                case NativeMethods.RPC_CMD_DSC_CONFIGS_ONE_CHUNK_PER_PACKET:
+                case RPCCmds.SET_DSC_ONE_CHUNK_PER_PACKET:
                     m_DSCConfig.oneChunkPerPacket = argsAll.argi != 0;
                     break;
-                case NativeMethods.RPC_CMD_DSC_COMPRESS_FILE:
+                case RPCCmds.DSC_COMPRESS_FILE:
                     ret = DSCCompressFileVerbose(argsAll.argStr, argsAll.argStr2);
                     break;
-                case NativeMethods.RPC_CMD_DSC_UNCOMPRESS_FILE:
+                case RPCCmds.DSC_UNCOMPRESS_FILE:
                     ret = DSCUncompressFileVerbose(argsAll.argStr, argsAll.argStr2);
                     break;
 

@@ -25,7 +25,7 @@ namespace CPhyGen
 			int index;
 
 			index = cmd.cmdDef.nonPktCmd;
-			if (index == CmdDefs.PI_CMD_CONT)
+			if (index == DSIToPG.ENTER_ULPS)
 			{
 				if (ParseIntRadixArg(argList, "LaneMask[3:0]", ref val) < 0)
 					return PSSilentError(-1, String.Format("Can't parse argument: LaneMask[3:0]"));
@@ -33,8 +33,8 @@ namespace CPhyGen
 				BelriTia.Util.PackInt32(pkt, 0, val);
 			}
 
-			else if (index == CmdDefs.PI_CMD_SFP || index == CmdDefs.PI_CMD_LP2SSPYL ||
-											index == CmdDefs.PI_CMD_SSP2LPYL)
+			else if (index == DSIToPG.TGR_DATA_SEQ || index == DSIToPG.TGR_SYM_SEQ ||
+											index == DSIToPG.TGR_STATE_SEQ)
 			{
 				if (ParseIntRadixArg(argList, "LoopCnt", ref loopCnt) < 0)
 					return PSSilentError(-1, String.Format("Can't parse argument: LoopCnt "));
@@ -67,36 +67,36 @@ namespace CPhyGen
 				// error, so a bad pkt is never sent.
 				BelriTia.Util.PackInt32(pkt, 4, byteIndex);
 
-				if (index == CmdDefs.PI_CMD_SFP)
+				if (index == DSIToPG.TGR_DATA_SEQ)
 				{
-					// SFP params are taken as pairs, so an odd byte count is rejected.
+					// TGR data params are taken as pairs, so an odd byte count is rejected.
 					if ((byteIndex & 1) != 0)
 						return PSSilentError(-1, "Error: Params array must be an even number of bytes.");
 				}
-				else if (index == CmdDefs.PI_CMD_LP2SSPYL)
+				else if (index == DSIToPG.TGR_SYM_SEQ)
 				{
 					for (int i = 0; i < byteIndex; i++)
 					{
-						// Each LP-to-SSP state byte must be at most SSP_HI or exactly SKIP; the
+						// Each TGR symbol byte must be at most SSP_HI or exactly SKIP; the
 						// message text gives the accepted set as 0-4 and 7.
 						if (pkt[8 + i] > PhyGenPkt.DIGOUT_STATE_SSP_HI && pkt[8 + i] != PhyGenPkt.DIGOUT_STATE_SKIP)
 							return PSSilentError(-1, String.Format("Unexpected Params byte {0} ({1}Expected 0-4, 7", i, pkt[8 + i]));
 					}
 				}
-				else if (index == CmdDefs.PI_CMD_SSP2LPYL)
+				else if (index == DSIToPG.TGR_STATE_SEQ)
 				{
 					for (int i = 0; i < byteIndex; i++)
 					{
-						// Each SSP-to-LP state byte must not exceed DIGOUT_STATE_NONE; the message
+						// Each TGR state byte must not exceed DIGOUT_STATE_NONE; the message
 						// text gives 0-7.
 						if (pkt[8 + i] > PhyGenPkt.DIGOUT_STATE_NONE)
 							return PSSilentError(-1, String.Format("Unexpected Params byte {0} ({1}Expected 0-7", i, pkt[8 + i]));
 					}
 				}
 
-			}//CMD_SFP or CMD_LP2SSPYL or CMD_SSP2LPYL
+			}//TGR_DATA_SEQ or TGR_SYM_SEQ or TGR_STATE_SEQ
 
-			else if (index == CmdDefs.PI_CMD_PRBSER)
+			else if (index == DSIToPG.PRBS9_SEQ)
 			{
 				// Lane seeds occupy offsets 0, 4, 8 and 12, one 32-bit word per lane, and WordCnt
 				// follows at 16.
@@ -114,7 +114,7 @@ namespace CPhyGen
 				BelriTia.Util.PackInt32(pkt, 16, wordCnt);
 			}
 
-			else if (index == CmdDefs.PI_CMD_SYMERR)
+			else if (index == DSIToPG.PRBS11_SEQ)
 			{
 				for (int i = 0; i < 4; i++)
 				{
@@ -129,10 +129,10 @@ namespace CPhyGen
 				BelriTia.Util.PackInt32(pkt, 16, wordCnt);
 			}
 
-			else if (index == CmdDefs.PI_CMD_CRCER)
+			else if (index == DSIToPG.PRBS18_SEQ)
 			{
-				// CRC-error seeds are 18 bits wide, unlike the 16-bit seeds of the PRBS and
-				// symbol-error commands; the layout is otherwise the same.
+				// PRBS18 seeds are 18 bits wide, unlike the 16-bit seeds of the PRBS9 and
+				// PRBS11 commands; the layout is otherwise the same.
 				for (int i = 0; i < 4; i++)
 				{
 					s = String.Format("L{0}_Seed[17:0]", i);
@@ -145,30 +145,30 @@ namespace CPhyGen
 					return PSSilentError(-1, String.Format("Can't parse argument: WordCnt "));
 				BelriTia.Util.PackInt32(pkt, 16, wordCnt);
 			}
-			else if (index == CmdDefs.PI_CMD_HS_BURST)
+			else if (index == DSIToPG.FILE_COMMAND)
 			{
-				// The HS burst packet holds the file name's byte length at offset 0 and the bytes
+				// The file command packet holds the file name's byte length at offset 0 and the bytes
 				// themselves from offset 4.
 				byte[] b = cmd.fileName.GetBytes();
 
 				BelriTia.Util.PackInt32(pkt, 0, b.Length);
 				Array.Copy(b, 0, pkt, 4, b.Length);
-			}//HS_BURST
+			}//FILE_COMMAND
 
-			else if (index == CmdDefs.PI_CMD_LP_MODE)
+			else if (index == DSIToPG.CUSTOM_ESCAPE_PKT)
 			{
 				if (ParseIntRadixArg(argList, "CmdByte[7:0]", ref val) < 0)
 					return PSSilentError(-1, String.Format("Can't parse argument: CmdByte[7:0]"));
 
 				BelriTia.Util.PackInt32(pkt, 0, val);
-			}//LP_MODE
+			}//CUSTOM_ESCAPE_PKT
 
-			else if (index == CmdDefs.PI_DELAY_US || index == CmdDefs.PI_TRIGGER || index == CmdDefs.PI_CLK_TRIG_CNT ||
-												index == CmdDefs.PI_CLK_TRIG || index == CmdDefs.PI_CSI3_PAT_TRIG_CNT)
+			else if (index == DSIToPG.CMD_INSERTION_POINT || index == DSIToPG.ASSERT_TRIG || index == DSIToPG.LP_DELAY_UI ||
+												index == DSIToPG.LP_DELAY || index == DSIToPG.LP_DELAY_TO_POS)
 			{
 				long p = 0;
 
-				if (index == CmdDefs.PI_TRIGGER || index == CmdDefs.PI_CLK_TRIG_CNT)
+				if (index == DSIToPG.ASSERT_TRIG || index == DSIToPG.LP_DELAY_UI)
 				{
 					if (ParseIntRadixArg(argList, DCSCmdDefs.DCSstrDelayUI, ref period, true) < 0)
 						return PSSilentError(-1, String.Format("Can't parse argument: " + DCSCmdDefs.DCSstrDelayUI));
@@ -210,7 +210,7 @@ namespace CPhyGen
 
 				BelriTia.Util.PackInt32(pkt, 4, val2);
 
-				if (index == CmdDefs.PI_TRIGGER)
+				if (index == DSIToPG.ASSERT_TRIG)
 				{
 					// Only trigger actions 1 to 4 are accepted. Parse failures and out-of-range
 					// values give the same message.
@@ -220,7 +220,7 @@ namespace CPhyGen
 					BelriTia.Util.PackInt32(pkt, 8, val);
 				}
 
-				else if (index == CmdDefs.PI_DELAY_US)
+				else if (index == DSIToPG.CMD_INSERTION_POINT)
 				{
 					if (ParseIntRadixArg(argList, DCSCmdDefs.DCSstrDiscard, ref val) < 0)
 						return PSSilentError(-1, String.Format("Can't parse argument: " + DCSCmdDefs.DCSstrDiscard));
@@ -228,9 +228,9 @@ namespace CPhyGen
 					BelriTia.Util.PackInt32(pkt, 8, val);
 				}
 
-			}//CMD_DELAY_US or CMD_TRIGGER or CMD_CLK_TRIG_CNT or CMD_CLK_TRIG or CMD_CSI3_PAT_TRIG_CNT
+			}//CMD_INSERTION_POINT or ASSERT_TRIG or LP_DELAY_UI or LP_DELAY or LP_DELAY_TO_POS
 
-			else if (index == CmdDefs.PI_WR_SOT_DELAY)
+			else if (index == DSIToPG.WAIT_EXT_EVENT)
 			{
 				if (ParseIntRadixArg(argList, DCSCmdDefs.DCSstrLPVal, ref lpVal, true) < 0)
 					return PSSilentError(-1, String.Format("Can't parse argument: " + DCSCmdDefs.DCSstrLPVal));

@@ -39,12 +39,7 @@ namespace CPhyGen
 
         public const int GROUP_DCS_WRITE       = 60;
         public const int GROUP_DCS_READ        = 61;
-        // nonPktCmd of the 0xfe (PHY signalling) entries, and the command codes of signalling and script commands
-        public const int PI_CMD_LP_MODE = DSIToPG.CUSTOM_ESCAPE_PKT, PI_CMD_CONT = DSIToPG.ENTER_ULPS, PI_CMD_HS_BURST = DSIToPG.FILE_COMMAND,
-            PI_CMD_PRBSER = DSIToPG.PRBS9_SEQ, PI_CMD_SYMERR = DSIToPG.PRBS11_SEQ, PI_CMD_CRCER = DSIToPG.PRBS18_SEQ,
-            PI_CMD_SFP = DSIToPG.TGR_DATA_SEQ, PI_CMD_LP2SSPYL = DSIToPG.TGR_SYM_SEQ, PI_CMD_SSP2LPYL = DSIToPG.TGR_STATE_SEQ,
-            PI_DELAY_US = DSIToPG.CMD_INSERTION_POINT, PI_TRIGGER = DSIToPG.ASSERT_TRIG, PI_CLK_TRIG = DSIToPG.LP_DELAY,
-            PI_CLK_TRIG_CNT = DSIToPG.LP_DELAY_UI, PI_CSI3_PAT_TRIG_CNT = DSIToPG.LP_DELAY_TO_POS, PI_WR_SOT_DELAY = DSIToPG.WAIT_EXT_EVENT;
+        // the command codes of signalling and script commands
         public const int CMD_VALTAVIK_SIGNAL = 0xfe, CMD_RUN_SCRIPT = 0xfa;
 
         /// <summary>

@@ -785,8 +785,6 @@ namespace CPhyGen
         public const int TA_GET_INX = 4;
         public const int WAKEUP_INX = 5;
         public const int PARAM_CNT = 6;
-        // indices of SET_CPHY_PARAMETER's CPHY_PARAM_HS_PREPARE..WAKEUP
-        public const int idxLPX = HS_PREPARE_INX, idxLPSTOUT = HS_EXIT_INX, idxLPXC = TA_GO_INX, idxLPMAX = TA_GET_INX, idxLPAQMIN = WAKEUP_INX;
 
         [OptionalField(VersionAdded = 0x00000002)]
         public bool m_disableHS000 = false;     // if true, SP: disable HS Mode 000 10-symbol SP
