@@ -1084,17 +1084,17 @@ public partial class FrameConvert {
 
             for (int ix = 0; ix < W; ix++)
             {
-                // eVen marks a green site: green falls on even columns when rowEven is set and on
+                // isGreen marks a green site: green falls on even columns when rowEven is set and on
                 // odd columns otherwise.
-                bool eVen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
-                bool rEd = !eVen && dgEven;
-                bool bLue = !eVen && !rEd;
+                bool isGreen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
+                bool isRed = !isGreen && dgEven;
+                bool isBlue = !isGreen && !isRed;
 
                 // pick the component this pixel keeps
                 int c = index;
-                if (eVen)
+                if (isGreen)
                     c++;
-                else if (bLue)
+                else if (isBlue)
                     c += 2;
 
                 // At the left and right edge the offset is 0 so the pixel itself stands in for the
@@ -1107,7 +1107,7 @@ public partial class FrameConvert {
                 // flat field keeps its value.
                 int I = 4 * src[c];
                 I += 2 * (src[c + to] + src[c + lo] + src[c + ro] + src[c + bo]);
-                if (!eVen)
+                if (!isGreen)
                 {
                     // red & blue also take the diagonal neighbours
                     I += src[c + to + lo] + src[c + to + ro] + src[c + bo + lo] + src[c + bo + ro];
@@ -1165,15 +1165,15 @@ public partial class FrameConvert {
 
             for (int ix = 0; ix < W; ix++)
             {
-                bool eVen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
-                bool rEd = !eVen && dgEven;
-                bool bLue = !eVen && !rEd;
+                bool isGreen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
+                bool isRed = !isGreen && dgEven;
+                bool isBlue = !isGreen && !isRed;
 
                 // pick the component this pixel keeps
                 int c = index;
-                if (eVen)
+                if (isGreen)
                     c++;
-                else if (bLue)
+                else if (isBlue)
                     c += 2;
 
                 int lo = (ix == 0 ? 0 : -3);
@@ -1181,7 +1181,7 @@ public partial class FrameConvert {
 
                 int I = 4 * src[c];
                 I += 2 * (src[c + to] + src[c + lo] + src[c + ro] + src[c + bo]);
-                if (!eVen)
+                if (!isGreen)
                 {
                     // red & blue also take the diagonal neighbours
                     I += src[c + to + lo] + src[c + to + ro] + src[c + bo + lo] + src[c + bo + ro];
@@ -2392,8 +2392,8 @@ public partial class FrameConvert {
             int galCount = 0;
             for (int ix = 0; ix < W; ix++)
             {
-                bool eVen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
-                bool rEd = !eVen && dgEven;
+                bool isGreen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
+                bool isRed = !isGreen && dgEven;
 
                 // The bit reader takes values from the low end of buf, least significant bit
                 // first.
@@ -2421,11 +2421,11 @@ public partial class FrameConvert {
                     parity[iy, ix, 1] = I;
                     parity[iy, ix, 2] = I;
                 }
-                else if (rEd)
+                else if (isRed)
                 {
                     parity[iy, ix, 0] = I;
                 }
-                else if (eVen)
+                else if (isGreen)
                 {
                     parity[iy, ix, 1] = I;
                 }
@@ -2477,8 +2477,8 @@ public partial class FrameConvert {
 
                 for (int ix = 0; ix < W; ix++)
                 {
-                    bool eVen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
-                    bool rEd = !eVen && dgEven;
+                    bool isGreen = (((ix % 2) == 0) && rowEven) || (((ix % 2) != 0) && !rowEven);
+                    bool isRed = !isGreen && dgEven;
 
                     // Reflected neighbours keep border pixels inside the frame; a frame one pixel
                     // wide or high makes RFX or RFY return -1.
@@ -2487,12 +2487,12 @@ public partial class FrameConvert {
                     int left = RFZ(ix - 1);
                     int right = RFX(ix + 1);
 
-                    if (rEd)
+                    if (isRed)
                     {
                         parity[iy, ix, 1] = (parity[up, ix, 1] + parity[down, ix, 1] + parity[iy, left, 1] + parity[iy, right, 1]) / 4;
                         parity[iy, ix, 2] = (parity[up, left, 2] + parity[up, right, 2] + parity[down, left, 2] + parity[down, right, 2]) / 4;
                     }
-                    else if (eVen)
+                    else if (isGreen)
                     {
                         if (dgEven)
                         {

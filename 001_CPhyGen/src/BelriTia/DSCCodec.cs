@@ -100,7 +100,7 @@ namespace BelriTia
 
         public static int CheckForRuntime()
         {
-            if (!Util.HasVS2015Runtine())
+            if (!Util.HasVS2015Runtime())
             {
                 MsgBox.OK("Image file conversion support requires the Visual Studio 2015 C++ runtime library to be installed on this machine. The runtime can be downloaded from the microsoft web site using the following link: https://www.microsoft.com/en-us/download/details.aspx?id=48145");
                 return ERR.RErr(-1, "Error: need VS 2015 Runtime library for image file conversion.");
@@ -123,18 +123,18 @@ namespace BelriTia
             // down this process.
             MyProcess magick = new MyProcess(true);
 
-            string FnserverName = "ImageMagickServer.exe";
-            string serverFullName = System.IO.Path.Combine(FileIO.AppDir(), FnserverName);
+            string serverName = "ImageMagickServer.exe";
+            string serverFullName = System.IO.Path.Combine(FileIO.AppDir(), serverName);
 
             if (!File.Exists(serverFullName))
                 return ERR.RErr(-105, "Can't find ImageMagickServer");
 
             // Paths are quoted so that names with spaces reach the helper as single arguments.
-            string fnInNoRes = "\"" + fnIn + "\"";
-            string fnOutNoRes = "\"" + fnOut + "\"";
+            string fnInQuoted = "\"" + fnIn + "\"";
+            string fnOutQuoted = "\"" + fnOut + "\"";
 
             // Launch the codec and wait for it to complete.
-            if (magick.StartProcess(serverFullName, new String[] { fnInNoRes, fnOutNoRes }) < 0)
+            if (magick.StartProcess(serverFullName, new String[] { fnInQuoted, fnOutQuoted }) < 0)
                 return ERR.RErr(-1, "Error starting ImageMagickServer");
 
             // Only the 2 second wait is checked, and the helper's exit code is never read. A
@@ -478,7 +478,7 @@ namespace BelriTia
             m_abort = false;
             // args[0] starts at 1 and is boxed as an int, because the caller unboxes it with (int)
             // after the thread ends.
-            object[] args = new object[] { (int)1, argv };
+            object[] args = new object[] { 1, argv };
 
             Thread codecThread = new Thread(DSCThreadFunc);
             codecThread.Start(args);

@@ -411,7 +411,7 @@ namespace BelriTia
         /// <summary>
         /// The VC++ 2015 runtime the codec needs exists only on Windows; elsewhere it is not used.
         /// </summary>
-        public static bool HasVS2015Runtine()
+        public static bool HasVS2015Runtime()
         {
             if (Environment.OSVersion.Platform == PlatformID.Unix || Environment.OSVersion.Platform == PlatformID.MacOSX)
                 return true;

@@ -545,7 +545,7 @@ namespace CPhyGen
                 return (-108);
             }
             if (payloadSize < 0)
-                return ((int)payloadSize);
+                return payloadSize;
             return ((int)ERR.NO_ERROR);
         }
         #endregion
@@ -795,19 +795,19 @@ namespace CPhyGen
                 // 0x439, 0x406 and 0x405 only match commands sent in the DSI block. For these
                 // commands vcVal is used as the DCS command key, and an unknown key returns -180.
                 int originalCmdCodeMask = ~0xc0;    // mask out data type
-                if ((origCmdCode & originalCmdCodeMask) == 0x439)   // original command is MIPIDEV_DCS_LONG_WRITE_CMD
+                if ((origCmdCode & originalCmdCodeMask) == RPCDefs.DCS_LONG_WRITE)
                 {
                     cd2 = CmdDefs.FindLongWriteDCSCmdDef(vcVal);
                     if (cd2 == null)
                         return (-180);
                 }
-                else if ((origCmdCode & originalCmdCodeMask) == 0x406)  // original command is MIPIDEV_DCS_READ_CMD
+                else if ((origCmdCode & originalCmdCodeMask) == RPCDefs.DCS_READ)
                 {
                     cd2 = CmdDefs.FindReadDCSCmdDef(vcVal);
                     if (cd2 == null)
                         return (-180);
                 }
-                else if ((origCmdCode & originalCmdCodeMask) == 0x405)  // original command is MIPIDEV_DCS_SHORT_WRITE_CMD
+                else if ((origCmdCode & originalCmdCodeMask) == RPCDefs.DCS_SHORT_WRITE)
                 {
                     cd2 = CmdDefs.FindShortWriteDCSCmdDef(vcVal);
                     if (cd2 == null)
@@ -966,17 +966,17 @@ namespace CPhyGen
                     case 0x1f7: // sendCmdQCmd
                         isDSC = true;
                         break;
-                    case 0x403:  // dcs_long_write
+                    case RPCDefs.GENERIC_SHORT_WRITE:
                         isDSC = true;
                         break;
-                    case 0x404:   // dcs_write
+                    case RPCDefs.GENERIC_READ:
                         isDSC = true;
                         break;
-                    case 0x405:	// dcs_short_write
+                    case RPCDefs.DCS_SHORT_WRITE:
                         cmd.argVals[1] = cmd.dcsCmdDef.DCSCmd.ToString();
                         cmd.argVals[2] = param[0].ToString();
                         return (ERR.NO_ERROR);
-                    case 0x439:	// dcs_long_write
+                    case RPCDefs.DCS_LONG_WRITE:
                         cmd.argVals[1] = cmd.dcsCmdDef.DCSCmd.ToString();
                         cmd.argVals[2] = param[0].ToString();
                         cmd.argVals[3] = param[1].ToString();

@@ -6,13 +6,13 @@ using BelriTia;
 namespace CPhyGen
 {
     /// <summary>
-    /// Modeless debug window: DDR memory test and the calibration dialog. m_state is the DDR test
+    /// Modeless debug window: DDR memory test and the calibration dialog. m_ddrTestPat is the DDR test
     /// pattern, kept in App.Config. Closing the window only hides it; status updates of the main
     /// form resume then.
     /// </summary>
     public class DebugDlg : Form
     {
-        public static int m_state = 0;
+        public static int m_ddrTestPat = 0;
         public bool m_initialized = false;
 
         PELNOFENComm m_comm;
@@ -51,7 +51,7 @@ namespace CPhyGen
         public void Init(PELNOFENComm comm, MainForm mainForm)
         {
             m_comm = comm;
-            PatTextBox.Text = "0x" + m_state.ToString("X");
+            PatTextBox.Text = "0x" + m_ddrTestPat.ToString("X");
             ColorMgr.UpdateColors(this);
             m_initialized = true;
         }
@@ -107,14 +107,14 @@ namespace CPhyGen
                 MsgBox.OK("The test pattern must be an integer.");
                 return;
             }
-            m_state = pat;
+            m_ddrTestPat = pat;
 
             if (G.m_serNum == 0)
             {
                 LogTextBox.AppendText("No instrument connected.\r\n");
                 return;
             }
-            MemTest(0, 0, m_state);
+            MemTest(0, 0, m_ddrTestPat);
         }
 
         void CalButton_Click(object sender, EventArgs e)

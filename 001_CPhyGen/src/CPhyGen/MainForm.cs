@@ -515,10 +515,10 @@ public partial class MainForm : Form
     appCfg.Xfer(ref BelriTia.FirmwareDlg.m_lastFirmwareFn);
     appCfg.Xfer(ref m_outputFn);
 
-    // A version-1 file ends after m_outputFn, so DebugDlg.m_state keeps its current value when
+    // A version-1 file ends after m_outputFn, so DebugDlg.m_ddrTestPat keeps its current value when
     // such a file is read.
     if (version >= 2)
-      appCfg.Xfer(ref DebugDlg.m_state);
+      appCfg.Xfer(ref DebugDlg.m_ddrTestPat);
 
     G.m_pgForm.XferAppSettings(appCfg);
     appCfg.Close();

@@ -354,7 +354,7 @@ namespace CPhyGen
         }
 
         /**************
-        * ReadGroupedSyms will read in the HS data and separike the data out into groups of 7.
+        * ReadGroupedSyms will read in the HS data and separate the data out into groups of 7.
         * These are sliding syms, not packed. If the data is packed, then each group of 3 bits 
         * is a valid symbol. If not packed, then there are 6-bit spaces inserted.
         */
@@ -638,22 +638,22 @@ namespace CPhyGen
 
         /***************
          * AddActLPSym adds an LP symbol to the LP segment, replicating the specified
-         * symbol nCnt times.
+         * symbol replCnt times.
          ***********************/
         public int AddActLPSym(int LPSym, int replCnt)
         {
             if (replCnt == 0) return 0;
-            int retVal = LPSym;
+            int allLaneSym = LPSym;
             // Each lane takes 3 state bits; active lanes copy the symbol, and inactive lanes OR in
             // 0xfff from bit 3*i upward, which also spills into higher state bits.
             for (int i = 1; i < 4; i++)
             {
                 if (i < m_activeLaneCnt)
-                    retVal |= LPSym << (3*i);
+                    allLaneSym |= LPSym << (3*i);
                 else
-                    retVal |= LP_ENC_CMD_MASK << (3*i);
+                    allLaneSym |= LP_ENC_CMD_MASK << (3*i);
             }
-            return AddLPSym(retVal, replCnt, 0);
+            return AddLPSym(allLaneSym, replCnt, 0);
         }
 
         /*************
