@@ -267,7 +267,7 @@ namespace BelriTia
             {
                 // The byte straddles two output bytes: its low part completes the current byte and
                 // its high part stays staged.
-                m_stage |= (uint)(data << (int)m_stagePos);
+                m_stage |= (uint)(data << m_stagePos);
                 m_data[m_dataInx++] = (byte)(m_stage & 0xff);
                 m_stage = m_stage >> 8;
             }
@@ -279,7 +279,7 @@ namespace BelriTia
             ulong data64 = (uint)data;
             // Masking drops sign-extended and extra high bits so only bitCnt bits reach the stage.
             data64 &= Util.ULMask(bitCnt);
-            m_stage |= data64 << (int)m_stagePos;
+            m_stage |= data64 << m_stagePos;
             m_stagePos += bitCnt;
             Flush();
             return 0;

@@ -134,7 +134,7 @@ namespace BelriTia
 		    int val = 0;
 		    int val2 = 0;
 		    int transfered = 0;
-		    int reg = (int)PLD_DBG_COUNT;
+		    int reg = PLD_DBG_COUNT;
 		    int len = 1000000;
 		    byte[] respBuf = new byte[len];
 
@@ -228,7 +228,7 @@ namespace BelriTia
 
 	    public int WritePLD (int regInx, int val)
 	    {
-		    return WritePLD(regInx, (int)0, val, true, true);
+		    return WritePLD(regInx, 0, val, true, true);
 	    }
 
 	    public int WritePLD (int regInx, int incrMode, int val)
@@ -1162,7 +1162,7 @@ namespace BelriTia
 
 	    public int WritePLDAddr (int addr, bool reset, bool send)
 	    {
-		    return WritePLD(PLD_FADDR_INX, (int)0, addr, reset, send);
+		    return WritePLD(PLD_FADDR_INX, 0, addr, reset, send);
 	    }
 
         public int WritePLDFlashByte(byte data, int incrMode)
@@ -1211,22 +1211,22 @@ namespace BelriTia
 		    int status;
 
     		
-		    status = WritePLD(PLD_FWDATA_INX, (int)0, data, reset, false);
+		    status = WritePLD(PLD_FWDATA_INX, 0, data, reset, false);
 		    if (status < 0)
 		    {
 			    return status;
 		    }
-		    status = WritePLD(PLD_FCTL_INX, (int)0, 0, false, false);
+		    status = WritePLD(PLD_FCTL_INX, 0, 0, false, false);
 		    if (status < 0)
 		    {
 			    return status;
 		    }
-		    status = WritePLD(PLD_FCTL_INX, (int)0, 1, false, false);
+		    status = WritePLD(PLD_FCTL_INX, 0, 1, false, false);
 		    if (status < 0)
 		    {
 			    return status;
 		    }
-		    status = WritePLD(PLD_FCTL_INX, (int)0, 0, false, false);
+		    status = WritePLD(PLD_FCTL_INX, 0, 0, false, false);
 		    if (status < 0)
 		    {
 			    return status;
@@ -1317,7 +1317,7 @@ namespace BelriTia
 			    return status;
 		    }
 
-		    status = WritePLD(PLD_FCTL_INX, (int)0, 2, false, true);
+		    status = WritePLD(PLD_FCTL_INX, 0, 2, false, true);
 		    if (status < 0)
 		    {
 			    return status;
@@ -1349,7 +1349,7 @@ namespace BelriTia
 				    return status;
 			    }
 
-			    status = WritePLD(PLD_FCTL_INX, (int)0, 2, false, true);
+			    status = WritePLD(PLD_FCTL_INX, 0, 2, false, true);
 			    if (status < 0)
 			    {
 				    return status;
@@ -1425,7 +1425,7 @@ namespace BelriTia
 		    }
 
 		    // Read status back to create a PLD message
-		    status = WritePLD(PLD_FCTL_INX, (int)0, 2, true, true);
+		    status = WritePLD(PLD_FCTL_INX, 0, 2, true, true);
 		    if (status < 0)
 		    {
 			    return status;
@@ -1452,11 +1452,11 @@ namespace BelriTia
 
 		    if (m_newFlash)
 		    {
-			    if (WritePLD(PLD_FCTL_INX, (int)0, 0, true, false) < 0)
+			    if (WritePLD(PLD_FCTL_INX, 0, 0, true, false) < 0)
 			    {
 				    return false;
 			    }
-			    if (WritePLD(PLD_FCTL_INX, (int)0, 2, false, true) < 0)
+			    if (WritePLD(PLD_FCTL_INX, 0, 2, false, true) < 0)
 			    {
 				    return false;
 			    }
@@ -1465,11 +1465,11 @@ namespace BelriTia
 				    return false;
 			    }
 
-			    if (WritePLD(PLD_FCTL_INX, (int)0, 0, true, false) < 0)
+			    if (WritePLD(PLD_FCTL_INX, 0, 0, true, false) < 0)
 			    {
 				    return false;
 			    }
-			    if (WritePLD(PLD_FCTL_INX, (int)0, 2, false, true) < 0)
+			    if (WritePLD(PLD_FCTL_INX, 0, 2, false, true) < 0)
 			    {
 				    return false;
 			    }
@@ -1502,7 +1502,7 @@ namespace BelriTia
 			    return ret;
 		    }
     		
-		    ret = WritePLD(PLD_FCTL_INX, (int)0, 2, true, true);
+		    ret = WritePLD(PLD_FCTL_INX, 0, 2, true, true);
 		    if (ret < 0)
 		    {
 			    return ret;
@@ -1553,9 +1553,9 @@ namespace BelriTia
             {
                 state.task = TASK_FLASH_VERIFY;
                 state.taskString = "Verifying: ";
-                state.startVal= (int)flashAddr;
+                state.startVal= flashAddr;
                 state.endVal = flashAddr + len;
-                state.UpdateStatus((int)flashAddr);
+                state.UpdateStatus(flashAddr);
                 state.statusCode = ProgState.PROGSTATUS_INIT;
             }
             cnt = len;
@@ -1610,7 +1610,7 @@ namespace BelriTia
                     state.statusString = state.statusString + string.Format(" ({0} errors)", progRes);
                     // Verification stops after more than PLD_DBG_COUNT (10) mismatches. This
                     // numeric value is reused as the error limit.
-                    if (progRes > (int)PLD_DBG_COUNT)
+                    if (progRes > PLD_DBG_COUNT)
                     {
                         break;
                     }
@@ -1628,7 +1628,7 @@ namespace BelriTia
             lock(state)
             {
 
-                if (progRes > (int)PLD_DBG_COUNT)
+                if (progRes > PLD_DBG_COUNT)
                 {
                     state.statusString = string.Format("Verify aborted after {0} errors (first address = 0x{1:x})", progRes, errorAddr);
                 }

@@ -3194,7 +3194,7 @@ namespace CPhyGen
           // LP-10 for one bit time followed by one bit time of LP-00
           // LP-01 for one bit time followed by one bit time of LP-00
           int markSym = (burstByte & 0x1) == 1 ? LP10_L0 : LP01_L0;
-          retVal = AddMark (phySeg, (int) markSym, LP00_L0, false);
+          retVal = AddMark (phySeg, markSym, LP00_L0, false);
           if (retVal < 0)
             {
             return retVal;
@@ -3238,7 +3238,7 @@ namespace CPhyGen
         // LP-10 for one bit time followed by one bit time of LP-00 for a bit value of 1/True
         // LP-01 for one bit time followed by one bit time of LP-00 for a bit value of 0/False
         int markSym = (pktInx & 0x1) == 1 ? LP10_L0 : LP01_L0;
-        retVal = AddMark (phySeg, (int) markSym, LP00_L0, false);
+        retVal = AddMark (phySeg, markSym, LP00_L0, false);
         if (retVal < 0)
           {
           return retVal;
@@ -3625,8 +3625,7 @@ namespace CPhyGen
         {
         maxInsertSerUICnt = serUICnt;
         }
-      int retVal = phySeg.AddLPSym (LPSym, serUICnt, symCmd);
-      return retVal;
+      return phySeg.AddLPSym (LPSym, serUICnt, symCmd);
       }
 
     } // end of class CPhyData

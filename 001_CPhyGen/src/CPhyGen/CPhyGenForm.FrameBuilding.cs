@@ -158,8 +158,7 @@ namespace CPhyGen {
         }
 
         public int GeneratePPSFromFile(string fn, ref byte[] ppsBuf) {
-            int rc = DSCCodec.GetOrGeneratePPS(fn, m_frameTiming.HActivePix, m_frameTiming.VActiveLines, m_DSCConfig, ref ppsBuf);
-            return rc;
+            return DSCCodec.GetOrGeneratePPS(fn, m_frameTiming.HActivePix, m_frameTiming.VActiveLines, m_DSCConfig, ref ppsBuf);
         }
 
         /// <summary>
@@ -515,8 +514,7 @@ namespace CPhyGen {
             } while (thr.IsAlive);
             // This assumes the thread stored an int in slot 0 and a string in slot 1; if the
             // thread leaves either unset, this throws.
-            int err = ERR.RErr((int)tArgs[0], (String)tArgs[1]);
-            return err;
+            return ERR.RErr((int)tArgs[0], (String)tArgs[1]);
         }
         
         // If validateDim is true, validate that the FrameData fd dimensions match X x Y.

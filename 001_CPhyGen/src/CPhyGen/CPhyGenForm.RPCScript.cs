@@ -960,8 +960,7 @@ namespace CPhyGen {
                     G.mainFrm.Status(string.Format("Processing script file, line {0} / {1}", lineNum + 1, lines.Length));
 
                     if (m_dsiToPG.m_abort) {
-                        int r = ERR.RErr(ERR.ABORTED, "Script processing aborted.");
-                        return r;
+                        return ERR.RErr(ERR.ABORTED, "Script processing aborted.");
                     }
 
                     int asyncState = 0;

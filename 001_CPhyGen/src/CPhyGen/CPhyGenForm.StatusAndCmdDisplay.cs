@@ -611,8 +611,7 @@ namespace CPhyGen
             {
                 return null;
             }
-            Cmd cmd = new Cmd(curCmd);
-            return cmd;
+            return new Cmd(curCmd);
         }
 
         // returns PktCombo only

@@ -328,8 +328,7 @@ namespace CPhyGen
             int linkst = chan % 4;
             string[] volts = new string[] { "_A_", "_B_", "_C_" };
             string[] linkstates = new string[] { "00", "01", "10", "11" };
-            string result = "L" + lane.ToString() + volts[volt] + linkstates[linkst];
-            return result;
+            return "L" + lane.ToString() + volts[volt] + linkstates[linkst];
         }
 
         private void WriteEEPROMButton_Click(object sender, EventArgs e)

@@ -525,15 +525,15 @@ namespace CPhyGen
         {
             DCSCmdDef dcsCmdDef = null;
 
-            dcsCmdDef = CmdDefs.FindShortWriteDCSCmdDef((int)dcsCmd);
+            dcsCmdDef = CmdDefs.FindShortWriteDCSCmdDef(dcsCmd);
             if (dcsCmdDef != null)
                 return dcsCmdDef;
 
-            dcsCmdDef = CmdDefs.FindLongWriteDCSCmdDef((int)dcsCmd);
+            dcsCmdDef = CmdDefs.FindLongWriteDCSCmdDef(dcsCmd);
             if (dcsCmdDef != null)
                 return dcsCmdDef;
 
-            dcsCmdDef = CmdDefs.FindReadDCSCmdDef((int)dcsCmd);
+            dcsCmdDef = CmdDefs.FindReadDCSCmdDef(dcsCmd);
             if (dcsCmdDef != null)
                 return dcsCmdDef;
 

@@ -1065,7 +1065,7 @@ namespace CPhyGen
             int status;
             int serPos = m_phyData.GetSerUIPos();
             int pos = serPos / m_phyData.m_hsReplCnt;
-            if (testFit && G.m_pgForm.m_discardDuringInsert && serPos > (int)m_maxInsertSerUI)
+            if (testFit && G.m_pgForm.m_discardDuringInsert && serPos > m_maxInsertSerUI)
             {
                 // the inserted command doesn't fit into the available blanking
                 ERR.m_errorMsg = "Command insertion failed -- inserted command is too long ";
@@ -1540,7 +1540,7 @@ namespace CPhyGen
                 // The target position must lie at least LP_DELAY_TO_POS_UI serial UI ahead of the
                 // current position, and the delay must fit in 27 bits (at most 134217727).
                 // Shortfalls are reported in microseconds.
-                if (serUIDelay < (int)LP_DELAY_TO_POS_UI)
+                if (serUIDelay < LP_DELAY_TO_POS_UI)
                 {
                     // The division happens in integer arithmetic first, so small shortfalls can
                     // round to 0 us unless m_serialBitRate is floating point.
@@ -1577,7 +1577,7 @@ namespace CPhyGen
                 int holdState = Util.UnpackInt32(pkt, 0);
                 // Holds state while waiting on an external event, with the shortest LP delay and
                 // command 2.
-                status = m_phyData.AddSerLPDelay(holdState, (int)LP_DELAY_TO_POS_UI, 2);
+                status = m_phyData.AddSerLPDelay(holdState, LP_DELAY_TO_POS_UI, 2);
             }
             else
             {
@@ -1790,7 +1790,7 @@ namespace CPhyGen
             if (G.m_pgForm.m_runPGOnExtEvt)
             {
                 // The program waits here for an external event before sending anything.
-                status = m_phyData.AddLPSingleSymRec(0xfff, (int)LP_DELAY_TO_POS_UI, 2);
+                status = m_phyData.AddLPSingleSymRec(0xfff, LP_DELAY_TO_POS_UI, 2);
                 if (status < 0) return status;
             }
 
@@ -1888,7 +1888,7 @@ namespace CPhyGen
                 status = AddMinLP11Block(false);
                 if (status < 0) return status;
 
-                status = m_phyData.AddLPSingleSymRec(0xfff, (int)LP_DELAY_TO_POS_UI, 5); // stay LP11
+                status = m_phyData.AddLPSingleSymRec(0xfff, LP_DELAY_TO_POS_UI, 5); // stay LP11
                 if (status < 0) return status;
             }
 

@@ -175,8 +175,7 @@ namespace CPhyGen
         public int GetLastPartialByte()
         {
             // Only the low 8 bits of the stage; the unwritten bits are m_stagePos of them.
-            byte val = (byte) m_stage;
-            return val;
+            return (byte) m_stage;
         }
 
         // Number of bits into the data stream.
@@ -224,8 +223,7 @@ namespace CPhyGen
             // A negative index is not rejected and throws.
             if (index < m_cmdList.Count)
             {
-                LaneCmd cmd = m_cmdList[index];
-                return cmd;
+                return m_cmdList[index];
             }
             return null;
         }
