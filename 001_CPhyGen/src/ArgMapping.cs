@@ -223,7 +223,7 @@ using BelriTia;
             {
                 if (interact)
                 {
-                    if (MsgBox.YesNo("Okay to overwrite file " + fn + "?", "Warning", 1) == false)
+                    if (MsgBox.YesNo("Okay to overwrite file " + fn + "?", "Warning", MsgBox.Icon.Warning) == false)
                         return -194;
                 }
                 // The existing file is deleted first because every line below is appended to it.

@@ -331,7 +331,7 @@ namespace BelriTia
             int inx = list.FindIndex(x => string.Compare(GetName(x), name, true) == 0);
             if (inx >= 0)
             {
-                if (confirm && !MsgBox.YesNo(string.Format("Replace {0} in {1}?", name, listName), "Confirm", 1))
+                if (confirm && !MsgBox.YesNo(string.Format("Replace {0} in {1}?", name, listName), "Confirm", MsgBox.Icon.Warning))
                     return;
                 list[inx] = item;
                 return;

@@ -296,7 +296,7 @@ namespace CPhyGen
                 return;
 
             TextFieldEntry dlg = new TextFieldEntry("Name CPhy Timing", "Save CPhy timing as:",
-                        "Timing Name", 2, m_derivedTimingName);
+                        "Timing Name", TextFieldEntry.ENTRY_FIELD_STRING, m_derivedTimingName);
             dlg.ShowDialog(this);
             if (dlg.m_changed == false)
             {
@@ -309,7 +309,7 @@ namespace CPhyGen
             if (inx >= 0)
             {
                 if (!MsgBox.OKCancel(string.Format("Replace existing CPhy timing definition for {0}?", name),
-                     "Confirm", 1))
+                     "Confirm", MsgBox.Icon.Warning))
                 {
                     StatusLabel.Text = "Save canceled.";
                     return;
@@ -335,7 +335,7 @@ namespace CPhyGen
             if (inx < 0)
                 return;
             string name = m_definedTimings[inx].m_name;
-            if (!MsgBox.OKCancel(string.Format("Delete CPhy timing definition {0}?", name), "Confirm", 1))
+            if (!MsgBox.OKCancel(string.Format("Delete CPhy timing definition {0}?", name), "Confirm", MsgBox.Icon.Warning))
                 return;
             m_definedTimings.RemoveAt(inx);
             UpdateConfigCombo();

@@ -46,7 +46,7 @@ namespace CPhyGen
                      // BTA is read from BTACombo only for real packet commands (code other than
                      // 0xFE) or for the non-packet commands 28 and 2. Every other non-packet
                      // command keeps BTA false.
-                     if(cmdDef.cmdCode != 0xFE || cmdDef.nonPktCmd == 28 || cmdDef.nonPktCmd == 2)
+                     if(cmdDef.cmdCode != CmdDefs.CMD_VALTAVIK_SIGNAL || cmdDef.nonPktCmd == DSIToPG.FILE_COMMAND || cmdDef.nonPktCmd == DSIToPG.BTA_PKT)
                      {
                          cmdToSave.BTA = BTACombo.SelectedIndex == 0 ? false : true;
                      }

@@ -822,7 +822,7 @@ namespace CPhyGen {
                 } else { // Replacing existing macro definition on same name:
                     if (!MsgBox.OKCancel(
                         string.Format("Replace existing macro definition for {0}?", name),
-                        "Confirm", 1)) {
+                        "Confirm", MsgBox.Icon.Warning)) {
                         G.mainFrm.Status("Canceled.");
                         return false;
                     }

@@ -164,7 +164,7 @@ namespace CPhyGen
                 Cmd lastCmd = macroCmd.macroList[macroEndInx - 1];
 
                 // the LP11 entry delay and end block don't apply to CCI macros so don't add them in that case
-                if (lastCmd.cmdDef.cmdCode != 254 && lastCmd.cmdDef.cmdCode != 250)
+                if (lastCmd.cmdDef.cmdCode != CmdDefs.CMD_VALTAVIK_SIGNAL && lastCmd.cmdDef.cmdCode != CmdDefs.CMD_RUN_SCRIPT)
                     initLP11Pad = false;
 
                 for (macroInx = macroStartInx; macroInx < macroEndInx; macroInx++)
@@ -193,7 +193,7 @@ namespace CPhyGen
                         cmd = new Cmd(macroCmd.macroList[macroInx]);
                     }
 
-                    if (cmd.cmdDef.cmdCode == 254)
+                    if (cmd.cmdDef.cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
                     {
                         if (cmd.cmdDef.nonPktCmd.IsFlagSet(TOKEN_TYPE_DPHY_PARAMETER_TYPE))
                         {
@@ -385,7 +385,7 @@ namespace CPhyGen
                         if (rc < 0)
                             return rc;
 
-                        if (xCmd.cmdDef.cmdCode == 254)
+                        if (xCmd.cmdDef.cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
                             pktCmd = xCmd.cmdDef.nonPktCmd;
                         else
                             pktCmd = CmdPktDataType(xCmd);
@@ -453,7 +453,7 @@ namespace CPhyGen
 
                                 bytesUsed = rc;
                             }
-                            else if (xCmd.cmdDef.cmdCode == 254)
+                            else if (xCmd.cmdDef.cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
                             {
                                 rc = EncodeNonPktCmd(xCmd, cmdArgs, payload, true);
                                 if (rc < 0)
@@ -533,7 +533,7 @@ namespace CPhyGen
             for (int macroInx = 0; macroInx < macroCmd.macroList.Count; macroInx++)
             {
                 Cmd cmd = macroCmd.macroList[macroInx];
-                if (cmd.cmdDef.cmdCode == 254)
+                if (cmd.cmdDef.cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
                 {
                     if (cmd.cmdDef.nonPktCmd == TOKEN_TYPE_3D_MODE)
                     {
@@ -711,7 +711,7 @@ namespace CPhyGen
                 // The prompt appears only when the command was modified and suppression is off.
                 if (m_cmdModified & !m_suppressDiscardCmdMsg)
                 {
-                    if (!MsgBox.YesNo("Discard current command definition?", "Warning", 1))
+                    if (!MsgBox.YesNo("Discard current command definition?", "Warning", MsgBox.Icon.Warning))
                     {
                         G.mainFrm.Status("Macro Start canceled.");
                         return;
@@ -923,7 +923,7 @@ namespace CPhyGen
             if (inx >= 0 && inx < m_macroCmdList.Count)
             {
                 string curCmdName = m_macroCmdList[inx].name;
-                TextFieldEntry commandTextFieldEntry = new TextFieldEntry("Rename Cmd", "Rename Cmd as:", "New Cmd Name", 2, curCmdName);
+                TextFieldEntry commandTextFieldEntry = new TextFieldEntry("Rename Cmd", "Rename Cmd as:", "New Cmd Name", TextFieldEntry.ENTRY_FIELD_STRING, curCmdName);
                 commandTextFieldEntry.ShowDialog(this);
                 if (commandTextFieldEntry.m_changed)
                 {
@@ -1045,7 +1045,7 @@ namespace CPhyGen
                 return;
             }
 
-            if (cmd.cmdDef.cmdCode == 250)       // RPC script command
+            if (cmd.cmdDef.cmdCode == CmdDefs.CMD_RUN_SCRIPT)       // RPC script command
             {
                 MsgBox.OK("Can't add RPC Script commands to macros.");
                 return;

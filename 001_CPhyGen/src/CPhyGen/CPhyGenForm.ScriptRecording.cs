@@ -210,7 +210,7 @@ namespace CPhyGen
             // Non-packet commands are moved into a separate code range before the token lookup.
             // Most codes become 256 + nonPktCmd (9 → 265), but 12, 22 to 24 and 28 do not follow
             // that pattern. Unlisted values become -1.
-            if (cmdCode == 254)
+            if (cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
             {
                 int nonPktCmd = cmd.cmdDef.nonPktCmd;
                 switch (nonPktCmd)
@@ -325,7 +325,7 @@ namespace CPhyGen
             }
             else if (cmd.cmdDef.name == "DCS Long Read Response (from file)")
                 cmdCode = 504;
-            else if (cmd.cmdDef.cmdCode == 250)
+            else if (cmd.cmdDef.cmdCode == CmdDefs.CMD_RUN_SCRIPT)
                 cmdCode = 509;
             else if (cmd.cmdDef.cmdCode == 243)
                 cmdCode = 506;

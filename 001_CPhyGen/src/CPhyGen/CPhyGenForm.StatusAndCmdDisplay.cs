@@ -486,7 +486,7 @@ namespace CPhyGen
                 {
                     // If the user cancels, the combo is left with no selection and the modified
                     // edit is kept.
-                    if (!MsgBox.OKCancel(string.Format("OK to discard current command definition?"), "Confirm", 1))
+                    if (!MsgBox.OKCancel(string.Format("OK to discard current command definition?"), "Confirm", MsgBox.Icon.Warning))
                     {
                         return;
                     }
@@ -761,7 +761,7 @@ namespace CPhyGen
             }
 
             // create display argument list display field
-            if ((m_isDSI || m_isCSI) && (cmd.cmdDef.cmdCode != 254) && (cmd.cmdDef.cmdCode != 250))
+            if ((m_isDSI || m_isCSI) && (cmd.cmdDef.cmdCode != CmdDefs.CMD_VALTAVIK_SIGNAL) && (cmd.cmdDef.cmdCode != CmdDefs.CMD_RUN_SCRIPT))
             {
                 arg = new Arg();
                 arg.m_enabled = false;
@@ -942,10 +942,10 @@ namespace CPhyGen
                 BTACombo.DropDownStyle = ComboBoxStyle.DropDown;
                 BTACombo.Text = "<n/a>";
             }
-            else if ((cmd.cmdDef.cmdCode == 250) || ((cmd.cmdDef.cmdCode == 254) && (cmd.cmdDef.nonPktCmd != 28)))
+            else if ((cmd.cmdDef.cmdCode == CmdDefs.CMD_RUN_SCRIPT) || ((cmd.cmdDef.cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL) && (cmd.cmdDef.nonPktCmd != DSIToPG.FILE_COMMAND)))
             {
                 // Non-packet command 2 is shown fixed at BTA index 1.
-                if (cmd.cmdDef.nonPktCmd == 2)
+                if (cmd.cmdDef.nonPktCmd == DSIToPG.BTA_PKT)
                 {
                     BTACombo.Enabled = false;
                     BTACombo.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -965,13 +965,13 @@ namespace CPhyGen
                 BTACombo.SelectedIndex = cmd.BTA ? 1 : 0;
             }
 
-            if ((m_standard == 2) || (cmd.cmdDef.cmdCode == 250))
+            if ((m_standard == 2) || (cmd.cmdDef.cmdCode == CmdDefs.CMD_RUN_SCRIPT))
             {
                 CmdDTModeCombo.Enabled = false;
                 CmdDTModeCombo.DropDownStyle = ComboBoxStyle.DropDown;
                 CmdDTModeCombo.Text = "<n/a>";
             }
-            else if (cmd.cmdDef.cmdCode == 254)
+            else if (cmd.cmdDef.cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
             {
                 // trigger commands: data transfer mode is fixed by the trigger type
                 CmdDTModeCombo.Enabled = false;
@@ -979,7 +979,7 @@ namespace CPhyGen
                 // Triggers in this list select DT mode index 2, trigger 28 index 0, and all others
                 // index 1.
                 int[] hsPhyConfigTriggers = new int[] { 27, 26, 25, 23, 24, 22 };
-                if (cmd.cmdDef.nonPktCmd == 28)
+                if (cmd.cmdDef.nonPktCmd == DSIToPG.FILE_COMMAND)
                 {
                     CmdDTModeCombo.SelectedIndex = 0;
                 }
@@ -1049,7 +1049,7 @@ namespace CPhyGen
 
             bool enableArgChecks;
             // no custom check boxes on video, memory write, wait and trigger commands
-            enableArgChecks = !G.m_dphyPkt.IsVideoCmd(cmd, m_standard) && !cmd.IsWriteMemCmd(m_standard) && (cmd.cmdDef.cmdCode != 250) && (cmd.cmdDef.cmdCode != 253) && (cmd.cmdDef.cmdCode != 254);
+            enableArgChecks = !G.m_dphyPkt.IsVideoCmd(cmd, m_standard) && !cmd.IsWriteMemCmd(m_standard) && (cmd.cmdDef.cmdCode != CmdDefs.CMD_RUN_SCRIPT) && (cmd.cmdDef.cmdCode != 253) && (cmd.cmdDef.cmdCode != CmdDefs.CMD_VALTAVIK_SIGNAL);
 
             // Keeps the caller's lock state, since this also runs inside DisplayCmd while it holds
             // the lock.

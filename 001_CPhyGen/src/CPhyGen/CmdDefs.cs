@@ -505,7 +505,7 @@ namespace CPhyGen
             {
                 // Only 0xfe entries are considered, so packet entries never match, whatever their
                 // nonPktCmd holds.
-                if (cmdDef.cmdCode == 0xfe)
+                if (cmdDef.cmdCode == CMD_VALTAVIK_SIGNAL)
                 {
                     if (cmdDef.nonPktCmd == nonPktCmd)
                     {

@@ -1124,7 +1124,7 @@ namespace CPhyGen
             argList.ParseIntRadixArg("VC", false, ref virtChan);
 
             // insert a delay cmd - don't generate any packet cycles
-            if (cmdCode == 254)
+            if (cmdCode == CmdDefs.CMD_VALTAVIK_SIGNAL)
             {
                 // Code 254 is a delay. A data ID of -1 and a return of 0 tell the caller that no
                 // bytes were produced.

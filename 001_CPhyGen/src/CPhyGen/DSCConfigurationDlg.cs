@@ -382,7 +382,7 @@ namespace CPhyGen
 
             m_config = config;
 
-            TextFieldEntry entry = new TextFieldEntry("Name DSC Config", "Save DSC config as:", "Config Name", 2, m_derivedConfigName);
+            TextFieldEntry entry = new TextFieldEntry("Name DSC Config", "Save DSC config as:", "Config Name", TextFieldEntry.ENTRY_FIELD_STRING, m_derivedConfigName);
 
             entry.ShowDialog(this);
             if (!entry.m_changed)

@@ -136,7 +136,7 @@ namespace CPhyGen
                     // shown.
                     if (m_configModified && !SuppressDiscardMsg &&
                              !MsgBox.OKCancel( string.Format( "OK to discard current frame timing definition?"),
-                             "Confirm", 1))
+                             "Confirm", MsgBox.Icon.Warning))
                     {
                         SetConfigModified( true);
                     }
@@ -743,7 +743,7 @@ namespace CPhyGen
             if (ConfigComboBox.SelectedIndex >= 0)
             {
                 if (m_configModified && !SuppressDiscardMsg && !MsgBox.YesNo(string.Format("OK to discard current timing configuration settings?"),
-                                    "Confirm", 1))
+                                    "Confirm", MsgBox.Icon.Warning))
                     return;
                 SetConfigModified( false);
                 FrameTiming timing = m_definedFrameTimings[ConfigComboBox.SelectedIndex];
@@ -883,7 +883,7 @@ namespace CPhyGen
             m_frameTiming = newTiming;
 
             TextFieldEntry dlg = new TextFieldEntry("Name Frame Timing", "Save frame timing as:",
-                        "Timing Name", 2, m_derivedTimingName);
+                        "Timing Name", TextFieldEntry.ENTRY_FIELD_STRING, m_derivedTimingName);
 
             dlg.ShowDialog( this);
             if (dlg.m_changed == false)
@@ -897,7 +897,7 @@ namespace CPhyGen
             if( timing != null)
             {
                 if (!MsgBox.OKCancel(string.Format("Replace existing frame timing definition for {0}?", configName),
-                     "Confirm", 1))
+                     "Confirm", MsgBox.Icon.Warning))
                 {
                     toolStripStatusLabel1.Text = "Save canceled.";
                     return;
