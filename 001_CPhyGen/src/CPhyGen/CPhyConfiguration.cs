@@ -508,7 +508,7 @@ namespace CPhyGen
             AddLabel(paramGroup, "LP UI", 200, 15);
             AddLabel(paramGroup, "ns", 290, 15);
             AddLabel(paramGroup, "Actual (ns)", 380, 15);
-            bool isDSI = (m_standard == 0);
+            bool isDSI = (m_standard == DSIToPG.DSI_STANDARD);
             for (int i = 0; i < CPhyTiming.PARAM_CNT; i++)
             {
                 int y = 38 + 27 * i;

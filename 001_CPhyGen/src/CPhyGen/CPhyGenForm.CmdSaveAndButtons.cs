@@ -53,7 +53,7 @@ namespace CPhyGen
 
                      cmdToSave.DTMode = CmdDTModeCombo.SelectedIndex;
                  }
-                 else if(m_standard == 2)
+                 else if(m_standard == DSIToPG.GENERIC_STANDARD)
                  {
                      cmdDef = new CmdDef(CmdDefs.m_GenericCmdDefList[PktTypeCombo.SelectedIndex]);
                  }

@@ -434,7 +434,7 @@ namespace CPhyGen
                 HSBitRateTextBox.Enabled = m_hsBitRateTextBoxEnable;
                 EnableMacroButtons(m_macro);
 
-                if (m_standard == 2)
+                if (m_standard == DSIToPG.GENERIC_STANDARD)
                 {
                     //these controls will be enabled by CSI support
                     DTModeComboBox.Enabled = false;

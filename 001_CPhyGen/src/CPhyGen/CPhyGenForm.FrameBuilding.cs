@@ -564,7 +564,7 @@ namespace CPhyGen {
 
                 // The stereo path is only taken for standard 0; with more than one sub-link it
                 // also requires image mode 0.
-                if (!disable3D && timing.enable3D && m_standard == 0) {
+                if (!disable3D && timing.enable3D && m_standard == DSIToPG.DSI_STANDARD) {
                     if (m_subLinkCnt > 1 && timing.subLinkImageMode != 0) {
                         return PSError(-1, "Error: 3D frame support is not available in other than image clone mode.");
                     }

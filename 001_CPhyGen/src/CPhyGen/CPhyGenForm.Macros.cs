@@ -397,7 +397,7 @@ namespace CPhyGen
                             // Aggregated packets are flushed before anything that cannot join
                             // them: a different packet type, a VC change, the single-packet
                             // option, standard 1, or video-in-macro.
-                            if (pktCmd != 1 || prevVC != vc || m_singlePktPerHSBurst || m_standard == 1 || videoInMacro)
+                            if (pktCmd != 1 || prevVC != vc || m_singlePktPerHSBurst || m_standard == DSIToPG.CSI_STANDARD || videoInMacro)
                             {
                                 rc = AddHSAggPkt(payload, hdrFlds, prevVC, false, ref bytesUsed, ref init);
                                 if (rc < 0)
@@ -416,7 +416,7 @@ namespace CPhyGen
 
                             f.SetVirtChan(vc);
                             f.HSBitRate = m_hsBitRate;
-                            f.UpdateTiming(m_standard == 0, bytesPerPix, m_laneCnt);
+                            f.UpdateTiming(m_standard == DSIToPG.DSI_STANDARD, bytesPerPix, m_laneCnt);
                             rc = BuildFrameData(xCmd, cmdArgs, videoFmt, ref frames);
                             if (rc < 0)
                                 return rc;

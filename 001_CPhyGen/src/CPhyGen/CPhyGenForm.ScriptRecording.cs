@@ -105,7 +105,7 @@ namespace CPhyGen
                 rc = ScriptWriteLine("# SET_VALTAVIK_STANDARD STD_CSI");
                 if (rc < 0) return rc;
             }
-            else if (m_standard == 2)
+            else if (m_standard == DSIToPG.GENERIC_STANDARD)
             {
                 rc = ScriptWriteLine("# SET_VALTAVIK_STANDARD STD_GENERIC");
                 if (rc < 0) return rc;

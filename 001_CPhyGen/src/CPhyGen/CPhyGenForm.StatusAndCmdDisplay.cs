@@ -234,7 +234,7 @@ namespace CPhyGen
                 cmdList = CmdDefs.m_CSICmdDefList;
             else if (m_isDSI)
                 cmdList = CmdDefs.m_DSICmdDefList;
-            else if (m_standard == 2)     // generic standard
+            else if (m_standard == DSIToPG.GENERIC_STANDARD)     // generic standard
                 cmdList = CmdDefs.m_GenericCmdDefList;
             else
                 cmdList = null;
@@ -294,7 +294,7 @@ namespace CPhyGen
                     buttonCmdNames = m_CSIButtonCmdNames;
                     buttonTags = m_CSIButtonTags;
                 }
-                else if (m_standard == 2)     // generic standard
+                else if (m_standard == DSIToPG.GENERIC_STANDARD)     // generic standard
                 {
                     buttonCmdNames = m_GenericButtonCmdNames;
                     buttonTags = m_GenericButtonTags;
@@ -337,8 +337,8 @@ namespace CPhyGen
 
             m_standard = standard;
             // Standard 0 is DSI, 1 is CSI and 2 is generic.
-            m_isDSI = (m_standard == 0);
-            m_isCSI = (m_standard == 1);
+            m_isDSI = (m_standard == DSIToPG.DSI_STANDARD);
+            m_isCSI = (m_standard == DSIToPG.CSI_STANDARD);
 
             ExchangeButtonCmds(true);
             if (m_isCSI)
@@ -936,7 +936,7 @@ namespace CPhyGen
                 }
             }
 
-            if ((m_isCSI) || (m_standard == 2))
+            if ((m_isCSI) || (m_standard == DSIToPG.GENERIC_STANDARD))
             {
                 BTACombo.Enabled = false;
                 BTACombo.DropDownStyle = ComboBoxStyle.DropDown;
@@ -965,7 +965,7 @@ namespace CPhyGen
                 BTACombo.SelectedIndex = cmd.BTA ? 1 : 0;
             }
 
-            if ((m_standard == 2) || (cmd.cmdDef.cmdCode == CmdDefs.CMD_RUN_SCRIPT))
+            if ((m_standard == DSIToPG.GENERIC_STANDARD) || (cmd.cmdDef.cmdCode == CmdDefs.CMD_RUN_SCRIPT))
             {
                 CmdDTModeCombo.Enabled = false;
                 CmdDTModeCombo.DropDownStyle = ComboBoxStyle.DropDown;

@@ -133,7 +133,7 @@ namespace CPhyGen
 
         /* Function to check if a command memory write sequence. */
         public bool IsWriteMemCmd(int standard) {
-            if (standard == 0) {
+            if (standard == DSIToPG.DSI_STANDARD) {
                 if (cmdDef.cmdCode == (int)PktTypes.DSICmdTypes.DSI_DCS_LONG_WRITE) {
                     if (dcsCmdDef == null) {
                         return false;

@@ -376,7 +376,7 @@ namespace CPhyGen
 
             // Every hit returns a new copy, so callers can edit the result without changing the
             // catalogue.
-            if (standard == 1)
+            if (standard == DSIToPG.CSI_STANDARD)
             {
                 foreach (CmdDef cmdDef in m_CSICmdDefList)
                 {
@@ -386,7 +386,7 @@ namespace CPhyGen
                     }
                 }
             }
-            else if (standard == 0)
+            else if (standard == DSIToPG.DSI_STANDARD)
             {
                 foreach (CmdDef cmdDef in m_DSICmdDefList)
                 {
@@ -396,7 +396,7 @@ namespace CPhyGen
                     }
                 }
             }
-            else if (standard == 2)
+            else if (standard == DSIToPG.GENERIC_STANDARD)
             {
                 // Nothing is added to the generic list here, so this branch finds a match only if
                 // other code has filled the list.
@@ -434,7 +434,7 @@ namespace CPhyGen
         /// </summary>
         public static CmdDef FindCmdDef(int cmdCode, int standard)
         {
-            if (standard == 1)
+            if (standard == DSIToPG.CSI_STANDARD)
             {
                 foreach (CmdDef cmdDef in m_CSICmdDefList)
                 {
@@ -444,7 +444,7 @@ namespace CPhyGen
                     }
                 }
             }
-            else if (standard == 0)
+            else if (standard == DSIToPG.DSI_STANDARD)
             {
                 // In the DSI list, codes 0x1f5-0x1f9 stand in for the peripheral responses. Their
                 // real codes clash with host-side packets, for example 0x02 with Color Mode Off,
@@ -482,7 +482,7 @@ namespace CPhyGen
                     }
                 }
             }
-            else if (standard == 2)
+            else if (standard == DSIToPG.GENERIC_STANDARD)
             {
                 foreach (CmdDef cmdDef in m_GenericCmdDefList)
                 {

@@ -212,7 +212,7 @@ namespace CPhyGen
 
             int cmdCode = cmd.cmdDef.cmdCode;
 
-            if (standard == 0)		// if DSI
+            if (standard == DSIToPG.DSI_STANDARD)		// if DSI
             {
                 if (CmdDefs.IsPeripheralCmd(cmd))
                 {
@@ -221,7 +221,7 @@ namespace CPhyGen
                 }
                 return DSIVideoCmdCodeToFormat(cmdCode, ref format);
             }
-            else if (standard == 1)	// if CSI
+            else if (standard == DSIToPG.CSI_STANDARD)	// if CSI
                 return CSIVideoCmdCodeToFormat(cmdCode, rawIsBayer, ref format);
 
             return false;
@@ -283,7 +283,7 @@ namespace CPhyGen
         // Compressed CSI video command codes and their destination bit counts
         public  bool   IsCSICompressionVideoCmd(int cmdCode, int standard, ref int dstBitCnt)
         {
-            if (standard != 1)
+            if (standard != DSIToPG.CSI_STANDARD)
                 return false;
             switch (cmdCode)
             {
@@ -586,7 +586,7 @@ namespace CPhyGen
         {
             int         dataID;
 
-            if (standard == 0)
+            if (standard == DSIToPG.DSI_STANDARD)
                 if (pktType == 5 || pktType == 3 || pktType == 4)
                 {
                     // hi order bits of command store the argument count
@@ -741,7 +741,7 @@ namespace CPhyGen
         {
             int     dataID;
 
-            if (standard == 0)
+            if (standard == DSIToPG.DSI_STANDARD)
             {
                 // DSI type 16 or 32 is adjusted by argument count: 0 or 1 argument adds 1 and 2
                 // arguments add 2. More than 2 arguments switch to the fixed types 26 or 28.
@@ -776,7 +776,7 @@ namespace CPhyGen
             int     dataID;
 
             // Alternate long packet header
-            if (standard == 0)
+            if (standard == DSIToPG.DSI_STANDARD)
             {
                 // Code 3 with more than 2 argument bytes cannot fit a short header, so it becomes
                 // 0x29.
@@ -990,7 +990,7 @@ namespace CPhyGen
 
             try
             {
-                if (standard == 0 && cmd.cmdDef.cmdCode == 0x39)
+                if (standard == DSIToPG.DSI_STANDARD && cmd.cmdDef.cmdCode == 0x39)
                     DCSCmd  = cmd.dcsCmdDef.DCSCmd;
 
                 embDCSCmdCnt    = DCSCmd != 0 ? 1 : 0;
@@ -1133,8 +1133,8 @@ namespace CPhyGen
             }
 
             // commands sent as a long packet of WordCount zero bytes
-            if ((standard == 0 && (cmdCode == 9 || cmdCode == 25))
-                || (standard == 1 && (cmdCode == 16 || cmdCode == 17)))
+            if ((standard == DSIToPG.DSI_STANDARD && (cmdCode == 9 || cmdCode == 25))
+                || (standard == DSIToPG.CSI_STANDARD && (cmdCode == 16 || cmdCode == 17)))
             {
                 if (argList.ParseIntRadixArg("WordCount[15:0]", ref wordCount) < 0)
                     return ERR.m_errorCode;
@@ -1169,14 +1169,14 @@ namespace CPhyGen
             }
             else
             {
-                if (standard == 0 && (cmdCode == 3 || cmdCode == 4))
+                if (standard == DSIToPG.DSI_STANDARD && (cmdCode == 3 || cmdCode == 4))
                 {
                     if (ParseParms(cmd.argVals[1], 0, ref hdrArgs, ref hdrArgsLen) < 0)
                         return ERR.m_errorCode;
 
                     pInx = AddShortPkt(virtChan, standard, (int)cmdCode, hdrArgs, hdrArgsLen, isHSPkt, pkt, pktSSS, pktStart);
                 }
-                else if (standard == 0 && cmdCode == 16 || cmdCode == 32)
+                else if (standard == DSIToPG.DSI_STANDARD && cmdCode == 16 || cmdCode == 32)
                 {
                     if (ParseParms(cmd.argVals[1], 0, ref hdrArgs, ref hdrArgsLen) < 0)
                         return ERR.m_errorCode;
@@ -1184,7 +1184,7 @@ namespace CPhyGen
                     pInx = AddShortPeripheralPkt(virtChan, standard, cmdCode, hdrArgs, hdrArgsLen, isHSPkt, pkt, pktSSS, pktStart);
                 }
 
-                else if (standard == 0 && (cmdCode == 5 || cmdCode == 0x39 || cmdCode == 6)) // DCS short write, long write or read
+                else if (standard == DSIToPG.DSI_STANDARD && (cmdCode == 5 || cmdCode == 0x39 || cmdCode == 6)) // DCS short write, long write or read
                 {
                     int             DCSCmd = 0;
 
@@ -1256,7 +1256,7 @@ namespace CPhyGen
                 }
                 else
                 {
-                    if (standard == 0 && cmd.cmdDef.cmdCode == 8)
+                    if (standard == DSIToPG.DSI_STANDARD && cmd.cmdDef.cmdCode == 8)
                     {
                         // Command 8 always sends two fixed argument bytes of 15.
                         hdrArgs[hdrArgsLen++]   = 15;

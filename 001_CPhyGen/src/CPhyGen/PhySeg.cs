@@ -422,7 +422,7 @@ namespace CPhyGen
         {
             // The zero fill at the end only runs for standard 1; otherwise the lane position is
             // handed back to the caller and reset without padding.
-            bool filled = (G.m_pgForm.m_standard == 1);
+            bool filled = (G.m_pgForm.m_standard == DSIToPG.CSI_STANDARD);
             int retVal = 0;
 
             if (m_hsHoldByteValid)

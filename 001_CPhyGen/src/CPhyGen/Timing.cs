@@ -86,7 +86,7 @@ namespace CPhyGen
             m_standard = standard;
             // Scrambling is kept only for standard 0; any other standard forces it off even if
             // scramble is true.
-            m_scramble = scramble & (standard == 0);
+            m_scramble = scramble & (standard == DSIToPG.DSI_STANDARD);
             m_autoSendPPS = autoSendPPS;
             m_VC = timing.GetVirtChan();
             m_frameTiming = timing;
@@ -111,7 +111,7 @@ namespace CPhyGen
             int vblankLines = m_frameTiming.VSyncLines + m_frameTiming.VBackPorchLines + m_frameTiming.VFrontPorchLines;
             // Only standard 1 derives blanking budgets and may retry. The other branch only sets
             // line indexes.
-            if (m_standard == 1)
+            if (m_standard == DSIToPG.CSI_STANDARD)
             {
                 // Fewer than 2 lines would leave no room for both a sync start and a sync end.
                 if (vblankLines < 2) // at least a VSync start and end
@@ -278,7 +278,7 @@ namespace CPhyGen
             List<int> pktMarks = new List<int>();
             // Blanking packets use data type 25 for standard 0 and 17 otherwise. The payload stays
             // all zeros.
-            int cmdCode = (m_standard == 0) ? 25 : 17;
+            int cmdCode = (m_standard == DSIToPG.DSI_STANDARD) ? 25 : 17;
             byte[] payload = new byte[payloadLen];
             // The packet is built from offset 0 of the shared m_pktBuf, overwriting any earlier
             // packet.

@@ -72,7 +72,7 @@ namespace CPhyGen
             m_laneCnt = laneCnt;
             m_bytesPerPix = bytesPerPix;
             m_standard = standard;
-            m_isDSI = (standard == 0);
+            m_isDSI = (standard == DSIToPG.DSI_STANDARD);
         }
 
 
@@ -197,7 +197,7 @@ namespace CPhyGen
                     // If i == 0, only compare timings with same name, if i == 1, then compare all timings
                     if (((i == 1) || (timing.name == listTiming.name)))
                     {
-                        if (((object)timing == (object)listTiming) || timing.IsEqual( listTiming, m_standard == 0))
+                        if (((object)timing == (object)listTiming) || timing.IsEqual( listTiming, m_standard == DSIToPG.DSI_STANDARD))
                             return t;
                     }
                 }
@@ -381,7 +381,7 @@ namespace CPhyGen
 
             // Standard 0 is DSI (m_isDSI). Standard 1 reuses Combo2-4 for LS/LE and frame and line
             // numbering, and always turns 3D off.
-            if (m_standard == 0)
+            if (m_standard == DSIToPG.DSI_STANDARD)
             {
                 frameTiming.useSyncPulses = Combo2.SelectedIndex == 1;
                 frameTiming.burstMode = Combo3.SelectedIndex == 1;
@@ -405,7 +405,7 @@ namespace CPhyGen
                     CheckParseErr(stat, ref printErr, "Inter-Frame VAct");
                 }
             }
-            else if (m_standard == 1)
+            else if (m_standard == DSIToPG.CSI_STANDARD)
             {
                 frameTiming.useLSLE = Combo2.SelectedIndex == 1;
                 frameTiming.frameIncr = Combo3.SelectedIndex == 1;
@@ -519,7 +519,7 @@ namespace CPhyGen
             // set.
             m_settingData = true;
 
-            if (m_standard == 0)
+            if (m_standard == DSIToPG.DSI_STANDARD)
             {
                 VSyncLinesTextBox.Text = timing.VSyncLines.ToString("F0");
                 VBPorchLinesTextBox.Text = timing.VBackPorchLines.ToString("F0");
@@ -611,7 +611,7 @@ namespace CPhyGen
 
             Combo1.SelectedIndex = timing.continuous ? 1 : 0;
 
-            if (m_standard == 0)
+            if (m_standard == DSIToPG.DSI_STANDARD)
             {
                 ComboLabel2.Text = "Sync Mode";
                 // Items are rebuilt before the indices are set further down, since Clear drops the
@@ -638,7 +638,7 @@ namespace CPhyGen
                 Combo2.SelectedIndex = timing.useSyncPulses ? 1 : 0;
                 Combo3.SelectedIndex = timing.burstMode ? 1 : 0;
             }
-            else if( m_standard == 1)
+            else if( m_standard == DSIToPG.CSI_STANDARD)
             {
                 ComboLabel2.Text = "Use LS/LE";
                 Combo2.Items.Clear();
