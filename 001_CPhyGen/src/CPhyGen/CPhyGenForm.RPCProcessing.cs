@@ -43,7 +43,7 @@ namespace CPhyGen
             switch (cmd)
             {
                 #region Image Info
-                case 928:	// partition length
+                case RPCCmds.SET_WM_PARTITION_LENGTH:
                     // Partition length is accepted only within 1..64000 bytes.
                     if ( vals.argi<1 || vals.argi>64000 ) 
                     { 
@@ -53,13 +53,13 @@ namespace CPhyGen
                     }
                     m_wmPartLen = vals.argi;
                     break;
-			    case 929:	// partition interval
+			    case RPCCmds.SET_WM_PARTITION_INTERVAL:
                     // Negative partition intervals are clamped to 0 rather than rejected.
                     if ( vals.argf<0 ) 
                         vals.argf = 0;
                     m_wmPartInterval = vals.argf;
                     break;
-			    case 931:	// RGB bit order
+			    case RPCCmds.SET_WM_RGB_BIT_ORDER:
                     if (vals.argi < 0 || vals.argi > 1)
                     {
                         ERR.m_errorMsg = "Unknown/unsupported DCS RGB bit order (" + vals.argi + ")";
@@ -68,7 +68,7 @@ namespace CPhyGen
                     }
                     m_wmRGBBitOrder = vals.argi;
                     break;
-			    case 930:	// video format
+			    case RPCCmds.SET_WM_IMAGE_DECODE_FORMAT:	// video format
                     if (vals.argi != 0x01 && vals.argi != 0x02 && vals.argi != 0x03 && vals.argi != 0x04 &&
                         vals.argi != 0x0B && vals.argi != 0x0D && vals.argi != 0x17 && vals.argi != 0x18 &&
                         vals.argi != 0x19 && vals.argi != 0x1A && vals.argi != 0x21)
@@ -81,122 +81,122 @@ namespace CPhyGen
                     break;
                 #endregion
                 #region Advanced Timing
-                case 384:
+                case RPCCmds.SET_TIMING_SUBLINK_IMAGE_MODE:
                     res = CheckIntRange(vals.argi, 0, 2, "SUBLINK_IMAGE_MODE");
                     if (res < 0)
                         return res;
                     m_frameTiming.subLinkImageMode = vals.argi;
                     break;
-                case 385:
+                case RPCCmds.SET_TIMING_HSYNC:
                     m_frameTiming.HSyncPix = vals.argi;
                     m_frameTiming.UpdateTiming( m_isDSI, bytesPerPix, m_laneCnt );
                     break;
-                case 386:
+                case RPCCmds.SET_TIMING_HBPORCH:
                     m_frameTiming.HBackPorchPix = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 387:
+                case RPCCmds.SET_TIMING_HFPORCH:
                     m_frameTiming.HFrontPorchPix = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 388:
+                case RPCCmds.SET_TIMING_HACTIVE:
                     m_frameTiming.HActivePix = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 389:
+                case RPCCmds.SET_TIMING_VSYNC:
                     m_frameTiming.VSyncLines = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 390:
+                case RPCCmds.SET_TIMING_VBPORCH:
                     m_frameTiming.VBackPorchLines = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 391:
+                case RPCCmds.SET_TIMING_VFPORCH:
                     m_frameTiming.VFrontPorchLines = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 392:
+                case RPCCmds.SET_TIMING_VACTIVE:
                     m_frameTiming.VActiveLines = vals.argi;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
                 // Setting one of line time, pixel clock, frame rate or HS bit rate also makes it
                 // the timing master (baseParamInx 0..3), so UpdateTiming derives the others from
                 // it.
-                case 393:
+                case RPCCmds.SET_TIMING_LINE_TIME:
                     m_frameTiming.baseParamInx = 0;
                     m_frameTiming.lineTime = vals.argf;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 394:
+                case RPCCmds.SET_TIMING_PIX_CLK:
                     m_frameTiming.baseParamInx = 1;
                     m_frameTiming.pixClk = vals.argf;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 395:
+                case RPCCmds.SET_TIMING_FRAME_RATE:
                     m_frameTiming.baseParamInx = 2;
                     m_frameTiming.frameRate = vals.argf;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 411:
+                case RPCCmds.SET_TIMING_HS_SYM_RATE:
                     m_frameTiming.baseParamInx = 3;
                     m_frameTiming.HSBitRate = vals.argf;
                     m_frameTiming.UpdateTiming(m_isDSI, bytesPerPix, m_laneCnt);
                     break;
-                case 412:
+                case RPCCmds.SET_TIMING_ENABLE_CONTINUOUS_MODE:
                     m_frameTiming.continuous = vals.argb;
                     break;
-                case 396:
+                case RPCCmds.SET_TIMING_ENABLE_DSI_PULSE_MODE:
                     m_frameTiming.useSyncPulses = vals.argb;
                     break;
-                case 397:
+                case RPCCmds.SET_TIMING_ENABLE_DSI_BURST_MODE:
                     m_frameTiming.burstMode = vals.argb;
                     break;
-                case 398:
+                case RPCCmds.SET_TIMING_ENABLE_CSI_LSLE_MODE:
                     m_frameTiming.useLSLE = vals.argb;
                     break;
-                case 399:
+                case RPCCmds.SET_TIMING_ENABLE_CSI_FRAME_NUMBERING:
                     m_frameTiming.frameIncr = vals.argb;
                     break;
-                case 400:
+                case RPCCmds.SET_TIMING_ENABLE_CSI_LINE_NUMBERING:
                     m_frameTiming.lineIncr = vals.argb;
                     break;
-                case 405:
+                case RPCCmds.SET_TIMING_TOP_FIELD_FIRST:
                     m_frameTiming.topFieldFirst = vals.argb;
                     break;
-                case 401:
+                case RPCCmds.SET_TIMING_HSYNC_BLANKING_MODE:
                     res = CheckIntRange(vals.argi, 0, 2, "HSYNC_BLANKING_MODE");
                     if (res < 0)
                         return res;
                     m_frameTiming.HSyncBlankMode = vals.argi;
                     break;
-                case 402:
+                case RPCCmds.SET_TIMING_HBPORCH_BLANKING_MODE:
                     res = CheckIntRange(vals.argi, 0, 2, "HBPORCH_BLANKING_MODE");
                     if (res < 0)
                         return res;
                     m_frameTiming.HBPBlankMode = vals.argi;
                     break;
-                case 403:
+                case RPCCmds.SET_TIMING_HFPORCH_BLANKING_MODE:
                     res = CheckIntRange(vals.argi, 0, 2, "HFPORCH_BLANKING_MODE");
                     if (res < 0)
                         return res;
                     m_frameTiming.HFPBlankMode = vals.argi;
                     break;
-                case 404:
+                case RPCCmds.SET_TIMING_VERTICAL_BLANKING_MODE:
                     res = CheckIntRange(vals.argi, 0, 2, "VERTICAL_BLANKING_MODE");
                     if (res < 0)
                         return res;
                     m_frameTiming.VBlankMode = vals.argi;
                     break;
-                case 414:
+                case RPCCmds.SET_TIMING_MASTER:
                     res = CheckIntRange(vals.argi, 0, 3, "TIMING_MASTER");
                     if (res < 0)
                         return res;
                     m_frameTiming.baseParamInx = vals.argi;
                     break;
-                case 415:
+                case RPCCmds.SET_ADVANCE_FRAME_ON_EXTERNAL_EVENT:
                     m_frameTiming.advanceFrameOnExtEvt = vals.argb;
                     break;
-                case 413:
+                case RPCCmds.SET_3D_PARAMETER:
                     res = CheckIntRange(vals.argi, 0, 6, "3D_PARAMETER");
                     if (res < 0)
                         return res;
@@ -241,7 +241,7 @@ namespace CPhyGen
                             return (-1);
                     }
                     break;
-                case 407:   // define a new timing
+                case RPCCmds.SAVE_TIMING_CONFIG:   // define a new timing
                     {
                         // Defining a timing replaces any existing entry with the same name. A copy
                         // is stored, so later edits to m_frameTiming do not change the saved
@@ -253,7 +253,7 @@ namespace CPhyGen
                         BelriTia.Util.AddItemToSortedList<FrameTiming>(new FrameTiming(m_frameTiming), m_definedFrameTimings, "Frame Timing list", false, ref m_sortFrameTimings);
                     }
                     break;
-                case 406:   // select a new timing
+                case RPCCmds.SELECT_TIMING_CONFIG:
                     {
                         int j = m_definedFrameTimings.FindIndex(x => x.name == vals.argStr);
                         if ( j==-1 )
@@ -263,7 +263,7 @@ namespace CPhyGen
                         m_frameTiming = new FrameTiming(m_definedFrameTimings[j]);
                     }
                     break;
-                case 408:   // delete a timing
+                case RPCCmds.DELETE_TIMING_CONFIG:
                     {
                         // Deleting a name that does not exist is not an error.
                         int j = m_definedFrameTimings.FindIndex(x => x.name == vals.argStr);
@@ -271,10 +271,10 @@ namespace CPhyGen
                             m_definedFrameTimings.RemoveAt(j);
                     }
                     break;
-                case 409: // delete all timings
+                case RPCCmds.DELETE_ALL_TIMING_CONFIGS:
                     m_definedFrameTimings.Clear();
                     break;
-                case 410:
+                case RPCCmds.SET_SORT_TIMING_CONFIGS:
                     // The list is sorted only when sorting is switched on. Turning it off keeps
                     // the current order.
                     m_sortFrameTimings = (vals.argi != 0);
@@ -367,73 +367,73 @@ namespace CPhyGen
             ERR.m_errorMsg = "";
             G.mainFrm.Status("");
 
-            if (argType == 0)	// int dir, float val
+            if (argType == DUAL_INT_FLOAT)	// int dir, float val
             {
                 payloadSize = MyMarshal.ParseArgs(args, ref dir, ref fArg);
-                if (payloadSize == -7)
+                if (payloadSize == ERR.INCORRECT_FORMAT_FOR_COMMAND)
                 {
-                    return (-176);
+                    return (ERR.CMDFMTERR);
                 }
                 else if (payloadSize < 0)
                 {
-                    return (-172);
+                    return (ERR.m_CORRUPT_ARGS_ERROR);
                 }
                 // For argType 0, dir is a lane/channel selector limited to 0..4. The probe trigger
                 // below further requires 1..4.
                 if (dir < 0 || dir > 4)
                 {
-                    return (-108);
+                    return (ERR.m_BAD_RPC_ARGS);
                 }
             }
-            else if (argType == 1)	// float val
+            else if (argType == SINGLE_FLOAT)	// float val
             {
                 payloadSize = MyMarshal.ParseArgs(args, ref fArg);
-                if (payloadSize == -7)
+                if (payloadSize == ERR.INCORRECT_FORMAT_FOR_COMMAND)
                 {
-                    return (-176);
+                    return (ERR.CMDFMTERR);
                 }
                 else if (payloadSize < 0)
                 {
-                    return (-172);
+                    return (ERR.m_CORRUPT_ARGS_ERROR);
                 }
             }
-            else if (argType == 2)	// bool val
+            else if (argType == SINGLE_BOOL)	// bool val
             {
                 // A bool that cannot be parsed as such is retried as an int, and any non-zero
                 // value counts as true.
                 payloadSize = MyMarshal.ParseArgs(args, ref barg);
-                if (payloadSize == -7)
+                if (payloadSize == ERR.INCORRECT_FORMAT_FOR_COMMAND)
                 {
                     payloadSize = MyMarshal.ParseArgs(args, ref dir); // over loaded for int
-                    if (payloadSize == -7)
+                    if (payloadSize == ERR.INCORRECT_FORMAT_FOR_COMMAND)
                     {
-                        return (-176);
+                        return (ERR.CMDFMTERR);
                     }
                     barg = (dir != 0);
                 }
                 if (payloadSize < 0)
                 {
-                    return (-172);
+                    return (ERR.m_CORRUPT_ARGS_ERROR);
                 }
             }
-            else if (argType == 3)	// int val
+            else if (argType == SINGLE_INT)	// int val
             {
                 payloadSize = MyMarshal.ParseArgs(args, ref dir);
-                if (payloadSize == -7)
+                if (payloadSize == ERR.INCORRECT_FORMAT_FOR_COMMAND)
                 {
-                    return (-176);
+                    return (ERR.CMDFMTERR);
                 }
                 else if (payloadSize < 0)
                 {
-                    return (-172);
+                    return (ERR.m_CORRUPT_ARGS_ERROR);
                 }
             }
             // The probe trigger is handled before the dialog check, so it works even when no
             // config dialog is attached.
-            if (cmd == 0x112)
+            if (cmd == RPCCmds.FORCE_TRIG)
             {
                 if (dir < 1 || dir > 4)
-                    return (ERR.RErr(-108, "The probe trigger command must be between 1 and 4"));
+                    return (ERR.RErr(ERR.m_BAD_RPC_ARGS, "The probe trigger command must be between 1 and 4"));
                 return (m_inst.SendTrigCmd(dir));
             }
             if (m_RPCConfigDlg == null)
@@ -442,25 +442,25 @@ namespace CPhyGen
             {
                 switch (cmd)
                 {
-                    case 0x101:	// setConfigDataType
+                    case RPCCmds.SET_DT_MODE:	// setConfigDataType
                         if (dir != 1 && dir != 2)
-                            return (-108);
+                            return (ERR.m_BAD_RPC_ARGS);
                         if (dir == 1)
                             DTModeComboBox.SelectedIndex = 0;
                         else
                             DTModeComboBox.SelectedIndex = 1;
                         break;
-                    case 0x104:	// setConfigLaneCount
+                    case RPCCmds.SET_LANE_CNT:
                         {
                             int maxStates = LaneCntComboBox.Items.Count;
                             // Lane counts are 1-based, and combo item i is taken to be count i +
                             // 1. For example, dir 2 selects index 1.
                             if (dir < 1 | dir > maxStates)
-                                return (ERR.RErr(-108, string.Format("Error: lane cnt ({0}) is out of the valid range 1 through {1}", dir, maxStates)));
+                                return (ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: lane cnt ({0}) is out of the valid range 1 through {1}", dir, maxStates)));
                             LaneCntComboBox.SelectedIndex = dir - 1;
                         }
                         break;
-                    case 0x113:	// setConfigSubLinkCount
+                    case RPCCmds.SET_SUBLINK_COUNT:
                         {
                             // The sub-link count is matched against the item values rather than
                             // their positions, because the available items depend on the current
@@ -473,66 +473,66 @@ namespace CPhyGen
                                     return ERR.NO_ERROR;
                                 }
                             }
-                            return (ERR.RErr(-108, string.Format("Error: sublink count({0}) is invalid for current lane count.", dir)));
+                            return (ERR.RErr(ERR.m_BAD_RPC_ARGS, string.Format("Error: sublink count({0}) is invalid for current lane count.", dir)));
                         }
-                    case 0x102:	// setConfigLPFrequency
+                    case RPCCmds.SET_LP_FREQ:
                         // These setters report through ERR rather than a return value, so the
                         // error code is copied into payloadSize.
                         SetLPFreq(fArg, false);
                         payloadSize = ERR.m_errorCode;
                         break;
-                    case 0x103:	// setConfigHSBitRate
+                    case RPCCmds.SET_HS_SYM_RATE:	// setConfigHSBitRate
                         SetHSBitRate(fArg, false, true);
                         payloadSize = ERR.m_errorCode;
                         break;
-                    case 0x105:	// setConfigForceTestPattern
+                    case RPCCmds.SET_FORCE_TEST_PATTERN:
                         ctl = m_RPCConfigDlg.GetControl("ForceTestPatternCheckBox");
                         if (!ctl.Enabled)
                             return (-175);
                         ((CheckBox)ctl).Checked = barg;
                         break;
-                    case 0x106:	// setConfigAllHSCommonMode
+                    case RPCCmds.SET_ALL_HS_VOLT_COMMON:
                         ctl = m_RPCConfigDlg.GetControl("AllHSCommonCheckBox");
                         if (!ctl.Enabled)
                             return (-175);
                         ((CheckBox)ctl).Checked = barg;
                         break;
-                    case 0x107:	// setConfigHSLowVoltage
+                    case RPCCmds.SET_HS_LOW_VOLT:
                         ctl = m_RPCConfigDlg.GetHSLowVoltageUpDown(dir);
                         payloadSize = SetNumericControl(ctl, fArg);
                         break;
-                    case 0x108:	// setConfigHSHighVoltage
+                    case RPCCmds.SET_HS_HIGH_VOLT:
                         ctl = m_RPCConfigDlg.GetHSHighVoltageUpDown(dir);
                         payloadSize = SetNumericControl(ctl, fArg);
                         break;
-                    case 0x10b:	// setConfigLaneDelay
+                    case RPCCmds.SET_LANE_DELAY:
                         ctl = m_RPCConfigDlg.GetDelayUpDown(dir);
                         // Lane delay is given in seconds but the control holds picoseconds. For
                         // example, 2.5e-9 becomes 2500. The two 1e6 cases below likewise convert
                         // seconds to microseconds.
                         payloadSize = SetNumericControl(ctl, fArg, 1e12f);
                         break;
-                    case 0x109:	// setConfigLPLowVoltage
+                    case RPCCmds.SET_LP_LOW_VOLT:
                         ctl = m_RPCConfigDlg.GetControl("LPLowUpDown");
                         payloadSize = SetNumericControl(ctl, fArg);
                         break;
-                    case 0x10a:	// setConfigLPHighVoltage
+                    case RPCCmds.SET_LP_HIGH_VOLT:
                         ctl = m_RPCConfigDlg.GetControl("LPHighUpDown");
                         payloadSize = SetNumericControl(ctl, fArg);
                         break;
-                    case 0x10d:	// setConfigLP0ContPreamble
+                    case RPCCmds.SET_LP_LOW_CONT_THRESH:	// setConfigLP0ContPreamble
                         ctl = m_RPCConfigDlg.GetControl("LP0ContUpDown");
                         payloadSize = SetNumericControl(ctl, fArg);
                         break;
-                    case 0x10e:	// setConfigLP1ContPreamble
+                    case RPCCmds.SET_LP_HIGH_CONT_THRESH:	// setConfigLP1ContPreamble
                         ctl = m_RPCConfigDlg.GetControl("LP1ContUpDown");
                         payloadSize = SetNumericControl(ctl, fArg);
                         break;
-                    case 0x10f:	// setConfigBTAEchoWait
+                    case RPCCmds.SET_BTA_WAIT_TIME:
                         ctl = m_RPCConfigDlg.GetControl("BTAWaitTimeUpDown");
                         payloadSize = SetNumericControl(ctl, fArg, 1e6f);
                         break;
-                    case 0x110:	// setTrigPulseWidth
+                    case RPCCmds.SET_TRIG_PULSE_WIDTH:
                         ctl = m_RPCConfigDlg.GetControl("TrigPulseWidthUpDown");
                         payloadSize = SetNumericControl(ctl, fArg, 1e6f);
                         break;
@@ -542,7 +542,7 @@ namespace CPhyGen
             }
             catch
             {
-                return (-108);
+                return (ERR.m_BAD_RPC_ARGS);
             }
             if (payloadSize < 0)
                 return payloadSize;

@@ -44,20 +44,20 @@ namespace CPhyGen
                 case RPCCmds.SET_DT_MODE:
                 case RPCCmds.SET_LANE_CNT:
                 case RPCCmds.FORCE_TRIG:
-                    ret = UISetConfig(cmd, args, 3);
+                    ret = UISetConfig(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_LP_FREQ:
                 case RPCCmds.SET_HS_SYM_RATE:
-                    ret = UISetConfig(cmd, args, 1);
+                    ret = UISetConfig(cmd, args, SINGLE_FLOAT);
                     break;
                 case RPCCmds.SET_FORCE_TEST_PATTERN:
                 case RPCCmds.SET_ALL_HS_VOLT_COMMON:
-                    ret = UISetConfig(cmd, args, 2);
+                    ret = UISetConfig(cmd, args, SINGLE_BOOL);
                     break;
                 case RPCCmds.SET_HS_LOW_VOLT:
                 case RPCCmds.SET_HS_HIGH_VOLT:
                 case RPCCmds.SET_LANE_DELAY:
-                    ret = UISetConfig(cmd, args, 0);
+                    ret = UISetConfig(cmd, args, DUAL_INT_FLOAT);
                     break;
                 case RPCCmds.SET_LP_LOW_VOLT:
                 case RPCCmds.SET_LP_HIGH_VOLT:
@@ -65,13 +65,13 @@ namespace CPhyGen
                 case RPCCmds.SET_LP_HIGH_CONT_THRESH:
                 case RPCCmds.SET_BTA_WAIT_TIME:
                 case RPCCmds.SET_TRIG_PULSE_WIDTH:
-                    ret = UISetConfig(cmd, args, 1);
+                    ret = UISetConfig(cmd, args, SINGLE_FLOAT);
                     break;
                 case RPCCmds.SET_LANE_MAP:
                     ret = UISetLaneMap(args);
                     break;
                 case RPCCmds.SET_SUBLINK_COUNT:
-                    ret = UISetConfig(cmd, args, 3);
+                    ret = UISetConfig(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_TIMING_SUBLINK_IMAGE_MODE:
                 case RPCCmds.SET_TIMING_HSYNC:
@@ -82,13 +82,13 @@ namespace CPhyGen
                 case RPCCmds.SET_TIMING_VBPORCH:
                 case RPCCmds.SET_TIMING_VFPORCH:
                 case RPCCmds.SET_TIMING_VACTIVE:
-                    ret = UISetTiming(cmd, args, 3);
+                    ret = UISetTiming(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_TIMING_LINE_TIME:
                 case RPCCmds.SET_TIMING_PIX_CLK:
                 case RPCCmds.SET_TIMING_FRAME_RATE:
                 case RPCCmds.SET_TIMING_HS_SYM_RATE:
-                    ret = UISetTiming(cmd, args, 1);
+                    ret = UISetTiming(cmd, args, SINGLE_FLOAT);
                     break;
                 case RPCCmds.SET_TIMING_ENABLE_DSI_PULSE_MODE:
                 case RPCCmds.SET_TIMING_ENABLE_DSI_BURST_MODE:
@@ -98,51 +98,51 @@ namespace CPhyGen
                 case RPCCmds.SET_TIMING_TOP_FIELD_FIRST:
                 case RPCCmds.SET_TIMING_ENABLE_CONTINUOUS_MODE:
                 case RPCCmds.SET_ADVANCE_FRAME_ON_EXTERNAL_EVENT:
-                    ret = UISetTiming(cmd, args, 2);
+                    ret = UISetTiming(cmd, args, SINGLE_BOOL);
                     break;
                 case RPCCmds.SET_TIMING_HSYNC_BLANKING_MODE:
                 case RPCCmds.SET_TIMING_HBPORCH_BLANKING_MODE:
                 case RPCCmds.SET_TIMING_HFPORCH_BLANKING_MODE:
                 case RPCCmds.SET_TIMING_VERTICAL_BLANKING_MODE:
                 case RPCCmds.SET_SORT_TIMING_CONFIGS:
-                    ret = UISetTiming(cmd, args, 3);
+                    ret = UISetTiming(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_3D_PARAMETER:
-                    ret = UISetTiming(cmd, args, 5);
+                    ret = UISetTiming(cmd, args, DUAL_INT);
                     break;
                 case RPCCmds.SELECT_TIMING_CONFIG:
                 case RPCCmds.SAVE_TIMING_CONFIG:
                 case RPCCmds.DELETE_TIMING_CONFIG:
-                    ret = UISetTiming(cmd, args, 4);
+                    ret = UISetTiming(cmd, args, SINGLE_STRING);
                     break;
                 case RPCCmds.SET_TIMING_MASTER:
-                    ret = UISetTiming(cmd, args, 3);
+                    ret = UISetTiming(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.DELETE_ALL_TIMING_CONFIGS:
-                    ret = UISetTiming(cmd, args, -1);
+                    ret = UISetTiming(cmd, args, NO_ARGS);
                     break;
                 case RPCCmds.SET_WM_PARTITION_LENGTH:
-                    ret = UISetTiming(cmd, args, 3);
+                    ret = UISetTiming(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_WM_PARTITION_INTERVAL:
-                    ret = UISetTiming(cmd, args, 1);
+                    ret = UISetTiming(cmd, args, SINGLE_FLOAT);
                     break;
                 case RPCCmds.SET_WM_IMAGE_DECODE_FORMAT:
                 case RPCCmds.SET_WM_RGB_BIT_ORDER:
-                    ret = UISetTiming(cmd, args, 3);
+                    ret = UISetTiming(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SELECT_DSC_CONFIG:
                 case RPCCmds.SET_DSC_CONFIG_FILENAME:
                 case RPCCmds.DELETE_DSC_CONFIG:
                 case RPCCmds.SAVE_DSC_CONFIG:
-                    ret = UISetDSCConfig(cmd, args, 4);
+                    ret = UISetDSCConfig(cmd, args, SINGLE_STRING);
                     break;
                 case RPCCmds.DSC_COMPRESS_FILE:
                 case RPCCmds.DSC_UNCOMPRESS_FILE:
-                    ret = UISetDSCConfig(cmd, args, 6);
+                    ret = UISetDSCConfig(cmd, args, DUAL_STRING);
                     break;
                 case RPCCmds.DELETE_ALL_DSC_CONFIGS:
-                    ret = UISetDSCConfig(cmd, args, -1);
+                    ret = UISetDSCConfig(cmd, args, NO_ARGS);
                     break;
                 case RPCCmds.SET_SORT_DSC_CONFIGS:
                 case RPCCmds.SET_DSC_SLICE_WIDTH:
@@ -151,7 +151,7 @@ namespace CPhyGen
                 case RPCCmds.SET_DSC_USE_YUV_INPUT:
                 case RPCCmds.SET_DSC_USE_BLOCK_PREDICTION:
                 case RPCCmds.SET_DSC_ONE_CHUNK_PER_PACKET:
-                    ret = UISetDSCConfig(cmd, args, 3);
+                    ret = UISetDSCConfig(cmd, args, SINGLE_INT);
                     break;
 
                 case RPCCmds.INST_CONNECT:
@@ -262,7 +262,7 @@ namespace CPhyGen
                 case RPCCmds.LOAD_CONFIG:
                 case RPCCmds.SAVE_CONFIG:
                 case RPCCmds.WRITE_CURRENT_STATE:
-                    ret = UINamedCmds(cmd, args, 4, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_STRING, ref resp);
                     break;
                 case RPCCmds.ASSIGN_BUTTON:
                     {
@@ -325,31 +325,31 @@ namespace CPhyGen
                     ret = RenameRPCMacroComponentCmd(argInt, argStr);
                     break;
                 case RPCCmds.SET_CPHY_ALL_LANES_COMMON:
-                    ret = UISetCPhyOption(cmd, args, 3);
+                    ret = UISetCPhyOption(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_CPHY_LANE_DEFAULT:
-                    ret = UISetCPhyOption(cmd, args, 5);
+                    ret = UISetCPhyOption(cmd, args, DUAL_INT);
                     break;
                 case RPCCmds.SET_TGR_PRE_LENGTH:
                 case RPCCmds.SET_TGR_POST_LENGTH:
                 case RPCCmds.SET_TGR_PRE_USER_LENGTH:
                 case RPCCmds.SET_TGR_PRE_END_LENGTH:
-                    ret = UISetCPhyOption(cmd, args, 3);
+                    ret = UISetCPhyOption(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_ENABLE_LANE_DELAYS:
-                    ret = UISetCPhyOption(cmd, args, 2);
+                    ret = UISetCPhyOption(cmd, args, SINGLE_BOOL);
                     break;
                 case RPCCmds.SELECT_CPHY_CONFIG:
                 case RPCCmds.SAVE_CPHY_CONFIG:
                 case RPCCmds.DELETE_CPHY_CONFIG:
-                    ret = UISetCPhyOption(cmd, args, 4);
+                    ret = UISetCPhyOption(cmd, args, SINGLE_STRING);
                     break;
                 case RPCCmds.DELETE_ALL_CPHY_CONFIGS:
-                    ret = UISetCPhyOption(cmd, args, -1);
+                    ret = UISetCPhyOption(cmd, args, NO_ARGS);
                     break;
                 case RPCCmds.SET_APPLY_TO_NON_TGR_BURSTS:
                 case RPCCmds.SET_SORT_CPHY_CONFIGS:
-                    ret = UISetCPhyOption(cmd, args, 3);
+                    ret = UISetCPhyOption(cmd, args, SINGLE_INT);
                     break;
                 case RPCCmds.SET_CPHY_SYMBOL_SEQUENCE:
                     ret = UISetCPhySeq(args);
@@ -358,25 +358,25 @@ namespace CPhyGen
                     ret = UISetCPhyParam(args);
                     break;
                 case RPCCmds.GET_NAMED_CMD_COUNT:
-                    ret = UINamedCmds(cmd, args, -1, ref resp);
+                    ret = UINamedCmds(cmd, args, NO_ARGS, ref resp);
                     break;
                 case RPCCmds.GET_NAMED_CMD_NAME:
-                    ret = UINamedCmds(cmd, args, 3, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_INT, ref resp);
                     break;
                 case RPCCmds.GET_RPC_CMD_STRING_FROM_NAME:
-                    ret = UINamedCmds(cmd, args, 4, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_STRING, ref resp);
                     break;
                 case RPCCmds.GET_RPC_CMD_STRING_FROM_INDEX:
-                    ret = UINamedCmds(cmd, args, 3, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_INT, ref resp);
                     break;
                 case RPCCmds.EXECUTE_RPC_CMD_STRING:
-                    ret = UINamedCmds(cmd, args, 4, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_STRING, ref resp);
                     break;
                 case RPCCmds.SEND_NAMED_CMD_FROM_NAME:
-                    ret = UINamedCmds(cmd, args, 4, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_STRING, ref resp);
                     break;
                 case RPCCmds.SEND_NAMED_CMD_FROM_INDEX:
-                    ret = UINamedCmds(cmd, args, 3, ref resp);
+                    ret = UINamedCmds(cmd, args, SINGLE_INT, ref resp);
                     break;
                 case RPCCmds.GET_INST_GP_INPUT_STATE:
                     {
