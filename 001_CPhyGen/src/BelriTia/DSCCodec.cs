@@ -127,7 +127,7 @@ namespace BelriTia
             string serverFullName = System.IO.Path.Combine(FileIO.AppDir(), serverName);
 
             if (!File.Exists(serverFullName))
-                return ERR.RErr(-105, "Can't find ImageMagickServer");
+                return ERR.RErr(ERR.STATUS_FILE_OPEN_FAILED, "Can't find ImageMagickServer");
 
             // Paths are quoted so that names with spaces reach the helper as single arguments.
             string fnInQuoted = "\"" + fnIn + "\"";
@@ -470,7 +470,7 @@ namespace BelriTia
             }
 
             if (m_abort)
-                args[0] = -114;
+                args[0] = ERR.ABORTED;
         }
 
         public static int DSCCallThread(Util.CallbackS printStatusCallback, string baseStatusMsg, string[] argv)
@@ -584,8 +584,8 @@ namespace BelriTia
             err = DSCCallThread( printStatusCallback, baseStatusMsg, argv);
             if (err < 0)
             {
-                if (err == -114)
-                    err = ERR.RErr(-114, "Aborted.");
+                if (err == ERR.ABORTED)
+                    err = ERR.RErr(ERR.ABORTED, "Aborted.");
                 else
                 {
                     // The error text is read from a copy of the codec's output file, which the
@@ -732,8 +732,8 @@ namespace BelriTia
             err = DSCCallThread(printStatusCallback, baseStatusMsg, argv);
             if (err < 0)
             {
-                if (err == -114)
-                    err = ERR.RErr(-114, "Aborted.");
+                if (err == ERR.ABORTED)
+                    err = ERR.RErr(ERR.ABORTED, "Aborted.");
                 else
                 {
                     // Duplicate the file so we can clean it up, but see it for debugging

@@ -795,7 +795,7 @@ namespace CPhyGen {
             m_definingRPCMacro = false;
             err = PlayMacro(m_RPCMacro, false, true);
             // -999 is mapped to -1 before it is returned to remote callers.
-            if (ERR.m_errorCode == -999) ERR.m_errorCode = -1;
+            if (ERR.m_errorCode == ERR.STATUS_NO_ERROR_PRINT) ERR.m_errorCode = -1;
             return err;
         }
 
@@ -806,7 +806,7 @@ namespace CPhyGen {
             }
             m_definingRPCMacro = false;
             SendCommand(m_RPCMacro, false, m_loop);
-            if (ERR.m_errorCode == -999) ERR.m_errorCode = -1;
+            if (ERR.m_errorCode == ERR.STATUS_NO_ERROR_PRINT) ERR.m_errorCode = -1;
             // SendCommand's result is not used, so the status comes from ERR.m_errorCode.
             return ERR.m_errorCode;
         }

@@ -71,7 +71,7 @@ namespace CPhyGen
             G.mainFrm.Status("Error " + rc.ToString() + " " + msgBase);
             G.mainFrm.UpdateMenus();
             G.mainFrm.DisplayScriptRecording();
-            return -999;
+            return ERR.STATUS_NO_ERROR_PRINT;
         }
 
         /// <summary>
