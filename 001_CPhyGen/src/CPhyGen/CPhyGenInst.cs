@@ -2343,9 +2343,7 @@ namespace CPhyGen
             double maxBitRate = MaxUserBitRate();
             if (HSBitRate > maxBitRate || HSBitRate < MIN_BIT_RATE)
             {
-                // The text shows 25.0, which matches MIN_BIT_RATE (25 Mbps) only while that
-                // constant stays the same.
-                String minHSBitRateValid = (25.0).ToString("F1");
+                String minHSBitRateValid = (MIN_BIT_RATE * 1.0E-6).ToString("F1");
                 String maxHSBitRateValid = ((double)maxBitRate * 1.0E-6).ToString("F1");
                 return ERR.RErr(-169, "Error: HS bit rate out-of-range.  Valid range is from " + minHSBitRateValid + " to " + maxHSBitRateValid + " Mbps");
             }
