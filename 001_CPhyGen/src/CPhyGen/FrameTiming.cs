@@ -528,15 +528,7 @@ namespace CPhyGen
             frameDupCnt = 1;
             continuous = true;
 
-            argList = new ArgList();
-            Arg a = new Arg();
-            a.m_name = "VC";
-            a.m_value = "0";
-            argList.Add(a);
-            a = new Arg();
-            a.m_name = "WordCount[15:0]";
-            a.m_value = "0";
-            argList.Add(a);
+            argList = new FrameTiming().argList;
         }
 
         /// <summary>
