@@ -56,6 +56,13 @@ namespace CPhyGen.Tests
             Assert.Equal(0, DSCCodec.ParseDSCFile(dsc, false, ref img));
             Assert.Equal(new[] { 64, 16, 16, 8, 8, 8, 4, 64 },
                 new[] { img.picWidth, img.picHeight, img.sliceWidth, img.sliceHeight, img.bitsPerComponent, img.bitsPerPixel, img.chunksPerLine, img.chunkCnt });
+            // vbr_enable is bit 2 of PPS byte 4 (file byte 8); a VBR file is refused, not read as CBR.
+            byte[] vbr = File.ReadAllBytes(dsc);
+            vbr[8] |= 0x04;
+            string dscVbr = Tmp(".dsc");
+            File.WriteAllBytes(dscVbr, vbr);
+            Assert.Equal(-1, DSCCodec.ParseDSCFile(dscVbr, false, ref img));
+            Assert.Contains("vbr", ERR.m_errorMsg);
 
             // Ctrl+U / RPC 429: decode to DPX, then ImageMagickServer converts it to PNG.
             Assert.Equal(0, App.Ui(() => App.Form.DSCUncompressFile(dsc, png)));
@@ -71,7 +78,7 @@ namespace CPhyGen.Tests
             Assert.Equal(0, DSCCodec.ParsePPS(fd.dscImage.ppsBuf, 0, ref img));
             Assert.Equal(new[] { 64, 16, 32, 4, 2 }, new[] { img.picWidth, img.picHeight, img.sliceWidth, img.sliceHeight, img.chunksPerLine });
 
-            foreach (string f in new[] { dpx, dsc, png, dsc2 })
+            foreach (string f in new[] { dpx, dsc, png, dsc2, dscVbr })
                 File.Delete(f);
         }
 
@@ -92,6 +99,8 @@ namespace CPhyGen.Tests
                 using (Bitmap b = new Bitmap(dst))
                     Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb() }, new[] { b.GetPixel(0, 0).ToArgb(), b.GetPixel(95, 31).ToArgb() });
             }
+            // A conversion that the helper can't make (no such folder) fails.
+            Assert.Equal(-1, App.Ui(() => App.Form.DSCUncompressFile(dsc, Path.Combine(Tmp(""), "x.png"))));
             foreach (string f in new[] { dpx, dsc, png, png2 })
                 File.Delete(f);
         }
@@ -111,6 +120,12 @@ namespace CPhyGen.Tests
             Assert.Equal(-1, Encode(null, missing, Config(64, 8), dsc, false));
             Assert.Contains("DPX file does not exist", ERR.m_errorMsg);
             Assert.Equal(-1, App.Ui(() => App.Form.DSCUncompressFile(Tmp(".dsc"), Tmp(".png"))));
+            // An empty .dsc file is an error, not an exception.
+            string empty = Tmp(".dsc");
+            File.WriteAllBytes(empty, new byte[0]);
+            DSCImage img = null;
+            Assert.Equal(-1, DSCCodec.ParseDSCFile(empty, true, ref img));
+            File.Delete(empty);
         }
     }
 }

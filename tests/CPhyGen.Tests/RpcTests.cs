@@ -63,6 +63,8 @@ namespace CPhyGen.Tests
                 // two ints: lane 2 uses the lane-0 default
                 Assert.Equal(0, rpc.RPCCmd(RPCCmds.SET_CPHY_LANE_DEFAULT, 2, 1, ref err, ref status));
                 Assert.True(timing.m_default[2]);
+                // the lane map needs the config dialog that START_EDIT_CONFIG opens
+                Assert.Equal(-174, rpc.RPCCmd(RPCCmds.SET_LANE_MAP, 0x3210, ref err, ref status));
                 // two strings: the second is checked (the DSC file's extension)
                 Assert.Equal(-1, rpc.RPCCmd(RPCCmds.DSC_COMPRESS_FILE, "in.bmp", "out.txt", ref err, ref status));
                 Assert.Contains(".DSC", err);

@@ -137,10 +137,11 @@ namespace BelriTia
             if (magick.StartProcess(serverFullName, new String[] { fnInQuoted, fnOutQuoted }) < 0)
                 return ERR.RErr(-1, "Error starting ImageMagickServer");
 
-            // Only the 2 second wait is checked, and the helper's exit code is never read. A
-            // conversion that exits on time but fails still returns 0 here.
             if (magick.WaitForExit(2000) == false)
                 return ERR.RErr(-1, "Timeout waiting for ImageMagickServer to complete");
+
+            if (magick.ExitCode != 0)
+                return ERR.RErr(-1, "Error: ImageMagickServer can't convert " + fnIn + " to " + fnOut);
 
             return 0; // success
         }
@@ -347,7 +348,7 @@ namespace BelriTia
                 image.blockPredEnable = ((image.ppsBuf[4] >> 5) & 0x1) != 0;
                 image.convertRGB = ((image.ppsBuf[4] >> 4) & 0x1) != 0;
                 image.enable422 = ((image.ppsBuf[4] >> 3) & 0x1) != 0;
-                image.vbrEnable = ((image.ppsBuf[2] >> 3) & 0x1) != 0;
+                image.vbrEnable = ((image.ppsBuf[4] >> 2) & 0x1) != 0;
                 // bits_per_pixel is a 10-bit field split over bytes 4 and 5, in units of 1/16 bit.
                 // Shifting right by 4 keeps only the whole part, so 0x0C0 gives 12 bpp.
                 image.bitsPerPixel = (image.ppsBuf[5] | ((image.ppsBuf[4] & 0x3) << 8)) >> 4;
@@ -388,7 +389,7 @@ namespace BelriTia
                 return ERR.RErr(-1, "ParseDSCFile: error reading file " + dscFn);
 
             // Verify DSCF header
-            if (dscData[0] != 'D' || dscData[1] != 'S' || dscData[2] != 'C' || dscData[3] != 'F')
+            if (dscData.Length < 4 || dscData[0] != 'D' || dscData[1] != 'S' || dscData[2] != 'C' || dscData[3] != 'F')
                 return ERR.RErr(-1, "ParseDSCFile: invalid DSC file header in file " + dscFn);
 
             if (dscData.Length < (128 + 4))

@@ -48,6 +48,14 @@ namespace BelriTia
             return m_process.WaitForExit(ms);
         }
 
+        /// <summary>
+        /// The program's exit code, once WaitForExit has returned true.
+        /// </summary>
+        public int ExitCode
+        {
+            get { return m_process == null ? 0 : m_process.ExitCode; }
+        }
+
         public void KillProcess()
         {
             if (m_process == null)

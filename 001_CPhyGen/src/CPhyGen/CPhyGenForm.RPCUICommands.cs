@@ -597,6 +597,8 @@ namespace CPhyGen
                 return ERR.m_CORRUPT_ARGS_ERROR;
             if (laneMap == -1)
                 laneMap = NativeMethods.CPHY_NATIVE_LANE_ORDER;
+            if (m_RPCConfigDlg == null)
+                return (-174);
 
             for (int i = 0; i < NativeMethods.DCS_CMD_MAX_LANES; i++)
             {

@@ -644,14 +644,13 @@ namespace CPhyGen
         {
             if (replCnt == 0) return 0;
             int allLaneSym = LPSym;
-            // Each lane takes 3 state bits; active lanes copy the symbol, and inactive lanes OR in
-            // 0xfff from bit 3*i upward, which also spills into higher state bits.
+            // Each lane takes 3 state bits; active lanes copy the symbol, and inactive lanes are LP11.
             for (int i = 1; i < 4; i++)
             {
                 if (i < m_activeLaneCnt)
                     allLaneSym |= LPSym << (3*i);
                 else
-                    allLaneSym |= LP_ENC_CMD_MASK << (3*i);
+                    allLaneSym |= CPhyData.LP11 << (3*i);
             }
             return AddLPSym(allLaneSym, replCnt, 0);
         }
